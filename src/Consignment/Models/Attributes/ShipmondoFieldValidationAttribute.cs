@@ -1,0 +1,30 @@
+using System;
+using ValsaTor.Consignment.Models.Enums;
+
+namespace ValsaTor.Consignment.Models.Attributes
+{
+    /// <summary>
+    /// Applies only to properties and is not inherited, so a property overridden in a derived class
+    /// loses it.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Property, Inherited = false)]
+    public class ShipmondoFieldValidationAttribute : Attribute
+    {
+        /// <summary>
+        /// ValueType defaults to String and AlwaysRequired defaults to false, so a bare use only
+        /// needs a field name and a message.
+        /// </summary>
+        public ShipmondoFieldValidationAttribute(string fieldName, string validationErrorMessage, ShipmondoFieldValidationAttributeValueType valueType = ShipmondoFieldValidationAttributeValueType.String, bool alwaysRequired = false)
+        {
+            this.FieldName = fieldName;
+            this.ValidationErrorMessage = validationErrorMessage;
+            this.ValueType = valueType;
+            this.AlwaysRequired = alwaysRequired;
+        }
+
+        public string FieldName { get; set; }
+        public string ValidationErrorMessage { get; set; }
+        public ShipmondoFieldValidationAttributeValueType ValueType { get; set; }
+        public bool AlwaysRequired { get; set; }
+    }
+}

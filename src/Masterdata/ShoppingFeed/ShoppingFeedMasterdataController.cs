@@ -1,0 +1,10 @@
+namespace ValsaTor.Masterdata.ShoppingFeed
+{
+	internal class ShoppingFeedMasterdataController
+	{
+
+		public ShoppingFeedMasterdataController()
+		{	
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using ValsaTor.Wms.Models.SalesOrderConfirmed;
+using ValsaTor.Shipping.Models;
+
+
+
+namespace ValsaTor.Shipping.Mappers
+{
+    public class BizBrainsDesadvMapper
+    {
+        ValsaTor.Wms.Models.SalesOrderConfirmed.Header InDocument;
+        public BizBrainsDesadvMapper(StreamReader xmlStream)
+        {
+            var serializer = new XmlSerializer(typeof(ValsaTor.Wms.Models.SalesOrderConfirmed.Header));
+
+            // Deserializing in the constructor means malformed XML throws here, before DoMapping
+            // can run.
+            InDocument = (ValsaTor.Wms.Models.SalesOrderConfirmed.Header)serializer.Deserialize(xmlStream);
+
+        }
+        public BizBrainsDesAdv DoMapping()
+        {
+            Models.BizBrainsDesAdv DesAdv = new();
+            Models.Header Heading = new();
+            DesAdv.Header = Heading;
+
+            Heading.DocumentNumber = this.InDocument.Order;
+            // Convert.ToDateTime parses with the current culture, and a null Created gives
+            // DateTime.MinValue, written as "0001-01-01".
+            Heading.DeliveryDate = Convert.ToDateTime(this.InDocument.Created).ToString("yyyy-MM-dd");
+            // The order number fills both DocumentNumber and SupplierOrderNumber, while
+            // BuyerOrderNumber stays empty.
+            Models.References References = new() { BuyerOrderNumber = "", SupplierOrderNumber = this.InDocument.Order };
+            Heading.References = References;
+            Models.Buyer Buyer = new() { Gln = "", AccountNumber = this.InDocument.Client };
+            Heading.Buyer = Buyer;
+
+            return DesAdv;
+
+
+
+        }
+
+
+    }
+}

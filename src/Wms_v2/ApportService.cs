@@ -1,0 +1,108 @@
+using ValsaTor.Wms;
+using config;
+using System.ComponentModel.DataAnnotations;
+using System.Xml.Serialization;
+using System.Net.Http.Headers;
+using Newtonsoft.Json;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Configuration;
+
+namespace ValsaTor.Wms_v2
+{
+    /// <summary>
+    /// Sends validated messages to Apport WMS over HTTP. The base URL is chosen by environment
+    /// name.
+    /// </summary>
+    public class ApportService
+    {
+        private readonly ILogger<ApportService> _logger;
+        private readonly HttpClient _httpClient;
+        public string ApportBaseUrl { get; private set; }
+        public string CurrentEnvironment { get; private set; }
+
+        public ApportService(ILogger<ApportService> logger, IConfiguration configuration, string environmentFromArgs)
+        {
+            _logger = logger;
+            _httpClient = new HttpClient();
+
+            // Get environment from configuration or command-line
+            CurrentEnvironment = configuration.GetValue<string>("ASPNETCORE_ENVIRONMENT") ?? environmentFromArgs;
+
+            if (CurrentEnvironment == "Production")
+            {
+                ApportBaseUrl = "http://10.10.10.40:9071";
+            }
+            else
+            {
+                ApportBaseUrl = "http://10.10.10.15:9071"; // default to test
+            }
+        }
+
+        public static ApportService CreateForEnvironment(string environment)
+        {
+            // The configuration built here is empty, so the lookup always yields null and the
+            // production URL is used whatever the environment name is.
+            return new ApportService(null, new ConfigurationBuilder().AddInMemoryCollection().Build(), environment)
+            {
+                CurrentEnvironment = environment,
+                ApportBaseUrl = new ConfigurationBuilder().AddInMemoryCollection().Build().GetValue<string>($"Wms:Apport:{environment}:BaseUrl") ?? "http://10.10.10.40:9071"
+            };
+        }
+
+        public bool TrySendApportMessage<T>(T message, out List<string> responses)
+        {
+            // Blocks the calling thread until the send completes.
+            return TrySendApportMessageAsync(message, out responses).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Runs synchronously despite the Task return type. The out parameter holds validation
+        /// errors or the HTTP reason phrase on failure, and is empty on success.
+        /// </summary>
+        public Task<bool> TrySendApportMessageAsync<T>(T message, out List<string> responses)
+        {
+            responses = new List<string>();
+
+            var context = new ValidationContext(message);
+            var validationResults = new List<ValidationResult>();
+
+            // validateAllProperties checks every data annotation, not only Required. Invalid
+            // messages are never sent.
+            if (!Validator.TryValidateObject(message, context, validationResults, validateAllProperties: true))
+            {
+                foreach (var vr in validationResults)
+                {
+                    _logger?.LogError("Validation error: {ErrorMessage}", vr.ErrorMessage);
+                }
+
+                responses = validationResults.Select(vr => vr.ErrorMessage ?? "Unknown validation error").ToList();
+                return Task.FromResult(false);
+            }
+
+            _logger?.LogInformation("Sending message of type {MessageType} to Apport WMS.", typeof(T).Name);
+
+            string messageToJson = "";
+            // The body is serialized as XML even though the content type says JSON.
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
+            using (StringWriter textWriter = new StringWriter())
+            {
+                serializer.Serialize(textWriter, message);
+                messageToJson = textWriter.ToString();
+            }
+
+            using var content = new StringContent(messageToJson, Encoding.UTF8, "application/json");
+
+            var httpRequestResult = _httpClient?.PostAsync(ApportBaseUrl + "/ApportInterfaceIn", content);
+
+            // Accessing .Result blocks, and it rethrows network failures as AggregateException
+            // rather than returning false.
+            if (httpRequestResult == null || !httpRequestResult.Result.IsSuccessStatusCode)
+            {
+                responses.Add(httpRequestResult?.Result.ReasonPhrase ?? "No response from Apport WMS");
+                return Task.FromResult(false);
+            }
+
+            return Task.FromResult(true);
+        }
+    }
+}

@@ -1,0 +1,222 @@
+// ReSharper disable All
+namespace shippinhTest.Models.Carriers.GLS
+{
+
+    [System.Serializable]
+    [System.ComponentModel.DesignerCategory("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://gls.dk/webservices/")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://gls.dk/webservices/", IsNullable=true)]
+    public class PakkeshopData {
+        
+        private uint numberField;
+        
+        private string companyNameField;
+        
+        private string streetnameField;
+        
+        private string streetname2Field;
+        
+        private ushort zipCodeField;
+        
+        private string cityNameField;
+        
+        private byte countryCodeField;
+        
+        private string countryCodeISO3166A2Field;
+        
+        private string telephoneField;
+        
+        private decimal longitudeField;
+        
+        private decimal latitudeField;
+        
+        private byte distanceMetersAsTheCrowFliesField;
+        
+        private PakkeshopDataWeekday[] openingHoursField;
+        
+        public uint Number {
+            get {
+                return this.numberField;
+            }
+            set {
+                this.numberField = value;
+            }
+        }
+        
+        public string CompanyName {
+            get {
+                return this.companyNameField;
+            }
+            set {
+                this.companyNameField = value;
+            }
+        }
+        
+        public string Streetname {
+            get {
+                return this.streetnameField;
+            }
+            set {
+                this.streetnameField = value;
+            }
+        }
+        
+        public string Streetname2 {
+            get {
+                return this.streetname2Field;
+            }
+            set {
+                this.streetname2Field = value;
+            }
+        }
+        
+        public ushort ZipCode {
+            get {
+                return this.zipCodeField;
+            }
+            set {
+                this.zipCodeField = value;
+            }
+        }
+        
+        public string CityName {
+            get {
+                return this.cityNameField;
+            }
+            set {
+                this.cityNameField = value;
+            }
+        }
+        
+        public byte CountryCode {
+            get {
+                return this.countryCodeField;
+            }
+            set {
+                this.countryCodeField = value;
+            }
+        }
+        
+        public string CountryCodeISO3166A2 {
+            get {
+                return this.countryCodeISO3166A2Field;
+            }
+            set {
+                this.countryCodeISO3166A2Field = value;
+            }
+        }
+        
+        public string Telephone {
+            get {
+                return this.telephoneField;
+            }
+            set {
+                this.telephoneField = value;
+            }
+        }
+        
+        public decimal Longitude {
+            get {
+                return this.longitudeField;
+            }
+            set {
+                this.longitudeField = value;
+            }
+        }
+        
+        public decimal Latitude {
+            get {
+                return this.latitudeField;
+            }
+            set {
+                this.latitudeField = value;
+            }
+        }
+        
+        public byte DistanceMetersAsTheCrowFlies {
+            get {
+                return this.distanceMetersAsTheCrowFliesField;
+            }
+            set {
+                this.distanceMetersAsTheCrowFliesField = value;
+            }
+        }
+        
+        [System.Xml.Serialization.XmlArrayItemAttribute("Weekday", IsNullable=false)]
+        public PakkeshopDataWeekday[] OpeningHours {
+            get {
+                return this.openingHoursField;
+            }
+            set {
+                this.openingHoursField = value;
+            }
+        }
+    }
+    
+    [System.Serializable]
+    [System.ComponentModel.DesignerCategory("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://gls.dk/webservices/")]
+    public class PakkeshopDataWeekday {
+        
+        private string dayField;
+        
+        private PakkeshopDataWeekdayOpenAt openAtField;
+        
+        private object breaksField;
+        
+        public string day {
+            get {
+                return this.dayField;
+            }
+            set {
+                this.dayField = value;
+            }
+        }
+        
+        public PakkeshopDataWeekdayOpenAt openAt {
+            get {
+                return this.openAtField;
+            }
+            set {
+                this.openAtField = value;
+            }
+        }
+        
+        public object breaks {
+            get {
+                return this.breaksField;
+            }
+            set {
+                this.breaksField = value;
+            }
+        }
+    }
+    
+    [System.Serializable]
+    [System.ComponentModel.DesignerCategory("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://gls.dk/webservices/")]
+    public class PakkeshopDataWeekdayOpenAt {
+        
+        private string fromField;
+        
+        private string toField;
+        
+        public string From {
+            get {
+                return this.fromField;
+            }
+            set {
+                this.fromField = value;
+            }
+        }
+        
+        public string To {
+            get {
+                return this.toField;
+            }
+            set {
+                this.toField = value;
+            }
+        }
+    }
+}

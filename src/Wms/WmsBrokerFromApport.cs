@@ -40,7 +40,7 @@ namespace ValsaTor.Wms
             {
                 // Oldest entries come first within each subfolder. There is no ordering across
                 // subfolders beyond what GetDirectories returns.
-                var files = new DirectoryInfo(dir).GetFileSystemInfos()
+                var files = new DirectoryInfo(dir).GetFiles()
                     .OrderBy(fi => fi.CreationTime)
                     .ToList();
 
@@ -49,6 +49,8 @@ namespace ValsaTor.Wms
                     ProcessFile(file.FullName);
                 }
             }
+
+            WmsMetricsLogger.FlushMetrics();
         }
         private void ProcessFile(string file)
         {
@@ -89,7 +91,7 @@ namespace ValsaTor.Wms
             // text. A leading XML declaration or whitespace gives null.
             if (!string.IsNullOrEmpty(fileContent) && fileContent.ToLower().StartsWith("<header type=\"4\""))
             {
-                return typeof(ValsaTor.Wms.Models.SalesOrderConfirmed.Header);
+                return typeof(FromApport.T4.SalesOrderInformationHeader);
             }
 
             // With a null type, DoMapping returns a plain object without mapping, so the file is
@@ -101,7 +103,7 @@ namespace ValsaTor.Wms
         private object DoMapping(string file, Type type)
         {
             object response = new object();
-            if(type == typeof(ValsaTor.Wms.Models.SalesOrderConfirmed.Header))
+            if(type == typeof(FromApport.T4.SalesOrderInformationHeader))
             {
                 var minOmsMapper = new ApportPurchaseOrderReceivedMapper(file);
                  response = minOmsMapper.DoMapping();

@@ -15,7 +15,7 @@ namespace ValsaTor.Wms
     /// </summary>
     public static class WmsMetricsLogger
     {
-        private static readonly string LogDirectory = @"\\fileserver.example\shared\IT\Logging";
+        private static readonly string LogDirectory = System.Configuration.ConfigurationManager.AppSettings["WmsMetricsLogDirectory"];
         private static readonly string LogFileName = "WmsMetrics.txt";
         private static readonly string LogFilePath = Path.Combine(LogDirectory, LogFileName);
         

@@ -1,5 +1,5 @@
 using ValsaTor.Helpers;
-using ValsaTor.Wms.Models.ApportPurchaseOrderRecieved;
+using Header = ValsaTor.Wms.FromApport.T3.GoodsReceptionInformationHeader;
 using System.IO;
 using System.Xml.Serialization;
 

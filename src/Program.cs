@@ -1,0 +1,69 @@
+using ValsaTor.Wms;
+
+namespace ValsaTor
+{
+    /// <summary>
+    /// The program start: <c>&lt;broker&gt; &lt;job&gt; [args...]</c> runs one job of the broker (see README.md).
+    /// </summary>
+    public static class Program
+    {
+        private static readonly (string Usage, Func<string[], Task> Run)[] Commands =
+        {
+            ("wms ProcessFilesAsync", a => new WmsBrokerFromApport().ProcessFilesAsync()),
+        };
+
+        public static async Task<int> Main(string[] args)
+        {
+            Logging logging = Logging.GetInstance();
+            string insightsConnectionString = Environment.GetEnvironmentVariable("APPLICATIONINSIGHTS_CONNECTION_STRING");
+            if (!string.IsNullOrWhiteSpace(insightsConnectionString))
+            {
+                logging = Logging.InitializeApplicationInsights(insightsConnectionString, "ValsaTor", Environment.MachineName);
+            }
+
+            var command = args.Length < 2 ? default : Commands.FirstOrDefault(c => Matches(c.Usage, args));
+            if (command.Run == null)
+            {
+                Console.Error.WriteLine("Usage: <broker> <job> [args...]. Commands:");
+                foreach (var c in Commands)
+                {
+                    Console.Error.WriteLine("  " + c.Usage);
+                }
+                return 2;
+            }
+
+            try
+            {
+                await command.Run(args.Skip(2).ToArray());
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                logging.LogError(ex, $"Job {args[0]} {args[1]} failed: {ex.Message}");
+                return 1;
+            }
+            finally
+            {
+                Logging.CloseAndFlush();
+            }
+        }
+
+        /// <summary>
+        /// A usage line matches when its broker and job are the first two arguments and the
+        /// count of the others lies between its required and all its arguments.
+        /// </summary>
+        private static bool Matches(string usage, string[] args)
+        {
+            string[] words = usage.Split(' ');
+            int required = words.Skip(2).Count(w => w.StartsWith('<'));
+            int all = words.Length - 2;
+            return words[0] == args[0] && words[1] == args[1] && args.Length - 2 >= required && args.Length - 2 <= all;
+        }
+
+        private static Task Sync(Action job)
+        {
+            job();
+            return Task.CompletedTask;
+        }
+    }
+}

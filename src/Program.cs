@@ -1,3 +1,4 @@
+using ValsaTor.BC;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -10,6 +11,7 @@ namespace ValsaTor
         private static readonly (string Usage, Func<string[], Task> Run)[] Commands =
         {
             ("wms ProcessFilesAsync", a => new WmsBrokerFromApport().ProcessFilesAsync()),
+            ("bcsubscriptions HandleSubscriptions", a => Sync(() => new BCSubscriptionHandler().HandleSubscriptions())),
         };
 
         public static async Task<int> Main(string[] args)

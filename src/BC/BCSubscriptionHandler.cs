@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using ValsaTor.BC.Models.Exchange;
 using ValsaTor.Helpers;
 using ValsaTor.Exceptions;
 using System.Data;

@@ -22,15 +22,15 @@ namespace ValsaTor.BC
         /// Every environment URL below is built from this prefix. The environment name is appended
         /// directly, so the prefix must end in a slash.
         /// </summary>
-        string baseUrl = "https://api.businesscentral.dynamics.com/v2.0/TENANT_ID/";
+        string baseUrl = BcBaseUrl;
         /// <summary>
         /// Environment root without the company segment. It is used for company-independent calls
         /// such as subscriptions, and for endpoints that already name a company.
         /// </summary>
         string bcUrlNoCompany = "";
 
-        string bcTestConnectionUrlTest = "https://api.businesscentral.dynamics.com/v2.0/TENANT_ID/ZENROZO/api/v2.0/";
-        string bcTestConnectionUrlProd = "https://api.businesscentral.dynamics.com/v2.0/TENANT_ID/ProductionNorlaNia/api/v2.0";
+        string bcTestConnectionUrlTest = BcBaseUrl + "ZENROZO/api/v2.0/";
+        string bcTestConnectionUrlProd = BcBaseUrl + "ProductionNorlaNia/api/v2.0";
 
         string bcUrl = "";
         public string companyGuid { get; set; }
@@ -102,6 +102,7 @@ namespace ValsaTor.BC
                     bcUrlNoCompany = baseUrl + printnodeurl;
                     break;
 
+                case ("ProductionCCGroup-CCHQ"):
                 case ("ProductionNorlaNia-RENVIRO"):
                     companyGuid = "3e3c3913-3d3f-ed11-97e8-000d3ab78230";
                     bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
@@ -179,6 +180,7 @@ namespace ValsaTor.BC
                     bcUrlNoCompany = baseUrl + "Test-ProdDKSales2026";
                     break;
 
+                case ("Test-ProdCCGroup2026-CCHQ"):
                 case ("Test-ProdNorlaNia2026-RENVIRO"):
                     companyGuid = "3e3c3913-3d3f-ed11-97e8-000d3ab78230";
                     bcUrl = baseUrl + "Test-ProdNorlaNia2026/api/v2.0/companies(" + companyGuid + ")";
@@ -203,6 +205,21 @@ namespace ValsaTor.BC
         /// already contains "companies" (case-insensitive) is resolved against the root instead, so
         /// the company id is not added twice.
         /// </summary>
+        public RestfulResponse Get(string endpoint)
+        {
+            return Get(endpoint, new List<string[]>(), "json", new List<string[]>());
+        }
+
+        public RestfulResponse Delete(string endpoint)
+        {
+            return Delete(endpoint, new List<string[]>(), "json", new List<string[]>());
+        }
+
+        public RestfulResponse Post(string endpoint, List<string[]> headers, string mediaType = "json", HttpContent body = null)
+        {
+            return Post(endpoint, headers, mediaType, body ?? new StringContent(""), new List<string[]>());
+        }
+
         public RestfulResponse Get(string endpoint, List<string[]> headers, string mediaType, List<string[]> param, bool includeCompany = true, int retry = 1)
         {
             HttpClient client = Authenticate();

@@ -2,7 +2,6 @@ using ValsaTor.BC.Models.Requests;
 using ValsaTor.BC.Models.Requests.Order;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Helpers;
-using ValsaTor.Helpers.RestAPI;
 using ValsaTor.Wms.Models.BC;
 using Serilog;
 using System;
@@ -17,7 +16,8 @@ using JsonConvert = Newtonsoft.Json.JsonConvert;
 using JsonSerializer = Newtonsoft.Json.JsonSerializer;
 using ValsaTor.BC.Models;
 using ValsaTor.Exceptions;
-using ValsaTor.Wms.Models.ShipmentModel;
+using BCCustomOrders = ValsaTor.BC.Models.Responses.BCCustomOrders;
+using Value = ValsaTor.Wms.Models.BC.Value;
 
 namespace ValsaTor.BC
 {

@@ -8,6 +8,7 @@ namespace ValsaTor.Common
     /// </summary>
     public static class StaticVariables
     {
+        public static string BcBaseUrl = VaultConnector.SecretsConnector.GetSecretValue("BC-BaseUrl");
         public static string CurrentHqClientState = "ProductionCCGroup-CCHQ";
         public static string CurrentHqClientState_test = "Test-ProdCCGroup2026-CCHQ";
         public static string CurrentFRSalesClientState = "ProductionFRSales-frsales";
@@ -75,9 +76,9 @@ namespace ValsaTor.Common
             {
                 return nextLink;
             }
-            if (nextLink.StartsWith("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/"))
+            if (nextLink.StartsWith(BcBaseUrl))
             {
-                var cleanedLink = nextLink.Substring("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/".Length);
+                var cleanedLink = nextLink.Substring(BcBaseUrl.Length);
                 //remove the clientstate with a single slash 
                 var slashIndex = cleanedLink.IndexOf('/');
                 // A slash at index 0 or no slash at all leaves the remainder untouched, and then

@@ -47,7 +47,7 @@ namespace ValsaTor.Connections
             }
             catch (Exception ex)
             {
-                Logging.Logging.GetInstance().LogError("MySql error: " + ex.Message, "");
+                Logging.GetInstance().LogError("MySql error: " + ex.Message, "");
                 if (conn.State == System.Data.ConnectionState.Open)
                 {
                     conn.Close();
@@ -83,7 +83,7 @@ namespace ValsaTor.Connections
             }
             catch (Exception ex)
             {
-                Logging.Logging.GetInstance().LogError("MySql error: " + ex.Message, "");
+                Logging.GetInstance().LogError("MySql error: " + ex.Message, "");
                 if (conn.State == System.Data.ConnectionState.Open)
                 {
                     conn.Close();
@@ -120,7 +120,7 @@ namespace ValsaTor.Connections
             }
             catch (Exception ex)
             {
-                Logging.Logging.GetInstance().LogError("MySql error: " + ex.Message, "");
+                Logging.GetInstance().LogError("MySql error: " + ex.Message, "");
                 if (conn.State == System.Data.ConnectionState.Open)
                 {
                     conn.Close();

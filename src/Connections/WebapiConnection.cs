@@ -80,7 +80,7 @@ namespace ValsaTor.Connections
             catch (Exception ex)
             {
                 // Logged before being rethrown, so the caller still receives the failure.
-                Logging.Logging.GetInstance().LogError("Postgresql error (DO) :" + ex.Message, "");
+                Logging.GetInstance().LogError("Postgresql error (DO) :" + ex.Message, "");
                 conn.Close();
                 throw ex;
             }

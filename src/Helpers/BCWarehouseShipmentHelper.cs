@@ -1,6 +1,5 @@
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Consignment.Models;
-using CCLibrary.DataLayer;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;

@@ -1,8 +1,5 @@
 using ValsaTor.BC.Models.Requests;
 using ValsaTor.BC.Models.Responses;
-using ValsaTor.BC.Models.Responses.Items;
-using ValsaTor.BC.Models.Responses.Items.Inriver;
-using CCUtilities.Attachments;
 using CCUtilities.Wrappers;
 using RestSharp;
 using System;

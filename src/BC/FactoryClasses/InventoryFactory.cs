@@ -45,7 +45,7 @@ namespace ValsaTor.BC.FactoryClasses
 		        // The server returns nextLink as an absolute URL, while conn.Get takes a path, so
 		        // the known environment prefix is stripped; a link from any other environment
 		        // passes through unchanged.
-		        url = nextLink.Replace("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/ProductionNorlaNia", "");
+		        url = nextLink.Replace(Common.StaticVariables.BcBaseUrl + "ProductionNorlaNia", "");
 	        }
 
 	        var list = JsonConvert.DeserializeObject<BCSalesItems>(conn.Get(url, new System.Collections.Generic.List<string[]>(), "json", new System.Collections.Generic.List<string[]>()).Content);
@@ -78,8 +78,8 @@ namespace ValsaTor.BC.FactoryClasses
 	        {
 		        // Two environment prefixes are stripped so paging works against both the
 		        // production and the test tenant.
-		        url = nextLink.Replace("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/ProductionNorlaNia", "");
-		        url = url.Replace("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/Test-ProdNorlaNia2026", "");
+		        url = nextLink.Replace(Common.StaticVariables.BcBaseUrl + "ProductionNorlaNia", "");
+		        url = url.Replace(Common.StaticVariables.BcBaseUrl + "Test-ProdNorlaNia2026", "");
 	        }
 
 	        var list = JsonConvert.DeserializeObject<BCAgrSimpleItemsInventoryList>(conn.Get(url, new System.Collections.Generic.List<string[]>(), "json", new System.Collections.Generic.List<string[]>()).Content);

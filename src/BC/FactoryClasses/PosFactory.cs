@@ -51,9 +51,9 @@ namespace ValsaTor.BC.FactoryClasses
 			{
 				// Strips each known production prefix in turn so the path works for every retail
 				// tenant; only one of them matches a given link.
-				nextLink = nextLink.Replace("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/ProductionNorlaNia", "");
-				nextLink = nextLink.Replace("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/ProductionDKRetail", "");
-				url = nextLink.Replace("https://api.businesscentral.dynamics.com/v2.0/00000000-0000-0000-0000-000000000000/ProductionFIRetail", "");
+				nextLink = nextLink.Replace(Common.StaticVariables.BcBaseUrl + "ProductionNorlaNia", "");
+				nextLink = nextLink.Replace(Common.StaticVariables.BcBaseUrl + "ProductionDKRetail", "");
+				url = nextLink.Replace(Common.StaticVariables.BcBaseUrl + "ProductionFIRetail", "");
 			}
 
 			var list = JsonConvert.DeserializeObject<BcPosItemsInventory>(conn.Get(url, new System.Collections.Generic.List<string[]>(), "json", new System.Collections.Generic.List<string[]>()).Content);

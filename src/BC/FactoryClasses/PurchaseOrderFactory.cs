@@ -72,7 +72,7 @@ namespace ValsaTor.BC.FactoryClasses
                 // Each PATCH replaces restfulResponse, so the caller sees only the last line's
                 // result. Earlier line failures are not reported.
                 restfulResponse = this.conn.Patch(postData, new List<string[]>(), "json", contentRestPut,
-                new List<string[]>(), true, isSandboxPatch:true);
+                new List<string[]>(), true, includeIfMatch: true);
             }
             // With no receipt lines, nothing is patched, and the response carries only KeyValue
             // and this Guid.

@@ -82,7 +82,7 @@ namespace ValsaTor.BC.FactoryClasses
                     HttpContent contentRestPut = new StringContent(JsonConvert.SerializeObject(anonymousType), Encoding.UTF8, "application/json");
                     // The PATCH result is ignored. lineChanges counts attempted updates, not
                     // successful ones.
-                    this.conn.Patch(postData, new List<string[]>(), "json", contentRestPut, new List<string[]>(), true, isSandboxPatch: true);
+                    this.conn.Patch(postData, new List<string[]>(), "json", contentRestPut, new List<string[]>(), true, includeIfMatch: true);
                     ++lineChanges;
                 }
             }

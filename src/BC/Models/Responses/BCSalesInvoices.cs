@@ -1,6 +1,5 @@
 namespace ValsaTor.BC.Models.Responses;
 
-using ValsaTor.Models.Orders;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

@@ -1,0 +1,21 @@
+namespace ValsaTor.BC.Models.Responses
+{
+    /// <summary>
+    /// The picture of an item of the ERP's standard items API.
+    /// </summary>
+    public class BCItemPicture
+    {
+        public string id { get; set; }
+        public int width { get; set; }
+        public int height { get; set; }
+    }
+
+    /// <summary>
+    /// A sales quote of the ERP's standard salesQuotes API.
+    /// </summary>
+    public class BCSalesQuote
+    {
+        public string id { get; set; }
+        public string number { get; set; }
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the LanriNia helper library (the newer name of the company helper library): its
+// SqlHelper, ConnectionManager and HttpRequestWrapper hand on to the CCUtilities stand-ins.
+using System.Data;
+using System.Data.SqlClient;
+
+namespace LanriNia.Helpers
+{
+    public static class SqlHelper
+    {
+        public static DataTable GetDataTableMsSql(string sql, SqlConnection connection, List<SqlParameter> parameters = null)
+        {
+            return CCUtilities.Helpers.SqlHelper.GetDataTableMsSql(sql, connection, parameters);
+        }
+
+        public static int ExecuteNonQueryMsSql(string sql, SqlConnection connection, List<SqlParameter> parameters = null)
+        {
+            return CCUtilities.Helpers.SqlHelper.ExecuteNonQueryMsSql(sql, connection, parameters);
+        }
+
+        public static object ExecuteScalarMsSql(string sql, SqlConnection connection, List<SqlParameter> parameters = null)
+        {
+            return CCUtilities.Helpers.SqlHelper.ExecuteScalarMsSql(sql, connection, parameters);
+        }
+    }
+
+    public static class ConnectionManager
+    {
+        public static SqlConnection GetDatahubConnection()
+        {
+            return CCUtilities.Helpers.ConnectionManager.GetDatahubConnection();
+        }
+    }
+}
+
+namespace LanriNia.Wrappers
+{
+    public class HttpRequestWrapper : CCUtilities.Wrappers.HttpRequestWrapper
+    {
+        public HttpRequestWrapper(string baseUrl) : base(baseUrl)
+        {
+        }
+    }
+}

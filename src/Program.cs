@@ -10,8 +10,19 @@ namespace ValsaTor
     {
         private static readonly (string Usage, Func<string[], Task> Run)[] Commands =
         {
+            // Handlers, Wms
             ("wms ProcessFilesAsync", a => new WmsBrokerFromApport().ProcessFilesAsync()),
+
+            // BC
             ("bcsubscriptions HandleSubscriptions", a => Sync(() => new BCSubscriptionHandler().HandleSubscriptions())),
+
+            // Wms_v2, Consignment, Lasernet, Shipping
+
+            // Order, Payment
+
+            // Masterdata, Catalogues, POS, Images, AGR, AzureAI, Inventory
+
+            // ShoppingFeed, EffectConnect, Bynder, Eventing
         };
 
         public static async Task<int> Main(string[] args)

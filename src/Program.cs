@@ -1,4 +1,8 @@
 using ValsaTor.BC;
+using ValsaTor.Bynder;
+using ValsaTor.EffectConnect;
+using ValsaTor.Eventing;
+using ValsaTor.ShoppingFeed;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -23,6 +27,21 @@ namespace ValsaTor
             // Masterdata, Catalogues, POS, Images, AGR, AzureAI, Inventory
 
             // ShoppingFeed, EffectConnect, Bynder, Eventing
+            ("shoppingfeed GenerateFeeds", a => Sync(() => new ShoppingFeedBroker().GenerateFeeds())),
+            ("shoppingfeed UpdateInventory", a => Sync(() => new ShoppingFeedBroker().UpdateInventory())),
+            ("shoppingfeed AdviseShipments", a => Sync(() => new ShoppingFeedBroker().AdviseShipments())),
+            ("shoppingfeed CheckForCanceledOrders", a => Sync(() => new ShoppingFeedBroker().CheckForCanceledOrders())),
+            ("effectconnect RetrieveCategories", a => Sync(() => new EffectConnectBroker().RetrieveCategories())),
+            ("effectconnect CreateUpdateCategories", a => Sync(() => new EffectConnectBroker().CreateUpdateCategories())),
+            ("effectconnect DeleteCategories", a => Sync(() => new EffectConnectBroker().DeleteCategories())),
+            ("effectconnect RetrieveProducts", a => Sync(() => new EffectConnectBroker().RetrieveProducts())),
+            ("effectconnect CreateUpdateProducts", a => Sync(() => new EffectConnectBroker().CreateUpdateProducts())),
+            ("effectconnect DeleteProducts", a => Sync(() => new EffectConnectBroker().DeleteProducts())),
+            ("effectconnect UpdateInventory", a => Sync(() => new EffectConnectBroker().UpdateInventory())),
+            ("bynder SyncMetaProperties", a => new BynderBroker().SyncMetaProperties()),
+            ("bynder SyncAssets", a => new BynderBroker().SyncAssets()),
+            ("bynder SyncCollections", a => new BynderBroker().SyncCollections()),
+            ("eventing TriggerDatabaseEvents <environment>", a => Sync(() => new EventingBroker(a[0]).TriggerDatabaseEvents())),
         };
 
         public static async Task<int> Main(string[] args)

@@ -1,54 +1,48 @@
 using ValsaTor.EffectConnect.Handlers;
-using Helper = ValsaTor.EffectConnect.Helpers;
 
 namespace ValsaTor.EffectConnect
 {
     public class EffectConnectBroker
     {
         /// <summary>
-        /// GetAwaiter alone does not wait, so this returns while the work may still be running and
-        /// any exceptions go unobserved.
+        /// Each method blocks until its handler's work finishes and rethrows its exceptions.
         /// </summary>
         public void RetrieveCategories()
         {
             EffectConnectCategoryHandler handler = new EffectConnectCategoryHandler();
-            handler.RetrieveCategories().GetAwaiter();
+            handler.RetrieveCategories().GetAwaiter().GetResult();
         }
 
         public void CreateUpdateCategories()
         {
             EffectConnectCategoryHandler handler = new EffectConnectCategoryHandler();
-            handler.CreateUpdateCategories().GetAwaiter();
+            handler.CreateUpdateCategories().GetAwaiter().GetResult();
         }
 
         public void DeleteCategories()
         {
             EffectConnectCategoryHandler handler = new EffectConnectCategoryHandler();
-            handler.DeleteCategories().GetAwaiter();
+            handler.DeleteCategories().GetAwaiter().GetResult();
         }
 
         public void RetrieveProducts()
         {
             EffectConnectProductHandler handler = new EffectConnectProductHandler();
-            handler.RetrieveProducts().GetAwaiter();
+            handler.RetrieveProducts().GetAwaiter().GetResult();
         }
 
         public void CreateUpdateProducts()
         {
             EffectConnectProductHandler handler = new EffectConnectProductHandler();
-            handler.CreateUpdateProducts().GetAwaiter();
+            handler.CreateUpdateProducts().GetAwaiter().GetResult();
         }
 
         public void DeleteProducts()
         {
             EffectConnectProductHandler handler = new EffectConnectProductHandler();
-            handler.DeleteProducts().GetAwaiter();
+            handler.DeleteProducts().GetAwaiter().GetResult();
         }
 
-        /// <summary>
-        /// Unlike the other methods, this one blocks until the inventory update finishes and
-        /// rethrows its exceptions.
-        /// </summary>
         public void UpdateInventory()
         {
             EffectConnectInventoryHandler handler = new EffectConnectInventoryHandler();

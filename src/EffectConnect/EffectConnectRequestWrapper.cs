@@ -21,7 +21,7 @@ namespace ValsaTor.EffectConnect
         public EffectConnectRequestWrapper()
         {
             // All endpoint names below are relative to this base address.
-            Client = new HttpRequestWrapper("https://api.effectconnect.com/v3");
+            Client = new HttpRequestWrapper(SecretsConnector.GetSecretValue("EffectConnectAPI-BaseUrl"));
             Client.AddDefaultHeader("X-System-Name", "WeldaFen");
             // Client id and secret come from the secret store at construction, so a missing secret
             // fails here rather than on the first request.
@@ -29,7 +29,7 @@ namespace ValsaTor.EffectConnect
                 SecretsConnector.GetSecretValue("EffectConnectAPI-ClientId"),
                 SecretsConnector.GetSecretValue("EffectConnectAPI-ClientSecret"),
                 "products:read products:write channels:read productSelections:read orders:read orders:write orders:create",
-                "https://login.effectconnect.com/oauth2/token");
+                SecretsConnector.GetSecretValue("EffectConnectAPI-TokenUrl"));
             // Rate limiting keys off the remaining-calls header, with 10 as the threshold passed
             // to the wrapper.
             Client.AddRateLimiting("X-Rate-Limit-Remaining", 10);

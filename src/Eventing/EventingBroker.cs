@@ -1,5 +1,4 @@
 using ValsaTor.Eventing.Models;
-using ValsaTor.intRiver.Models;
 using CCUtilities.Eventing;
 using CCUtilities.Helpers;
 using CCUtilities.Models.Database;

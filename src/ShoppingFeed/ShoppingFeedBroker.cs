@@ -1,6 +1,5 @@
 using ValsaTor.ShoppingFeed.Handlers;
 using ValsaTor.ShoppingFeed.Models;
-using ValsaTor.Shopify.Models;
 using RestSharp;
 using Serilog;
 using System.Security.Cryptography;

@@ -1,4 +1,3 @@
-using ValsaTor.Shopify.Models;
 using Newtonsoft.Json;
 using RestSharp;
 using Serilog;
@@ -25,7 +24,7 @@ namespace ValsaTor.ShoppingFeed
         /// X-Ratelimit-Remaining value from the latest response.
         /// </summary>
         int RemainingRequests = 100;
-        string BaseAddress = "https://api.shopping-feed.com/v1";
+        string BaseAddress = SecretsConnector.GetSecretValue("ShoppingFeed-BaseUrl");
         /// <summary>
         /// The bearer token is read from the secret store once per instance and sent with every
         /// request as a default header.

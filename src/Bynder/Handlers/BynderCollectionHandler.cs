@@ -23,14 +23,14 @@ namespace ValsaTor.Bynder.Handlers
         public BynderCollectionHandler()
         {
             _httpRequestWrapper = new HttpRequestWrapper(
-                "https://media.assetbank.example/api/"
+                SecretsConnector.GetSecretValue("BynderAPI-BaseUrl")
             );
 
             _httpRequestWrapper.AddOAuthAuthentication(
                 SecretsConnector.GetSecretValue("BynderAPI-ClientId"),
                 SecretsConnector.GetSecretValue("BynderAPI-ClientSecret"),
                 "asset:read asset:write collection:read collection:write meta.assetbank:read meta.assetbank:write",
-                "https://media.assetbank.example/v6/authentication/oauth2/token",
+                SecretsConnector.GetSecretValue("BynderAPI-TokenUrl"),
                 "client_credentials"
             );
         }

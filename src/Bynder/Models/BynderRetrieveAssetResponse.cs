@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using ValsaTor.Bynder.Converters;
+using ValsaTor.Bynder.Converters.ValsaTor.Bynder.Models;
 
 namespace ValsaTor.Bynder.Models
 {

@@ -309,6 +309,7 @@ public class EffectConnectProductHandler
             if (hasChangeToSave)
             {
                 attribute.Identifier =previousDestinationAttributeName;
+                attribute.Values.Add(attributeValue);
                 // The final flush overwrites every value identifier with the attribute name,
                 // unlike the mid-loop flush, which keeps the identifier set from the English row.
                 attribute.Values.ForEach(x => x.Identifier = previousDestinationAttributeName);

@@ -2,6 +2,7 @@ using ValsaTor.Helpers;
 using ValsaTor.ShoppingFeed.Models;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
@@ -11,12 +12,12 @@ namespace ValsaTor.ShoppingFeed.Handlers
 {
     /// <summary>
     /// Builds the catalogue XML file from product attribute rows and image records, then writes it
-    /// to a fixed shared folder.
+    /// to the folder of the setting ShoppingFeedFeedDirectory.
     /// </summary>
     public class ShoppingFeedFeedHandler
     {
         private DBFacade DBFacade { get; set; }
-        private String xmlFilePath = @"\\fileserver.example\shared\IT\_WorkingDirectory\VisualCron\Masterdata to partners\ShoppingFeed\";
+        private String xmlFilePath = ConfigurationManager.AppSettings["ShoppingFeedFeedDirectory"];
 
         public ShoppingFeedFeedHandler()
         {
@@ -128,9 +129,7 @@ namespace ValsaTor.ShoppingFeed.Handlers
         /// </summary>
         private void WriteXml(ShoppingFeedCatalog catalog)
         {
-            // The folder path already ends in a backslash, so the joined path contains a double
-            // backslash before feed.xml.
-            using (StreamWriter sw = new StreamWriter(xmlFilePath + @"\feed.xml"))
+            using (StreamWriter sw = new StreamWriter(Path.Combine(xmlFilePath, "feed.xml")))
             using (XmlWriter writer = XmlWriter.Create(sw))
             {
                 writer.WriteStartDocument();

@@ -209,7 +209,7 @@ namespace ValsaTor.ShoppingFeed.Handlers
             };
 
             //check if the orderid exists in the blocking
-            if (dbFacade.ExecuteNonQuery(checkQry, parameters) > 0)
+            if (dbFacade.GetDataTable(checkQry, parameters).Rows.Count > 0)
             {
                 return true;
             }

@@ -60,9 +60,11 @@ public static class StandInServer
         });
 
         BusinessCentral.Map(app, store);
+        Apport.Map(app, store);
 
         app.MapGet("/_standin/store", (HttpContext ctx) => Json(store.Dump(ctx.Request.Query["collection"].FirstOrDefault())));
         app.MapGet("/_standin/actions", () => { lock (store.Lock) return Json(store.Actions); });
+        app.MapGet("/_standin/telegrams", () => { lock (store.Lock) return Json(store.Telegrams); });
         app.MapFallback((HttpContext ctx) => Json(BusinessCentral.Error("NotFound", $"StandIn has no endpoint for {ctx.Request.Method} {ctx.Request.Path}"), 404));
 
         app.Start();
@@ -105,7 +107,7 @@ public class Store
 {
     public readonly object Lock = new();
     public int PageSize = StandInServer.DefaultPageSize;
-    public readonly JsonArray Actions = new();
+    public readonly JsonArray Actions = new(), Telegrams = new();
     readonly Dictionary<string, JsonArray> collections = new(StringComparer.OrdinalIgnoreCase);
     readonly List<KeyValuePair<string, JsonArray>> seeds = new();
 

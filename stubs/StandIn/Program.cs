@@ -61,6 +61,7 @@ public static class StandInServer
 
         BusinessCentral.Map(app, store);
         Apport.Map(app, store);
+        Shipmondo.Map(app, store);
 
         app.MapGet("/_standin/store", (HttpContext ctx) => Json(store.Dump(ctx.Request.Query["collection"].FirstOrDefault())));
         app.MapGet("/_standin/actions", () => { lock (store.Lock) return Json(store.Actions); });

@@ -62,6 +62,7 @@ public static class StandInServer
         BusinessCentral.Map(app, store);
         Apport.Map(app, store);
         Shipmondo.Map(app, store);
+        Payments.Map(app, store);
 
         app.MapGet("/_standin/store", (HttpContext ctx) => Json(store.Dump(ctx.Request.Query["collection"].FirstOrDefault())));
         app.MapGet("/_standin/actions", () => { lock (store.Lock) return Json(store.Actions); });
@@ -108,7 +109,7 @@ public class Store
 {
     public readonly object Lock = new();
     public int PageSize = StandInServer.DefaultPageSize;
-    public readonly JsonArray Actions = new(), Telegrams = new();
+    public readonly JsonArray Actions = new(), Telegrams = new(), Payments = new(), PaymentCalls = new();
     readonly Dictionary<string, JsonArray> collections = new(StringComparer.OrdinalIgnoreCase);
     readonly List<KeyValuePair<string, JsonArray>> seeds = new();
 

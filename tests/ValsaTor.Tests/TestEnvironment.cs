@@ -1,0 +1,39 @@
+using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
+
+namespace ValsaTor.Tests
+{
+    /// <summary>
+    /// Starts one stand-in server for the whole test run on a free port, before any test runs, and
+    /// points the program's secrets at it (a copy of the repository's secrets.json with its
+    /// 127.0.0.1:5080 addresses replaced).
+    /// </summary>
+    internal static class TestEnvironment
+    {
+        public static string StandInUrl { get; private set; }
+
+        public static HttpClient StandIn { get; private set; }
+
+        [ModuleInitializer]
+        internal static void Start()
+        {
+            var app = global::StandIn.StandInServer.Start("http://127.0.0.1:0");
+            StandInUrl = app.Urls.First();
+            StandIn = new HttpClient { BaseAddress = new Uri(StandInUrl) };
+
+            string secrets = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "secrets.json"));
+            string file = Path.Combine(Path.GetTempPath(), $"valsator-test-secrets-{Environment.ProcessId}.json");
+            File.WriteAllText(file, secrets.Replace("http://127.0.0.1:5080", StandInUrl));
+            Environment.SetEnvironmentVariable("VAULT_SECRETS_FILE", file);
+        }
+
+        /// <summary>
+        /// The stand-in's records of every collection path ending in the given suffix.
+        /// </summary>
+        public static JArray Records(string collectionSuffix)
+        {
+            var store = JObject.Parse(StandIn.GetStringAsync("/_standin/store?collection=" + Uri.EscapeDataString(collectionSuffix)).Result);
+            return new JArray(((JObject)store["collections"]).Properties().SelectMany(p => p.Value.OfType<JObject>()));
+        }
+    }
+}

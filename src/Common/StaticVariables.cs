@@ -33,11 +33,10 @@ namespace ValsaTor.Common
         
 
         /// <summary>
-        /// Verbatim UNC paths; the trailing backslash matters if callers append file names by plain
-        /// concatenation.
+        /// Message-broker folders, read from the app settings of the same names.
         /// </summary>
-        public static string FromApportMessagesToBC = @"\\fileshare.example\shared\IT\_WorkingDirectory\CCApportListener\Prod\CC\";
-        public static string FromBCMessagesToApport = @"\\webhost.example\wwwroot\data\messagebroker\";
+        public static string FromApportMessagesToBC = System.Configuration.ConfigurationManager.AppSettings["FromApportMessagesToBC"];
+        public static string FromBCMessagesToApport = System.Configuration.ConfigurationManager.AppSettings["FromBCMessagesToApport"];
 
         /// <summary>
         /// Keyed by the full client-state string, so a lookup with a name missing from this table

@@ -3,8 +3,6 @@ using ValsaTor.BC.FactoryClasses;
 using ValsaTor.Connections;
 using ValsaTor.Helpers;
 using ValsaTor.Wms.Models.Apport.ApportItemJounal;
-using ValsaTor.Wms.Models.SalesOrderConfirmed;
-using ValsaTor.Wms.Models.Shipping;
 using CCUtilities.Helpers;
 using CCUtilities.Logging.EventCategories;
 using MongoDB.Driver;
@@ -70,7 +68,7 @@ namespace ValsaTor.Handlers
             if (string.IsNullOrEmpty(currentFilename))
             {
                 Logging.GetInstance().LogInformation("Startig cleanup in : " + path, "");
-                path = @"\\fileserver.example\shared\IT\_WorkingDirectory\ApportListener\Prod\HQ\FromApport";
+                path = System.Configuration.ConfigurationManager.AppSettings["ApportListenerHqFromApportFolder"];
                 // Only files older than one minute are taken, so files still being written to the
                 // share are skipped. They are processed oldest first by creation time.
                 files = new DirectoryInfo(path).GetFiles()
@@ -252,7 +250,7 @@ namespace ValsaTor.Handlers
                                 if (InitiateAssemblyOrderConfirmBroker(fs, xmlStream, out keyValue, out responses))
                                 {
                                     fs.Close();
-                                    HelperFunctions.MoveFileToFolder(file.FullName, "Processed", "");
+                                    HelperFunctions.MoveFileToFolder(file.FullName, "Processed");
                                     Logging.GetInstance().LogInformation("Moving T17 file to processed", file.Name);
                                     foreach (var response in responses)
                                     {
@@ -830,8 +828,8 @@ namespace ValsaTor.Handlers
             // rethrown. The caller then writes its own row as well.
             DBFacade messageDbFacade = new DBFacade(false);
 
-            XmlSerializer serializer = new XmlSerializer(typeof(Wms.Models.SalesOrderConfirmed.Header));
-        Wms.Models.SalesOrderConfirmed.Header InDocument = (Wms.Models.SalesOrderConfirmed.Header)serializer.Deserialize(xmlStream);
+            XmlSerializer serializer = new XmlSerializer(typeof(Wms.FromApport.T4.SalesOrderInformationHeader));
+        Wms.FromApport.T4.SalesOrderInformationHeader InDocument = (Wms.FromApport.T4.SalesOrderInformationHeader)serializer.Deserialize(xmlStream);
             // keyValue is set before any processing, so error logging has the order number even
             // when an early step fails.
             keyValue = InDocument.Order;
@@ -856,7 +854,7 @@ namespace ValsaTor.Handlers
                         {
                             IsCancelled = false;
                         }
-                        if (Convert.ToDouble(line.Qtyconf.Replace(".", ",")) > 0 )
+                        if (line.Qtyconf > 0 )
                         {
                         //one or more lines is confirmed, so it is not cancelled
                             NoItemsShipped = false;
@@ -1275,8 +1273,8 @@ namespace ValsaTor.Handlers
 
             try
             {
-                XmlSerializer serializer = new XmlSerializer(typeof(Wms.Models.SalesOrderConfirmed.Header));
-                Wms.Models.SalesOrderConfirmed.Header InDocument = (Wms.Models.SalesOrderConfirmed.Header)serializer.Deserialize(xmlStream);
+                XmlSerializer serializer = new XmlSerializer(typeof(Wms.FromApport.T4.SalesOrderInformationHeader));
+                Wms.FromApport.T4.SalesOrderInformationHeader InDocument = (Wms.FromApport.T4.SalesOrderInformationHeader)serializer.Deserialize(xmlStream);
 
 
                 if (InDocument.State == "3")
@@ -1312,7 +1310,7 @@ namespace ValsaTor.Handlers
 
                     BC.BoundActions.BCCancelOrderAction cancelAction = new BC.BoundActions.BCCancelOrderAction(currentClientState);
                     //if order  is already set to status = cancel, then exit
-                    if (dBFacade.CheckIfOrderHasBeenCancelledOnce(DATordernumber))
+                    if (dBFacade.CheckIfOrderHasBeenCancelledOnce(keyvalue))
                     {
                         dBFacade.InsertCancelMessageToLocalStorage(keyvalue, currentClientState, "Apport", "T41-cancel rejected voided, order is already cancelled");
                         return true;

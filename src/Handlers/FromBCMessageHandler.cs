@@ -1,4 +1,3 @@
-using CCBc;
 using CCBc.Events;
 using ValsaTor.BC;
 using ValsaTor.BC.Models.Requests;
@@ -2156,11 +2155,11 @@ namespace ValsaTor.Handlers
             string ftpFilename = "";
 
             // in prod
-            ftpFilename = Path.Combine(@"\\fileserver.example\shared\IT\_WorkingDirectory\CCApportListener\Prod\CC\", DateTime.Now.ToFileTimeUtc().ToString()) + ".xml";
+            ftpFilename = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["CCApportListenerProdFolder"], DateTime.Now.ToFileTimeUtc().ToString()) + ".xml";
 
             if (test)
             {
-                ftpFilename = Path.Combine(@"\\fileserver.example\shared\IT\_WorkingDirectory\CCApportListener\Test\CC", DateTime.Now.ToFileTimeUtc().ToString()) + ".xml";
+                ftpFilename = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["CCApportListenerTestFolder"], DateTime.Now.ToFileTimeUtc().ToString()) + ".xml";
             }
 
             outfilename = Path.GetFileName(ftpFilename);

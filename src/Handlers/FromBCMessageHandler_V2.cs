@@ -450,7 +450,7 @@ namespace ValsaTor.Handlers
             }
             if (bcApportRequest.requestType == "T4")
             {
-                if (bcApportRequest.sourceDocumentType == "Sales_Order" || bcApportRequest.sourceDocumentType == "Sales_x0020_Order")
+                if (bcApportRequest.sourceDocumentType == "Sales Order" || bcApportRequest.sourceDocumentType == "Sales_x0020_Order")
                 {
                     keyvalue1 = "T4";
                     string warehousedocid = bcApportRequest.sourceSubId;
@@ -831,11 +831,11 @@ namespace ValsaTor.Handlers
         }
         public async Task InitiatePullBcApportRequestHandler(bool isDevelopment)
         {
-            string destinationfolder = @"\\fileserver.example\wwwroot\data\messagebroker\FromBC\Production-HQ\bcApportRequests";
+            string destinationfolder = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["BcApportRequestPullFolder"], "FromBC", "Production-HQ", "bcApportRequests");
             string bcClientstate = StaticVariables.CurrentHqClientState;
             if (isDevelopment)
             {
-                destinationfolder = @"\\fileserver.example\wwwroot\data\messagebroker\FromBC\Test-Prod2026-HQ\bcApportRequests";
+                destinationfolder = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["BcApportRequestPullFolder"], "FromBC", "Test-Prod2026-HQ", "bcApportRequests");
                 bcClientstate = StaticVariables.CurrentHqClientState_test;
             }
 

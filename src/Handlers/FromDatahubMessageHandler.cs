@@ -1,22 +1,15 @@
 using ValsaTor.Helpers;
-using ValsaTor.Mappers;
-using ValsaTor.PaymentProviders;
-using ValsaTor.PaymentProviders.models;
 using ValsaTor.Wms.ToApport.T47;
 using ValsaTor.Wms_v2.Mappers;
 using CCUtilities.Models;
 using Microsoft.ApplicationInsights;
 using Serilog;
 using System.Xml.Serialization;
-using CCUtilities.config;
 using CCUtilities.Helpers;
 using System.Data.SqlClient;
 using CCUtilities.Models.Database;
 using System.IO;
-using ValsaTor.Wms.FromApport.T47;
 using Serilog.Core;
-using ValsaTor.Comments.Models;
-using ValsaTor.Wms_v2.Models;
 
 namespace ValsaTor.Handlers
 {
@@ -25,13 +18,12 @@ namespace ValsaTor.Handlers
         DBFacade dbFacade;
         public FromDatahubMessageHandler()
         {
-            dbFacade = new DBFacade(pMongoMemory: false);
+            dbFacade = new DBFacade(false);
         }
         /// <summary>
-        /// Runs as async void with no await, so callers cannot wait for it or observe exceptions
-        /// thrown here.
+        /// Builds the T47 telegrams from the forecast rows; they are not sent.
         /// </summary>
-        public async void DoForecastSync()
+        public async Task DoForecastSync()
         {
             var data = ApportItemRequirementsMapper.ToApportFromDb();
             ApportRequestWrapper helper = new ApportRequestWrapper(true);

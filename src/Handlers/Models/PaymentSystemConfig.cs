@@ -1,5 +1,3 @@
-using ValsaTor.PaymentProviders;
-
 namespace ValsaTor.Handlers.Models
 {
     /// <summary>

@@ -1354,7 +1354,7 @@ namespace ValsaTor.Handlers
                   FROM [ApportSynoTecSql].[dbo].[ActivityHeader] with (nolock)
                   WHERE ActivityID='" + EscapeSqlValue(orderno) + @"' AND type=1";
 
-            ConnectionManager cm = new ConnectionManager();
+            Connections.ConnectionManager cm = new Connections.ConnectionManager();
             // This query runs against the warehouse database through its own connection, with a
             // timeout of 600.
             DataTable dt = HelperFunctions.GetDataTable(query, cm.GetApportConnection(), 600, null);
@@ -1425,7 +1425,7 @@ namespace ValsaTor.Handlers
                 try
                 {
                     keyvalue = OutDocument.itemNo;
-                    string quantity = OutDocument.quantity;
+                    string quantity = OutDocument.quantity.ToString();
                     RestfulResponse response = factory.UpdateItemJournal(OutDocument);
                     responses.Add(response);
                     if (!response.IsSuccessStatusCode)

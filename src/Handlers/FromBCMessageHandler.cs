@@ -2207,7 +2207,7 @@ namespace ValsaTor.Handlers
             }
             catch (Exception e)
             {
-                ValsaTor.Common.Logging.GetInstance().LogError("No DB connection or SQL error, (InsertMessageOutBrokerMessage) " + e.Message, outfilename);
+                Logging.GetInstance().LogError("No DB connection or SQL error, (InsertMessageOutBrokerMessage) " + e.Message, outfilename);
             }
 
             return success;

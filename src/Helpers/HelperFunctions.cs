@@ -2,7 +2,7 @@ using System.Data;
 using System.Data.SqlClient;
 namespace ValsaTor.Helpers
 {
-    public class HelperFunctions
+    public static class HelperFunctions
     {
         public static string GetApportTimestamp()
         {
@@ -192,7 +192,7 @@ namespace ValsaTor.Helpers
             }
         }
 
-        public static string CutToLength(string text, int length)
+        public static string CutToLength(this string text, int length)
         {
             if (text == null)
             {

@@ -155,7 +155,7 @@ namespace ValsaTor.Order
         {
             return GetMapping(sourceValue, string.Empty, defaultValue, ignoreNoValue);
         }
-        public string GetMapping(string sourceValue, string secondayValue, string defaultValue = "", bool ignoreNoValue = false)
+        public string GetMapping(string sourceValue, string secondayValue, string defaultValue, bool ignoreNoValue = false)
         {
             if (sourceValue == null)
             {

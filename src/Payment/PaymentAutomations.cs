@@ -1,5 +1,4 @@
 using ValsaTor.Payment.Models;
-using LanriNia.FormattingEngine;
 
 namespace ValsaTor.Payment
 {

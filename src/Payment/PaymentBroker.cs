@@ -145,7 +145,7 @@ namespace ValsaTor.Payment
         /// </summary>
         public PaymentBrokerStatus GetPaymentInfo(string paymentProvider, string dataset,  string systemID, bool testmode, string ERPordernumber)
         {
-            PaymentBrokerStatus pbStatus = new PaymentBrokerStatus("GetTransactionInfo", (testmode ? "Test" : "Prod"), dataset);
+            PaymentBrokerStatus pbStatus = new PaymentBrokerStatus("GetPaymentInfo", (testmode ? "Test" : "Prod"), dataset);
             dBFacade = new Helpers.DBFacade(false);
 
             try
@@ -190,7 +190,6 @@ namespace ValsaTor.Payment
                 string refundValue = value.ToString("#.##").Replace(",", ".");
                 pbStatus = pProvider.RefundCaptureReservation(refundValue, transactionID, pbStatus);
                 pbStatus = pProvider.ProcessRefundPaymentResponse(pbStatus, systemID, dataset, testmode, ERPordernumber);
-                dBFacade.LogPaymentEntryRecord(pbStatus, systemID, paymentProvider, "", "");
                 dBFacade.LogPaymentEntryRecord(pbStatus, systemID, paymentProvider, "", "");
             }
             catch (Exception oEx)

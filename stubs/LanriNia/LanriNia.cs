@@ -1,5 +1,5 @@
 // Stand-in for the LanriNia helper library (the newer name of the company helper library): its
-// SqlHelper, ConnectionManager and HttpRequestWrapper hand on to the CCUtilities stand-ins.
+// SqlHelper, ConnectionManager, MailManager and HttpRequestWrapper hand on to the CCUtilities stand-ins.
 using System.Data;
 using System.Data.SqlClient;
 
@@ -28,6 +28,14 @@ namespace LanriNia.Helpers
         public static SqlConnection GetDatahubConnection()
         {
             return CCUtilities.Helpers.ConnectionManager.GetDatahubConnection();
+        }
+    }
+
+    public static class MailManager
+    {
+        public static void SendMail(List<string> to, string subject, string body)
+        {
+            CCUtilities.Helpers.MailManager.SendMail(to, subject, body);
         }
     }
 }

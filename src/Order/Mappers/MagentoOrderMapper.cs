@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using ValsaTor.Order.Models;
 using ValsaTor.BC.Models.Requests;
-using ValsaTor.Order.Composers;
 
 namespace ValsaTor.Order.Mappers
 {

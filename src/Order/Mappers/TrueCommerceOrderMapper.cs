@@ -8,7 +8,7 @@ using ValsaTor.Lasernet.Models;
 using ValsaTor.Order.Models.Inboound.BC.TrueCommerceNO;
 using ValsaTor.Order.Models.Inbound.TrueCommerce;
 using ValsaTor.Order.Models.Inbound.TrueCommerceSE;
-using ValsaTor.Wms.Models.SalesOrderConfirmed;
+using Header = ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader;
 
 namespace ValsaTor.Order.Mappers
 {

@@ -5,7 +5,6 @@ using ValsaTor.Helpers;
 using ValsaTor.Models;
 using ValsaTor.Order.Mappers.BC;
 using ValsaTor.Order.Models.Inbound.BizBrains;
-using ValsaTor.SL;
 using ValsaTor.Wms.Models.BC;
 using LanriNia;
 using LanriNia.Helpers;
@@ -253,7 +252,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                             System.IO.Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderNo, gln,
                                 (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, mappingError, "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "OK", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "OK", orderNo, bizErpOrder.customerNumber);
 
                             // The file moves after the test send, so when the live send is also on
                             // it may no longer be at file.FullName.
@@ -266,7 +265,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                                 (int)response.HttpStatusCode, response.Content, mappingError,
                                 "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "ERROR", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
                             HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Error");
                         }
@@ -294,7 +293,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             // Stores the inbound document and the mapped order before sending, so
                             // the pair is kept even if the send fails.
-                            LogOrderToDatabase(sa1, sa2, orderNo, gln);
+                            LogOrderToDatabase(sa1, sa2, orderNo, gln, bizErpOrder.customerName1);
 
                             if (useGlnMapping)
                             {
@@ -321,7 +320,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                                 System.IO.Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderNo, gln,
                                 (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, mappingError, "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "OK", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "OK", orderNo, bizErpOrder.customerNumber);
 
                             // Live and test sends can each log and move the file independently, so
                             // one file may get both an OK and an ERROR message.
@@ -333,7 +332,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                                 System.IO.Path.GetFileName(file.FullName), "Read but not forwarded", "ERROR", orderNo, gln,
                                 (int)response.HttpStatusCode, response.Content, mappingError, "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "ERROR", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
                             HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Error");
                         }

@@ -4,6 +4,7 @@ using ValsaTor.Payment.Models.AltaPay;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Xml.Serialization;
+using RestReturnStatus = ValsaTor.Helpers.RestfulResponse;
 
 namespace ValsaTor.Payment.PaymentServiceProviders
 {
@@ -45,7 +46,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             if (testmode)
             {
                 // Test endpoint
-                url = "https://testgateway.altapaysecure.com/merchant/API/";
+                url = VaultConnector.SecretsConnector.GetSecretValue("AltaPay-Test-ApiUrl");
 
                 // Test credentials
                 string username = "test.merchant@shop.example";
@@ -102,12 +103,14 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         }
 
         /// <summary>
-        /// Reconfigures the account from status.Dataset before posting, even in test mode, so the
-        /// test credentials set in the constructor are replaced here.
+        /// Outside test mode the account is reconfigured from status.Dataset before posting.
         /// </summary>
         public PaymentBrokerStatus CreatePaymentRequest(string terminal, string orderid, string amount, string currency, PaymentBrokerStatus status)
         {
-            ConfigureAccount(status.Dataset);
+            if (!testMode)
+            {
+                ConfigureAccount(status.Dataset);
+            }
 
             var headers = new List<string[]>();
             var param = new List<string[]>();
@@ -325,7 +328,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         /// <summary>
         /// Uses the account currently configured, since it does not call ConfigureAccount itself.
         /// </summary>
-        public PaymentBrokerStatus RefundCapturedReservation(string amount, string transactionId, PaymentBrokerStatus status)
+        public PaymentBrokerStatus RefundCaptureReservation(string amount, string transactionId, PaymentBrokerStatus status)
         {
             var headers = new List<string[]>();
             var param = new List<string[]>();

@@ -113,8 +113,8 @@ namespace ValsaTor.Order
 
         
         /// <summary>
-        /// Magento builds customers ad hoc and uses an empty Environment, so the handler sees a
-        /// different environment value than the other channels, which pass "test".
+        /// Magento builds customers ad hoc; like every channel, its handler gets the broker's
+        /// environment.
         /// </summary>
         public void RunMagentoCycle(List<MigrationConfig> migrationConfigs, string parameter)
         {
@@ -123,7 +123,7 @@ namespace ValsaTor.Order
                 ConfigName = "Magento",
                 CreateCustomersAdhoc = true,
                 SaveCustomerItemnumbersInDB = false,
-                Environment = "",
+                Environment = this.Environment,
                 OrderDestination = "BC",
                 migrationConfigs = migrationConfigs
             });
@@ -136,7 +136,7 @@ namespace ValsaTor.Order
                 ConfigName = "Magento",
                 CreateCustomersAdhoc = true,
                 SaveCustomerItemnumbersInDB = false,
-                Environment = "",
+                Environment = this.Environment,
                 OrderDestination = "BC",
                 migrationConfigs = migrationConfigs
             });
@@ -152,7 +152,7 @@ namespace ValsaTor.Order
                 ConfigName = "BizBrains",
                 CreateCustomersAdhoc = false,
                 SaveCustomerItemnumbersInDB = true,
-                Environment = "test",
+                Environment = this.Environment,
                 OrderDestination = "BC"
             });
             orderHandler.GetOrders(parameter);
@@ -166,7 +166,7 @@ namespace ValsaTor.Order
                 ConfigName = "TrueCommerce",
                 CreateCustomersAdhoc = false,
                 SaveCustomerItemnumbersInDB = false,
-                Environment = "test",
+                Environment = this.Environment,
                 OrderDestination = "BC"
             });
             orderHandler.GetOrders();
@@ -180,7 +180,7 @@ namespace ValsaTor.Order
                 ConfigName = "WebApi",
                 CreateCustomersAdhoc = false,
                 SaveCustomerItemnumbersInDB = false,
-                Environment = "test",
+                Environment = this.Environment,
                 OrderDestination = "BC"
             });
             orderHandler.GetOrders(parameter);
@@ -193,7 +193,7 @@ namespace ValsaTor.Order
                 ConfigName = "HubBroker",
                 CreateCustomersAdhoc = false,
                 SaveCustomerItemnumbersInDB = false,
-                Environment = "test",
+                Environment = this.Environment,
                 OrderDestination = "BC"
             });
             orderHandler.GetOrders();
@@ -206,7 +206,7 @@ namespace ValsaTor.Order
                 ConfigName = "ShoppingFeed",
                 CreateCustomersAdhoc = false,
                 SaveCustomerItemnumbersInDB = false,
-                Environment = "test",
+                Environment = this.Environment,
                 OrderDestination = "BC"
             });
             orderHandler.GetOrders();

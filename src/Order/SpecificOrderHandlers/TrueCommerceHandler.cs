@@ -86,7 +86,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                 {
                     try
                     {
-                        bcOrder = mapper.DoMappingSE(folder, out orderId, out marketPlaceOrderNumber, out customerOrderNumber);
+                        bcOrder = mapper.DoMappingSE(folder, out orderId, out customerOrderNumber, out marketPlaceOrderNumber);
                     }
                     catch (Exception ex)
                     {
@@ -100,7 +100,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                 {
                     try
                     {
-                        bcOrder = mapper.DoMappingNO(folder, out orderId, out marketPlaceOrderNumber, out customerOrderNumber);
+                        bcOrder = mapper.DoMappingNO(folder, out orderId, out customerOrderNumber, out marketPlaceOrderNumber);
                     }
                     catch (Exception ex)
                     {
@@ -112,7 +112,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                 {
                     try
                     {
-                        bcOrder = mapper.DoMapping(folder, out orderId, out marketPlaceOrderNumber, out customerOrderNumber);
+                        bcOrder = mapper.DoMapping(folder, out orderId, out customerOrderNumber, out marketPlaceOrderNumber);
                     }
                     catch (Exception ex)
                     {

@@ -23,6 +23,23 @@ namespace ValsaTor
             // Wms_v2, Consignment, Lasernet, Shipping
 
             // Order, Payment
+            ("order magento [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("magento", a.Length > 0 ? a[0] : ""))),
+            ("order magentocustomer [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("magentocustomer", a.Length > 0 ? a[0] : ""))),
+            ("order truecommerce", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("truecommerce", ""))),
+            ("order bizbrains [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("bizbrains", a.Length > 0 ? a[0] : ""))),
+            ("order hubbroker", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("hubbroker", ""))),
+            ("order webapi [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("webapi", a.Length > 0 ? a[0] : ""))),
+            ("order shoppingfeed", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("shoppingfeed", ""))),
+            ("order feedAIdatastorage", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("feedAIdatastorage", ""))),
+            ("orderfactory DoCleanup <clientState>", a => Sync(() => new OrderFactory(a[0]).DoCleanup())),
+            ("orderfactory DoCleanupAndReinsert <clientState>", a => Sync(() => new OrderFactory(a[0]).DoCleanupAndReinsert())),
+            ("orderfactory DoCleanup2 <clientState>", a => Sync(() => new OrderFactory(a[0]).DoCleanup2())),
+            ("payment ProcessPaymentCaptureBatch", a => Sync(() => new ValsaTor.Payment.PaymentAutomations().ProcessPaymentCaptureBatch())),
+            ("payment CreatePayment <paymentProvider> <dataset> <value> <terminal> <currency> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().CreatePayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], a[5], bool.Parse(a[6]), a[7]), Newtonsoft.Json.Formatting.Indented)))),
+            ("payment CapturePayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber> <currency> [<subPaymentProvider>]", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().CapturePayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6], a[7], a.Length > 8 ? a[8] : ""), Newtonsoft.Json.Formatting.Indented)))),
+            ("payment GetTransactionInfo <paymentProvider> <dataset> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().GetTransactionInfo(a[0], a[1], a[2], a[3], bool.Parse(a[4]), a[5]), Newtonsoft.Json.Formatting.Indented)))),
+            ("payment GetPaymentInfo <paymentProvider> <dataset> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().GetPaymentInfo(a[0], a[1], a[2], bool.Parse(a[3]), a[4]), Newtonsoft.Json.Formatting.Indented)))),
+            ("payment RefundPayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().RefundPayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6]), Newtonsoft.Json.Formatting.Indented)))),
 
             // Masterdata, Catalogues, POS, Images, AGR, AzureAI, Inventory
 

@@ -207,10 +207,10 @@ namespace ValsaTor.Payment
         /// </summary>
         public string SerializeToFile(AltaPayResponse res, string dataset, string transactionID, string fileExtension, bool testmode, string ERPordernumber = null)
         {
-            string folder = @"\\fileserver.example\shared\IT\_WorkingDirectory\Valitor-Test\";
+            string folder = System.Configuration.ConfigurationManager.AppSettings["ValitorTestDirectory"];
             if (!testmode)
             {
-                folder = @"\\fileserver.example\shared\IT\_WorkingDirectory\Valitor\";
+                folder = System.Configuration.ConfigurationManager.AppSettings["ValitorDirectory"];
             }
 
             // The default path is the dataset folder in upper case, with the file named after the

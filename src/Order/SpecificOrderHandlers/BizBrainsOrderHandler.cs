@@ -34,6 +34,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
         private const string Processed = "Processed";
         private const string Error = "Error";
         private const string SKIContractNumber = "50210124";
+        private static readonly string C5ProxyDirectory = ConfigurationManager.AppSettings["BizBrainsC5ProxyDirectory"];
         private DBFacade dbFacade;
         private string Provider { get; set; }
         private string Environment { get; set; }
@@ -101,7 +102,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     var filename = ds.Rows[0][0].ToString(); ;
                     // find file in destination folder
 
-                    var destinationPath = @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\";
+                    var destinationPath = C5ProxyDirectory;
 
                     // Searches every subfolder, so a file already moved to Processed or Error can
                     // be run again.
@@ -144,7 +145,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     }
                     catch (InvalidOperationException ex)
                     {
-                        HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\InvalidOperationException");
+                        HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "InvalidOperationException"));
                         continue;
                     }
                     catch (Exception ex)
@@ -256,7 +257,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             // The file moves after the test send, so when the live send is also on
                             // it may no longer be at file.FullName.
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Processed");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Processed"));
                         }
                         catch (Exception ex)
                         {
@@ -267,7 +268,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Error");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
                         }
                     }
 
@@ -324,7 +325,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             // Live and test sends can each log and move the file independently, so
                             // one file may get both an OK and an ERROR message.
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Processed");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Processed"));
                         }
                         catch (Exception ex)
                         {
@@ -334,7 +335,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Error");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
                         }
                     }
                 }

@@ -664,9 +664,9 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         /// </summary>
         private string SerializeToFile(AltaPayResponse res, string dataset, string? transactionID, string fileExtension, bool testmode, string? ERPordernumber = null)
         {
-            string path = @"\\fileserver.example\shared\IT\_WorkingDirectory\Valitor-Test\";
+            string path = System.Configuration.ConfigurationManager.AppSettings["ValitorTestDirectory"];
             if (!testmode)
-                path = @"\\fileserver.example\shared\IT\_WorkingDirectory\Valitor\";
+                path = System.Configuration.ConfigurationManager.AppSettings["ValitorDirectory"];
             // Default name is "<dataset upper>\<transaction id>.<extension>", e.g. "CC\12345.cap".
             string outfile = Path.Combine(path, dataset.ToUpper(), $"{transactionID}.{fileExtension}");
             if (transactionID == null)

@@ -1,0 +1,130 @@
+using System.Net.Http.Json;
+using Newtonsoft.Json.Linq;
+using ValsaTor.Payment;
+using ValsaTor.Payment.Models;
+using ValsaTor.Payment.PaymentServiceProviders;
+using Xunit;
+
+namespace ValsaTor.Tests
+{
+    /// <summary>
+    /// The payment jobs against the stand-in's AltaPay and PayPal NVP APIs. Capture and refund
+    /// (PAY-3, PAY-5) log to SQL Server afterwards, so their provider calls and status handling
+    /// are tested without the log.
+    /// </summary>
+    public class PaymentTests
+    {
+        static string Register(string provider, decimal amount, string shopOrderId)
+        {
+            string transactionId = Guid.NewGuid().ToString("N")[..12];
+            TestEnvironment.StandIn.PostAsJsonAsync("/_standin/payments", new { provider, amount, transactionId, shopOrderId, currency = "DKK" })
+                .Result.EnsureSuccessStatusCode();
+            return transactionId;
+        }
+
+        static JArray Calls() => (JArray)JObject.Parse(TestEnvironment.StandIn.GetStringAsync("/_standin/payments").Result)["calls"];
+
+        /// <summary>PAY-1: the batch has no entries, so no provider is called.</summary>
+        [Fact]
+        public void ProcessPaymentCaptureBatch_CallsNoProvider()
+        {
+            int before = Calls().Count;
+
+            new PaymentAutomations().ProcessPaymentCaptureBatch();
+
+            Assert.Equal(before, Calls().Count);
+        }
+
+        /// <summary>PAY-2: a payment request in test mode goes to the test gateway and returns its payment link.</summary>
+        [Fact]
+        public void CreatePayment_ReturnsThePaymentLinkOfTheTestGateway()
+        {
+            var status = new PaymentBroker().CreatePayment("AltaPay", "CC", 249.5, "Shop DKK", "DKK", "BC", true, "SO-3001");
+
+            Assert.Equal((0, "Success", "SO-3001"), (status.BrokerStatusCode, status.BrokerStatusText, status.OrderNumber));
+            Assert.StartsWith(TestEnvironment.StandInUrl + "/altapay/paymentpage/", status.PaymentLinkUrl);
+            Assert.Equal("createPaymentRequest_terminal=Shop DKK_shop_orderid=SO-3001_amount=249.5_currency=DKK", status.InDoc);
+        }
+
+        [Fact]
+        public void CreatePayment_UnknownProviderComesBackAsError()
+        {
+            var status = new PaymentBroker().CreatePayment("valitor", "CC", 10, "T", "DKK", "BC", true, "SO-3002");
+
+            Assert.Equal(("-1", "Payment provider 'valitor' is not supported."), (status.PSPErrorCode, status.PSPErrorMessage));
+        }
+
+        /// <summary>PAY-3: a capture of the reserved amount succeeds; one above it is refused with the reserved amount that the broker's retry reads.</summary>
+        [Fact]
+        public void CaptureReservation_CapturesTheReservationAndRefusesMoreThanReserved()
+        {
+            IPaymentProvider altaPay = PaymentProviderFactory.GetPaymentProvider("altapay", true);
+            string transactionId = Register("altapay", 100, "SO-3003");
+            PaymentBrokerStatus Capture(string amount) => altaPay.ProcessCapturePaymentResponse(
+                altaPay.CaptureReservation(amount, transactionId, "DKK", new PaymentBrokerStatus("CapturePayment", "Test", "CC")), "BC", "CC", true, "SO-3003");
+
+            var refused = Capture("100.50");
+            Assert.Equal((2, "100.00", "0.00"), (refused.BrokerStatusCode, refused.ReservedAmount, refused.CapturedAmount));
+
+            var captured = Capture("100");
+            Assert.Equal((0, "captured", "100.00"), (captured.BrokerStatusCode, captured.BrokerStatusReason, captured.CapturedAmount));
+        }
+
+        /// <summary>PAY-3 through PayPal: the authorization is captured and its id and amount kept.</summary>
+        [Fact]
+        public void CaptureReservation_PayPalCapturesTheAuthorization()
+        {
+            IPaymentProvider payPal = PaymentProviderFactory.GetPaymentProvider("paypal", false);
+            string transactionId = Register("paypal", 80, "SO-3004");
+
+            var status = payPal.ProcessCapturePaymentResponse(
+                payPal.CaptureReservation("80", transactionId, "DKK", new PaymentBrokerStatus("CapturePayment", "Prod", "CC")), "BC", "CC", false, "SO-3004");
+
+            Assert.Equal((0, "Success", transactionId, "80.00"), (status.BrokerStatusCode, status.BrokerStatusText, status.TransactionID, status.CapturedAmount));
+        }
+
+        /// <summary>PAY-4: a known transaction is found, an order without payments is not.</summary>
+        [Fact]
+        public void GetTransactionAndPaymentInfo_FindKnownPaymentsOnly()
+        {
+            string transactionId = Register("altapay", 60, "SO-3005");
+            var broker = new PaymentBroker();
+
+            var known = broker.GetTransactionInfo("altapay", "CC", transactionId, "BC", true, "SO-3005");
+            var unknown = broker.GetPaymentInfo("altapay", "CC", "BC", true, "SO-NONE");
+
+            Assert.Equal((0, "OK", "GetTransactionInfo"), (known.BrokerStatusCode, known.BrokerStatusText, known.EndpointName));
+            Assert.Equal((42, "Transaction info not found!", "GetPaymentInfo"), (unknown.BrokerStatusCode, unknown.BrokerStatusReason, unknown.EndpointName));
+        }
+
+        /// <summary>PAY-4 through PayPal: the lookup sends the dataset's credentials and reads the payment status from the reply.</summary>
+        [Fact]
+        public void GetTransactionInfo_PayPalReadsThePaymentStatus()
+        {
+            string transactionId = Register("paypal", 30, "SO-3006");
+
+            var status = new PaymentBroker().GetTransactionInfo("paypal", "CC", transactionId, "BC", false, "SO-3006");
+
+            Assert.Equal((0, "Pending", "DKK"), (status.BrokerStatusCode, status.BrokerStatusReason, status.Currency));
+            var call = Calls().Last(c => (string)c["method"] == "GetTransactionDetails");
+            Assert.Equal("local", (string)call["parameters"]["USER"]);
+        }
+
+        /// <summary>PAY-5: part of a captured amount is refunded; a refund above what is captured is refused.</summary>
+        [Fact]
+        public void RefundCaptureReservation_RefundsOnlyWhatIsCaptured()
+        {
+            IPaymentProvider altaPay = PaymentProviderFactory.GetPaymentProvider("altapay", true);
+            string transactionId = Register("altapay", 100, "SO-3007");
+            altaPay.CaptureReservation("100", transactionId, "DKK", new PaymentBrokerStatus("CapturePayment", "Test", "CC"));
+            PaymentBrokerStatus Refund(string amount) => altaPay.ProcessRefundPaymentResponse(
+                altaPay.RefundCaptureReservation(amount, transactionId, new PaymentBrokerStatus("RefundPayment", "Test", "CC")), "BC", "CC", true, "SO-3007");
+
+            var refunded = Refund("40");
+            var refused = Refund("70");
+
+            Assert.Equal((0, "refunded", "40.00"), (refunded.BrokerStatusCode, refunded.BrokerStatusReason, refunded.RefundedAmount));
+            Assert.Equal((2, "40.00"), (refused.BrokerStatusCode, refused.RefundedAmount));
+        }
+    }
+}

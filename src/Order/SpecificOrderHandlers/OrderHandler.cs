@@ -115,7 +115,10 @@ namespace ValsaTor.Order.SpecificOrderHandlers
             List<SqlParameter> lp = new List<SqlParameter>();
             lp.Add(new SqlParameter("@accountNumber", order.customerNumber));
 
-            // Uses pc without creating it first, so it needs an earlier call that set it up.
+            if (pc == null)
+            {
+                pc = new DBFacade(false);
+            }
             var dt = pc.GetDataTable(query, lp);
 
             if (dt.Rows.Count == 1)
@@ -268,7 +271,10 @@ namespace ValsaTor.Order.SpecificOrderHandlers
             lp.Add(new SqlParameter("@number", guessedAccountNumnber));
             lp.Add(new SqlParameter("@clientState", clientState ?? ""));
 
-            // Uses pc without creating it first, so it needs an earlier call that set it up.
+            if (pc == null)
+            {
+                pc = new DBFacade(false);
+            }
             var dt = pc.GetDataTable(query, lp);
             if (dt.Rows.Count == 1)
                 return "EDU order";

@@ -1,0 +1,112 @@
+using System.Net.Http.Json;
+using ValsaTor.BC;
+using ValsaTor.Handlers;
+using Xunit;
+
+namespace ValsaTor.Tests
+{
+    public class HandlersTests
+    {
+        static readonly string Hq = Common.StaticVariables.CurrentHqClientState;
+
+        /// <summary>The path under the stand-in of a collection of the company API of a client state.</summary>
+        static string ErpPath(string clientState, string api, string collection) =>
+            $"bc/v2.0/TENANT_ID/{clientState.Split('-')[0]}/api/pritelin/{api}/v1.0/companies({new BcConnect(clientState).GetCompanyGuid()})/{collection}";
+
+        static void Seed(string path, object record)
+        {
+            TestEnvironment.StandIn.PostAsJsonAsync(path, record).Result.EnsureSuccessStatusCode();
+        }
+
+        static string NewFolder()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "valsator-handlers-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// FA-2 moves the XML telegrams of the error subfolder whose names hold the pattern back to
+        /// the inbound folder; other files stay.
+        /// </summary>
+        [Fact]
+        public void CheckForErrorT4Telegrams_MovesMatchingTelegramsBackToTheInboundFolder()
+        {
+            string path = NewFolder();
+            string error = Directory.CreateDirectory(Path.Combine(path, "Error", "Deadlocked")).FullName;
+            foreach (var name in new[] { "t4_1.xml", "t3_2.xml", "t4_3.xml.txt" })
+            {
+                File.WriteAllText(Path.Combine(error, name), "<Header/>");
+            }
+
+            new FromApportMessageHandler("").CheckForErrorT4Telegrams(path, Path.Combine("Error", "Deadlocked"), "t4_");
+
+            Assert.Equal(new[] { "t4_1.xml" }, Directory.GetFiles(path).Select(Path.GetFileName));
+            Assert.Equal(new[] { "t3_2.xml", "t4_3.xml.txt" }, Directory.GetFiles(error).Select(Path.GetFileName).OrderBy(n => n));
+        }
+
+        /// <summary>
+        /// FA-4 finds the HQ warehouse shipment by its document number (pick note) and sets it to
+        /// cancelled.
+        /// </summary>
+        [Fact]
+        public void ManualCancelWhsdoc_CancelsTheWarehouseShipmentOfTheDocument()
+        {
+            string id = Guid.NewGuid().ToString();
+            string whsdoc = "WS-" + id.Substring(0, 8);
+            Seed(ErpPath(Hq, "warehouse", "warehouseShipments"), new { id, pickNote = whsdoc, orderNo = "S-FA4" });
+            Seed(ErpPath(Hq, "warehouse", "warehouseShipmentUpdates"), new { id });
+
+            new FromApportMessageHandler("").ManualCancelWhsdoc(whsdoc);
+
+            var actions = TestEnvironment.StandIn.GetFromJsonAsync<List<Dictionary<string, object>>>("/_standin/actions").Result;
+            Assert.Contains(actions, a => a["action"].ToString() == "Microsoft.NAV.setStatusToCancelled" && a["recordId"]?.ToString() == id);
+        }
+
+        /// <summary>FBC-8 gives the number of the company's custom sales orders as the ERP counts them.</summary>
+        [Fact]
+        public void CountCustomOrders_GivesTheCompanysCustomSalesOrderCount()
+        {
+            string clientState = Common.StaticVariables.CurrentGBSalesClientState;
+            Seed(ErpPath(clientState, "sales", "customSalesOrders"), new { number = "GB-1" });
+            Seed(ErpPath(clientState, "sales", "customSalesOrders"), new { number = "GB-2" });
+
+            Assert.Equal("2", new FromBCMessageHandler().CountCustomOrders(clientState));
+        }
+
+        /// <summary>
+        /// FBC-3 maps an ERP assembly order to a production order telegram (T7) and writes it as an
+        /// XML file into the Apport listener's folder; the log row it then writes needs the
+        /// database and is skipped without it.
+        /// </summary>
+        [Fact]
+        public void SerializeFile_WritesTheAssemblyOrderTelegramToTheApportListenerFolder()
+        {
+            string folder = Directory.CreateDirectory(System.Configuration.ConfigurationManager.AppSettings["CCApportListenerProdFolder"]).FullName;
+            var assemblyOrder = new Wms.Models.BC.BCAssemblyOrder
+            {
+                order = "AO-FBC3", material = "KIT-1", qtyReq = 2, deliveryDate = "2026-12-24",
+                assemblyLines = new List<Wms.Models.BC.Assemblyline> { new Wms.Models.BC.Assemblyline { orderItem = 10000, material = "PART-1", desc = "Part", qtyReq = 2.5 } },
+            };
+            var telegram = new Wms.Mappers.BCAssemblyOrderMapper(assemblyOrder).DoMapping();
+
+            bool written = new FromBCMessageHandler().SerializeFile(telegram, Hq, "bcApportRequsts_1.json", out string outfilename, "AO-FBC3", "T7");
+
+            Assert.True(written);
+            var header = System.Xml.Linq.XDocument.Load(Path.Combine(folder, outfilename)).Root;
+            Assert.Equal(("7", "AO-FBC3", "KIT-1"), ((string)header.Attribute("Type"), (string)header.Attribute("Order"), (string)header.Attribute("Material")));
+            var detail = header.Element("Detail");
+            Assert.Equal(("PART-1", "10000", "2.5"), ((string)detail.Attribute("Material"), (string)detail.Attribute("Orderitem"), (string)detail.Attribute("Qtyreq")));
+        }
+
+        /// <summary>
+        /// FA-3 has no step before the database: it starts with the list of shipped orders the web
+        /// shop was not told about, so it ends at the Datahub connection.
+        /// </summary>
+        [Fact]
+        public void UpdateMagento_StartsAtTheDatahubConnection()
+        {
+            Assert.ThrowsAny<Npgsql.NpgsqlException>(() => new FromApportMessageHandler("").UpdateMagento());
+        }
+    }
+}

@@ -1,9 +1,5 @@
 using ValsaTor.BC;
-using ValsaTor.Wms.Factories;
 using CCUtilities.Helpers;
-using CCUtilities.Models.SQL;
-using CCUtilities.Products;
-using CCUtilities.WebService;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Drawing.Imaging;

@@ -1,5 +1,4 @@
 using ValsaTor.Wms;
-using config;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
 using System.Net.Http.Headers;

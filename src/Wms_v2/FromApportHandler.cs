@@ -3,7 +3,6 @@ using ValsaTor.BC.Models.Responses;
 using ValsaTor.Handlers;
 using ValsaTor.Helpers;
 using ValsaTor.Wms;
-using ValsaTor.Wms.Factories;
 using ValsaTor.Wms_v2.Mappers;
 using CCUtilities.Models.Eventing.Apport;
 using System;

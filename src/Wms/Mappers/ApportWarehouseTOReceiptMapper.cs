@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Helpers;
-using ValsaTor.Wms.Helpers;
 using ValsaTor.Wms.Models.ApportPurchaseOrder;
 using Serilog;
 

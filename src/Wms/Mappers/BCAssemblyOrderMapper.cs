@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Helpers;
-using ValsaTor.Wms.Helpers;
 using ValsaTor.Wms.Models.Apport;
 using ValsaTor.Wms.Models.BC;
 

@@ -3,7 +3,6 @@ using ValsaTor.Wms.Models.BC;
 using System;
 using System.Collections.Generic;
 using ValsaTor.Wms.Models.ApportMasterdata;
-using ValsaTor.Wms.Helpers;
 
 namespace ValsaTor.Wms.Mappers
 {

@@ -1,7 +1,6 @@
 using ValsaTor.BC.Models.Requests;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Helpers;
-using ValsaTor.Wms.Helpers;
 using ValsaTor.Wms.Models.Apport;
 using ValsaTor.Wms.Models.ApportPurchaseOrderRecieved;
 using Serilog;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ValsaTor.Wms.Helpers;
 using ValsaTor.Wms.Models.Apport;
 using ValsaTor.Wms.Models.ApportPurchaseOrder;
 using Serilog;

@@ -1,4 +1,3 @@
-using ValsaTor.BC.Models.StandardObjects;
 using ValsaTor.Helpers;
 using ValsaTor.Wms;
 using ValsaTor.Wms.Models.Middleware;

@@ -2,7 +2,6 @@ using System.Data;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Helpers;
 using ValsaTor.Wms.FromApport.T3;
-using ValsaTor.Wms.Models.Enums;
 using LanriNia.Helpers;
 using ApportGoodsReceptionInformationHeader = ValsaTor.Wms.ToApport.T3.GoodsReceptionInformationHeader;
 using ApportGoodsReceptionInformationDetail = ValsaTor.Wms.ToApport.T3.GoodsReceptionInformationDetail;

@@ -1,5 +1,6 @@
 // Stand-in for CCUtilities.Helpers.ConnectionManager (company helper library): new connections
-// built from the same vault secrets that ValsaTor.Connections.ConnectionManager reads.
+// built from the same vault secrets that ValsaTor.Connections.ConnectionManager reads, and the
+// store of the rule sets.
 using System.Data.SqlClient;
 using Npgsql;
 using VaultConnector;
@@ -21,6 +22,15 @@ namespace CCUtilities.Helpers
         public static NpgsqlConnection GetWebapiConnection()
         {
             return new NpgsqlConnection(SecretsConnector.GetSecretValue("WebAPI-DB-ConnectionString"));
+        }
+
+        /// <summary>
+        /// The rule sets are rows of [CCTools].[Prio].[RuleSets], beside the Apport prio logs, on
+        /// the Datahub server.
+        /// </summary>
+        public static CCUtilities.RulesEngine.RuleSetCollectionStoreResolver GetRuleSetCollectionStoreResolver()
+        {
+            return new CCUtilities.RulesEngine.RuleSetCollectionStoreResolver(GetDatahubConnection, "[CCTools].[Prio].[RuleSets]");
         }
     }
 }

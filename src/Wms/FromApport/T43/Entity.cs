@@ -98,4 +98,13 @@ namespace ValsaTor.Wms.FromApport.T43
 		[System.ComponentModel.DataAnnotations.MaxLength(1000)]
 		public string Text { get; set; }
 	}
+
+	/// <summary>
+	/// A Detail element of the type 43 message. No code reads its attributes, so none is declared.
+	/// </summary>
+	[System.Xml.Serialization.XmlTypeAttribute("DetailType", Namespace="")]
+	[System.SerializableAttribute()]
+	public class BoxNumberCompletedDetail
+	{
+	}
 }

@@ -1,6 +1,61 @@
 #pragma warning disable CS8632 // The annotation for nullable reference types should only be used in code within a '#nullable' annotations context.
 namespace ValsaTor.Wms.ToApport.T47 {
 
+    /// <summary>
+    /// Root of the type 47 item requirements forecast; one Detail per item.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute("HeaderType", Namespace="")]
+    [System.Xml.Serialization.XmlRootAttribute("Header", Namespace="")]
+    public partial class ItemRequirementsHeader {
+
+        [System.ComponentModel.DataAnnotations.RegularExpressionAttribute("47")]
+        [System.ComponentModel.DataAnnotations.RequiredAttribute(AllowEmptyStrings=true)]
+        [System.Xml.Serialization.XmlAttributeAttribute("Type")]
+        public string Type { get; set; }
+
+        [System.ComponentModel.DataAnnotations.MinLengthAttribute(1)]
+        [System.ComponentModel.DataAnnotations.MaxLengthAttribute(50)]
+        [System.ComponentModel.DataAnnotations.RequiredAttribute(AllowEmptyStrings=false)]
+        [System.Xml.Serialization.XmlAttributeAttribute("Typename")]
+        public string Typename { get; set; }
+
+        [System.ComponentModel.DataAnnotations.RequiredAttribute(AllowEmptyStrings=true)]
+        [System.Xml.Serialization.XmlAttributeAttribute("Created", DataType="dateTime")]
+        public System.DateTime Created { get; set; }
+
+        [System.ComponentModel.DataAnnotations.RequiredAttribute(AllowEmptyStrings=true)]
+        [System.Xml.Serialization.XmlAttributeAttribute("Qtyxml")]
+        public string Qtyxml { get; set; }
+
+        [System.ComponentModel.DataAnnotations.RequiredAttribute(AllowEmptyStrings=true)]
+        [System.Xml.Serialization.XmlAttributeAttribute("Xml_sequence")]
+        public string XmlSequence { get; set; }
+
+        [System.Xml.Serialization.XmlElementAttribute("Detail", Form=System.Xml.Schema.XmlSchemaForm.Unqualified)]
+        public System.Collections.Generic.List<ItemRequirementsDetail> Detail { get; } = new System.Collections.Generic.List<ItemRequirementsDetail>();
+    }
+
+    /// <summary>
+    /// One need of an item: quantity, order lines and orders of one order type.
+    /// </summary>
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute("NeedType", Namespace="")]
+    public partial class ItemRequirementNeed {
+
+        [System.Xml.Serialization.XmlAttributeAttribute("Ordertype")]
+        public string Ordertype { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute("QtyNeeded")]
+        public decimal QtyNeeded { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute("LinesNeeded")]
+        public decimal LinesNeeded { get; set; }
+
+        [System.Xml.Serialization.XmlAttributeAttribute("OrderNeeded")]
+        public decimal OrderNeeded { get; set; }
+    }
+
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute("DetailType", Namespace="")]
     public partial class ItemRequirementsDetail {

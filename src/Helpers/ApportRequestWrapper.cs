@@ -17,11 +17,11 @@ namespace ValsaTor.Helpers
 		{
 			if (isDevelopment)
 			{
-				this.Client = new HttpRequestWrapper("http://10.10.10.15:9071");
+				this.Client = new HttpRequestWrapper(System.Configuration.ConfigurationManager.AppSettings["Wms:Apport:Development:BaseUrl"]);
 			}
 			else
 			{
-				this.Client = new HttpRequestWrapper("http://10.10.10.40:9071");
+				this.Client = new HttpRequestWrapper(System.Configuration.ConfigurationManager.AppSettings["Wms:Apport:Production:BaseUrl"]);
 			}
 
 			// Declares JSON although the body sent is the XML telegram string as given.

@@ -1,5 +1,6 @@
 using ValsaTor.Wms;
 using System.ComponentModel.DataAnnotations;
+using System.Text;
 using System.Xml.Serialization;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
@@ -29,22 +30,23 @@ namespace ValsaTor.Wms_v2
 
             if (CurrentEnvironment == "Production")
             {
-                ApportBaseUrl = "http://10.10.10.40:9071";
+                ApportBaseUrl = configuration.GetValue<string>("Wms:Apport:Production:BaseUrl");
             }
             else
             {
-                ApportBaseUrl = "http://10.10.10.15:9071"; // default to test
+                ApportBaseUrl = configuration.GetValue<string>("Wms:Apport:Development:BaseUrl"); // default to test
             }
         }
 
         public static ApportService CreateForEnvironment(string environment)
         {
-            // The configuration built here is empty, so the lookup always yields null and the
-            // production URL is used whatever the environment name is.
-            return new ApportService(null, new ConfigurationBuilder().AddInMemoryCollection().Build(), environment)
+            // The configuration holds the app settings, so the environment's base URL is read
+            // there; an environment without one falls back to the production URL.
+            var configuration = new ConfigurationBuilder().AddInMemoryCollection(System.Configuration.ConfigurationManager.AppSettings.AllKeys.Select(key => new KeyValuePair<string, string>(key, System.Configuration.ConfigurationManager.AppSettings[key]))).Build();
+            return new ApportService(null, configuration, environment)
             {
                 CurrentEnvironment = environment,
-                ApportBaseUrl = new ConfigurationBuilder().AddInMemoryCollection().Build().GetValue<string>($"Wms:Apport:{environment}:BaseUrl") ?? "http://10.10.10.40:9071"
+                ApportBaseUrl = configuration.GetValue<string>($"Wms:Apport:{environment}:BaseUrl") ?? configuration.GetValue<string>("Wms:Apport:Production:BaseUrl")
             };
         }
 

@@ -80,7 +80,11 @@ namespace ValsaTor.Wms_v2
             try
             {
                 var messageHandler = new FromApportMessageHandler_V2();
-                var bcResponse = messageHandler.InitiateItemjournalBroker_V2(itemJournalLines);
+                var bcResponse = new List<RestfulResponse>();
+                foreach (var itemJournalLine in itemJournalLines)
+                {
+                    bcResponse.AddRange(messageHandler.InitiateItemjournalBroker_V2(itemJournalLine));
+                }
                 return bcResponse;
             }
             catch (Exception)

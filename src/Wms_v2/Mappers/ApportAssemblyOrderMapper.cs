@@ -44,7 +44,7 @@ namespace ValsaTor.Wms_v2.Mappers
             }
             else
             {
-                throw new InvalidCastException($"Could not parse date format in {nameof(BCAssemblyOrderMapper)}.ToApport, Order={InDocument.order}, DeliveryDate={InDocument.deliveryDate}");
+                throw new InvalidCastException($"Could not parse date format in {nameof(ApportAssemblyOrderMapper)}.ToApport, Order={InDocument.order}, DeliveryDate={InDocument.deliveryDate}");
             }
 
             apportProductionOrderHeader.Orderresp = InDocument.orderResp;
@@ -54,7 +54,7 @@ namespace ValsaTor.Wms_v2.Mappers
             // A null list fails in the foreach loop below.
             if (InDocument?.assemblyLines?.Count < 1) 
             {
-                throw new Exception($"Unknown error in {nameof(BCAssemblyOrderMapper)}.DoMapping, Order={InDocument.order}, There is no lines on this order");
+                throw new Exception($"Unknown error in {nameof(ApportAssemblyOrderMapper)}.DoMapping, Order={InDocument.order}, There is no lines on this order");
             }
 
 

@@ -20,9 +20,9 @@ namespace ValsaTor.Wms_v2.Mappers
         private const int DocumentType = 5;
         private const string DocumentTypename = "LossGain";
 
-        public static Wms.Models.BC.BCItemJournal FromApport(ValsaTor.Wms.FromApport.T5.LossGainPostingsHeader header)
+        public static List<Wms.Models.BC.BCItemJournal> FromApport(ValsaTor.Wms.FromApport.T5.LossGainPostingsHeader header)
         {
-            // A missing detail list gives null. An empty list makes First() throw.
+            // A missing detail list gives null.
             if (header.Detail == null) return null;
 
             var ItemJournalLines = new List<ValsaTor.Wms.Models.BC.BCItemJournal>() { };
@@ -51,8 +51,7 @@ namespace ValsaTor.Wms_v2.Mappers
 
 
             }
-            // Only the first mapped line is returned. The remaining lines are built but dropped.
-            return ItemJournalLines.First();
+            return ItemJournalLines;
         }
 
 

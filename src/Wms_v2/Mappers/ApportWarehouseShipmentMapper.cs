@@ -96,7 +96,7 @@ namespace ValsaTor.Wms_v2.Mappers
                 Email = GetEmail(warehouseShipment),
                 PhoneNo = warehouseShipment.salesEntityShipToPhoneNo ?? "",
 
-                Deliveryroute = warehouseShipment.countryCode ?? "",
+                Deliveryroute = segment,
 
                 DropPointName = warehouseShipment.salesEntityServicePointName ?? "",
                 DropPointAddress1 = warehouseShipment.salesEntityServicePointAddress ?? "",

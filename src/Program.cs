@@ -17,6 +17,7 @@ namespace ValsaTor
             ("bcsubscriptions HandleSubscriptions", a => Sync(() => new BCSubscriptionHandler().HandleSubscriptions())),
 
             // Wms_v2, Consignment, Lasernet, Shipping
+            ("apport TrySendApportMessage <message> <environment>", a => Sync(() => TrySendApportMessage(a[0], a[1]))),
 
             // Order, Payment
 
@@ -77,6 +78,20 @@ namespace ValsaTor
         {
             job();
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// A ToApport telegram file is read with the header class of its Type
+        /// (ValsaTor.Wms.ToApport.T&lt;Type&gt;); prints whether it was sent, else the reasons.
+        /// </summary>
+        private static void TrySendApportMessage(string message, string environment)
+        {
+            string xml = File.ReadAllText(message);
+            string type = System.Xml.Linq.XDocument.Parse(xml).Root.Attribute("Type")?.Value;
+            Type telegramType = typeof(Program).Assembly.GetTypes().Single(t => t.Namespace == "ValsaTor.Wms.ToApport.T" + type && t.IsDefined(typeof(System.Xml.Serialization.XmlRootAttribute), false));
+            object telegram = new System.Xml.Serialization.XmlSerializer(telegramType).Deserialize(new StringReader(xml));
+            bool sent = Wms_v2.ApportService.CreateForEnvironment(environment).TrySendApportMessage((dynamic)telegram, out List<string> responses);
+            Console.WriteLine(sent ? "Sent" : "Not sent: " + string.Join("; ", responses));
         }
     }
 }

@@ -3,6 +3,7 @@ using ValsaTor.Wms.Models.BC;
 using System;
 using System.Collections.Generic;
 using ValsaTor.Wms.Models.ApportMasterdata;
+using Detail = ValsaTor.Wms.Models.BC.Detail;
 
 namespace ValsaTor.Wms.Mappers
 {

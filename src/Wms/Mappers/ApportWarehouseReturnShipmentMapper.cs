@@ -1,7 +1,5 @@
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Helpers;
-using ValsaTor.Services;
-using ValsaTor.Utilities.CloudStorage;
 using ValsaTor.Wms.Models.Apport.ApportSalesReturnOrder;
 
 namespace ValsaTor.Wms.Mappers;

@@ -1,4 +1,5 @@
 using System.Configuration;
+using CCUtilities.Models.Eventing.Apport;
 using ValsaTor.Wms.ToApport.T42;
 using ValsaTor.Wms_v2;
 using ValsaTor.Wms_v2.Mappers;
@@ -52,20 +53,23 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// Every line of a loss and gain telegram becomes an item journal line, not only the first.
+        /// A received line booked to another warehouse (a deviation) is also booked on a normal
+        /// (CWH) line of its order item, which is added when the telegram has none.
         /// </summary>
         [Fact]
-        public void LossGainFromApport_MapsEveryLine()
+        public void GoodsReceptionFromApport_MirrorsADeviationOntoANormalLine()
         {
-            var header = new ValsaTor.Wms.FromApport.T5.LossGainPostingsHeader { Difftype = "2" };
-            header.Detail.Add(new ValsaTor.Wms.FromApport.T5.LossGainPostingsDetail { Material = "A1", Qtyconf = 3, WarehouseFrom = "CWH", WarehouseTo = "CWH" });
-            header.Detail.Add(new ValsaTor.Wms.FromApport.T5.LossGainPostingsDetail { Material = "B2", Qtyconf = -1.5m, WarehouseFrom = "CWH", WarehouseTo = "CWH" });
+            var header = new ValsaTor.Wms.FromApport.T3.GoodsReceptionInformationHeader { Order = "TO5001", Employee = "E1" };
+            header.Detail.Add(new ValsaTor.Wms.FromApport.T3.GoodsReceptionInformationDetail { Orderitem = "10000", Material = "1001", Qtyconf = 4, WarehouseTo = "CWH" });
+            header.Detail.Add(new ValsaTor.Wms.FromApport.T3.GoodsReceptionInformationDetail { Orderitem = "10000", Material = "1001", Qtyconf = 1, WarehouseTo = "Broken" });
+            header.Detail.Add(new ValsaTor.Wms.FromApport.T3.GoodsReceptionInformationDetail { Orderitem = "20000", Material = "1002", Qtyconf = 2, WarehouseTo = "Missing" });
 
-            var lines = ApportLossGainPostingMapper.FromApport(header);
+            var receipt = ApportPurchaseOrderMapper.FromApport(header, out bool containsDeviations);
 
-            Assert.Equal(new[] { "A1", "B2" }, lines.Select(l => l.itemNo));
-            Assert.Equal(new[] { 3, -1.5 }, lines.Select(l => l.quantity));
-            Assert.All(lines, l => Assert.Equal(2, l.diffType));
+            Assert.True(containsDeviations);
+            Assert.Equal("E1", receipt.warehouseEmployee);
+            Assert.Equal(new[] { ("1001", "CWH", 5.0), ("1001", "TO_BROKEN", 1.0), ("1002", "TO_MISSING", 2.0), ("1002", "CWH", 2.0) },
+                receipt.warehouseReceiptLinesTra.Select(l => (l.material, l.returnReasonCode, l.qtyReq)));
         }
 
         private static IEnumerable<string> TelegramBodies() =>

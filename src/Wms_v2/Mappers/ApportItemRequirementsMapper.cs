@@ -54,7 +54,7 @@ namespace ValsaTor.Wms_v2.Mappers
             // Fixed values describe a one-part message: quantity 1, sequence 1.
             apportItemRequirementsHeader.Qtyxml = "1";
             apportItemRequirementsHeader.XmlSequence = "1";
-            apportItemRequirementsHeader.Typename = "tem Requirements";
+            apportItemRequirementsHeader.Typename = "Item Requirements";
             
 
             foreach (DataRow dr in dt.Rows)

@@ -145,7 +145,7 @@ namespace ValsaTor.Payment
         /// </summary>
         public PaymentBrokerStatus GetPaymentInfo(string paymentProvider, string dataset,  string systemID, bool testmode, string ERPordernumber)
         {
-            PaymentBrokerStatus pbStatus = new PaymentBrokerStatus("GetTransactionInfo", (testmode ? "Test" : "Prod"), dataset);
+            PaymentBrokerStatus pbStatus = new PaymentBrokerStatus("GetPaymentInfo", (testmode ? "Test" : "Prod"), dataset);
             dBFacade = new Helpers.DBFacade(false);
 
             try
@@ -191,7 +191,6 @@ namespace ValsaTor.Payment
                 pbStatus = pProvider.RefundCaptureReservation(refundValue, transactionID, pbStatus);
                 pbStatus = pProvider.ProcessRefundPaymentResponse(pbStatus, systemID, dataset, testmode, ERPordernumber);
                 dBFacade.LogPaymentEntryRecord(pbStatus, systemID, paymentProvider, "", "");
-                dBFacade.LogPaymentEntryRecord(pbStatus, systemID, paymentProvider, "", "");
             }
             catch (Exception oEx)
             {
@@ -208,10 +207,10 @@ namespace ValsaTor.Payment
         /// </summary>
         public string SerializeToFile(AltaPayResponse res, string dataset, string transactionID, string fileExtension, bool testmode, string ERPordernumber = null)
         {
-            string folder = @"\\fileserver.example\shared\IT\_WorkingDirectory\Valitor-Test\";
+            string folder = System.Configuration.ConfigurationManager.AppSettings["ValitorTestDirectory"];
             if (!testmode)
             {
-                folder = @"\\fileserver.example\shared\IT\_WorkingDirectory\Valitor\";
+                folder = System.Configuration.ConfigurationManager.AppSettings["ValitorDirectory"];
             }
 
             // The default path is the dataset folder in upper case, with the file named after the

@@ -3,7 +3,6 @@ using ValsaTor.BC.Models.Responses;
 using ValsaTor.Handlers;
 using ValsaTor.Helpers;
 using ValsaTor.Wms;
-using ValsaTor.Wms.Factories;
 using ValsaTor.Wms_v2.Mappers;
 using CCUtilities.Models.Eventing.Apport;
 using System;
@@ -81,7 +80,11 @@ namespace ValsaTor.Wms_v2
             try
             {
                 var messageHandler = new FromApportMessageHandler_V2();
-                var bcResponse = messageHandler.InitiateItemjournalBroker_V2(itemJournalLines);
+                var bcResponse = new List<RestfulResponse>();
+                foreach (var itemJournalLine in itemJournalLines)
+                {
+                    bcResponse.AddRange(messageHandler.InitiateItemjournalBroker_V2(itemJournalLine));
+                }
                 return bcResponse;
             }
             catch (Exception)

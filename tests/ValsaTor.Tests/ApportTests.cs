@@ -1,4 +1,3 @@
-using System.Configuration;
 using CCUtilities.Models.Eventing.Apport;
 using CCUtilities.Models.ApportPrio;
 using CCUtilities.RulesEngine;
@@ -12,20 +11,6 @@ namespace ValsaTor.Tests
 {
     public class ApportTests
     {
-        /// <summary>
-        /// The Apport base URLs of the app settings point at this run's stand-in.
-        /// </summary>
-        static ApportTests()
-        {
-            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            foreach (string environment in new[] { "Development", "Production" })
-            {
-                config.AppSettings.Settings[$"Wms:Apport:{environment}:BaseUrl"].Value = TestEnvironment.StandInUrl + "/apport";
-            }
-            config.Save();
-            ConfigurationManager.RefreshSection("appSettings");
-        }
-
         private static CancellationRequestHeader Cancellation(string order, string picknote) =>
             new CancellationRequestHeader { Type = "42", Typename = "Ordreannullering", Created = DateTime.Now, Order = order, Picknote = picknote };
 

@@ -1,12 +1,14 @@
+using System.Configuration;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 
 namespace ValsaTor.Tests
 {
     /// <summary>
     /// Starts one stand-in server for the whole test run on a free port, before any test runs, and
-    /// points the program's secrets at it (a copy of the repository's secrets.json with its
-    /// 127.0.0.1:5080 addresses replaced).
+    /// points the program's secrets and app settings at it (their 127.0.0.1:5080 addresses
+    /// replaced).
     /// </summary>
     internal static class TestEnvironment
     {
@@ -25,6 +27,15 @@ namespace ValsaTor.Tests
             string file = Path.Combine(Path.GetTempPath(), $"valsator-test-secrets-{Environment.ProcessId}.json");
             File.WriteAllText(file, secrets.Replace("http://127.0.0.1:5080", StandInUrl));
             Environment.SetEnvironmentVariable("VAULT_SECRETS_FILE", file);
+
+            var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            foreach (KeyValueConfigurationElement setting in config.AppSettings.Settings)
+            {
+                // The saved file keeps an earlier run's port, so any local port is replaced.
+                setting.Value = Regex.Replace(setting.Value, @"http://127\.0\.0\.1:\d+", StandInUrl);
+            }
+            config.Save();
+            ConfigurationManager.RefreshSection("appSettings");
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using LanriNia.Logging;
 using LanriNia.Helpers;
 using System.Data.SqlClient;
 

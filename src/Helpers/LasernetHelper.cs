@@ -36,12 +36,13 @@ namespace ValsaTor.Helpers
 
                 if (testprint) 
                 {
-                    path = @"\\fileserver.example\shared\\IT\_WorkingDirectory\Consignor\Apport\TestLabelBroker\Temp\" + filename + ".xml";
+                    path = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["LasernetTestLabelFolder"], filename + ".xml");
                 }
                 else
                 {
-                    path = @"\\labelserver.example\Incoming\XMLInput\TEST\" + filename + ".xml";
+                    path = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["LasernetLabelFolder"], filename + ".xml");
                 }
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
 
 
                 using (XmlWriter writer = XmlWriter.Create(path))

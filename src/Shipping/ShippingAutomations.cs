@@ -3,7 +3,6 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.Net.Mail;
-using ValsaTor.Inriver;
 using ValsaTor.Helpers;
 using CCUtilities.Helpers;
 using Npgsql;

@@ -344,7 +344,7 @@ namespace ValsaTor.Shipping
         /// receive time. It matches rows on SalesEntityOrderNo, so every row for that order is
         /// updated.
         /// </summary>
-        public void AddT4ToLasernetDocument(string orderNumber, ValsaTor.Wms.Models.SalesOrderConfirmed.Header apportTelegram)
+        public void AddT4ToLasernetDocument(string orderNumber, ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader apportTelegram)
         {
             string apportTelegramJson = JsonConvert.SerializeObject(apportTelegram);
             apportTelegramJson = ValsaTor.Helpers.HelperFunctions.SafeSqlString(apportTelegramJson);

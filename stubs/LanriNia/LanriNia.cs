@@ -1,5 +1,5 @@
 // Stand-in for the LanriNia helper library (the newer name of the company helper library): its
-// SqlHelper, ConnectionManager and HttpRequestWrapper hand on to the CCUtilities stand-ins.
+// SqlHelper, PrinterHelper, ConnectionManager and HttpRequestWrapper hand on to the CCUtilities stand-ins.
 using System.Data;
 using System.Data.SqlClient;
 
@@ -20,6 +20,14 @@ namespace LanriNia.Helpers
         public static object ExecuteScalarMsSql(string sql, SqlConnection connection, List<SqlParameter> parameters = null)
         {
             return CCUtilities.Helpers.SqlHelper.ExecuteScalarMsSql(sql, connection, parameters);
+        }
+    }
+
+    public static class PrinterHelper
+    {
+        public static DataTable GetCCPrinters(string column, string value)
+        {
+            return CCUtilities.Helpers.PrinterHelper.GetCCPrinters(column, value);
         }
     }
 

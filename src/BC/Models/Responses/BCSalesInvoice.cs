@@ -30,6 +30,7 @@ namespace ValsaTor.BC.Models.Responses
         public string description { get; set; }
         public double quantity { get; set; }
         public double unitPrice { get; set; }
+        public double totalTaxAmount { get; set; }
     }
 
     /// <summary>

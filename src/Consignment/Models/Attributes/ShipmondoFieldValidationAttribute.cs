@@ -14,12 +14,12 @@ namespace ValsaTor.Consignment.Models.Attributes
         /// ValueType defaults to String and AlwaysRequired defaults to false, so a bare use only
         /// needs a field name and a message.
         /// </summary>
-        public ShipmondoFieldValidationAttribute(string fieldName, string validationErrorMessage, ShipmondoFieldValidationAttributeValueType valueType = ShipmondoFieldValidationAttributeValueType.String, bool alwaysRequired = false)
+        public ShipmondoFieldValidationAttribute(string FieldName, string ErrorMessage, ShipmondoFieldValidationAttributeValueType ValueField = ShipmondoFieldValidationAttributeValueType.String, bool required = false)
         {
-            this.FieldName = fieldName;
-            this.ValidationErrorMessage = validationErrorMessage;
-            this.ValueType = valueType;
-            this.AlwaysRequired = alwaysRequired;
+            this.FieldName = FieldName;
+            this.ValidationErrorMessage = ErrorMessage;
+            this.ValueType = ValueField;
+            this.AlwaysRequired = required;
         }
 
         public string FieldName { get; set; }

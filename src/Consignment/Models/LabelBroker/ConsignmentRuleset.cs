@@ -1,5 +1,6 @@
 using ValsaTor.Consignment.Models.LabelBroker.Enums;
 using Marten.Schema;
+using JasperFx;
 using System.Text.Json.Serialization;
 
 namespace ValsaTor.Consignment.Models.LabelBroker

@@ -1,4 +1,21 @@
+using System.Globalization;
+using System.Xml.Serialization;
+using CsvHelper;
+using CsvHelper.Configuration;
+using LanriNia.Services;
+using Marten;
+using Newtonsoft.Json;
 using ValsaTor.BC;
+using ValsaTor.BC.Models.Responses;
+using ValsaTor.Consignment;
+using ValsaTor.Consignment.Models;
+using ValsaTor.Consignment.Models.Enums;
+using ValsaTor.Consignment.Models.Shipmondo;
+using ValsaTor.Consignment.Providers;
+using ValsaTor.Consignment.Providors;
+using ValsaTor.Lasernet;
+using ValsaTor.Shipping;
+using ValsaTor.Wms.FromApport.T48;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -17,6 +34,27 @@ namespace ValsaTor
             ("bcsubscriptions HandleSubscriptions", a => Sync(() => new BCSubscriptionHandler().HandleSubscriptions())),
 
             // Wms_v2, Consignment, Lasernet, Shipping
+            ("consignment ImportConsignorCarrierSetup <isDevelopment>", a => new ConsignmentBroker(bool.Parse(a[0])).ImportConsignorCarrierSetup()),
+            ("consignment TryImportCarrierSetup", a => new ConsignmentBroker(false).TryImportCarrierSetup()),
+            ("consignment TryProcessCsvData <csvData> <clientstate>", a => Sync(() => TryProcessCsvData(a[0], a[1]))),
+            ("consignment ProcessConsignment <csvData> <boxNumberShippedHeader> <warehouseShipment> <consignmentProviderData>", a => ProcessConsignment(a)),
+            ("consignment PrintLabel <shipment> <settings> <ordernumber> <boxId> <shipmentType> <createdBy>", a => Sync(() => Console.WriteLine(new ShipmondoConsignmentProvider(new MemoryCacheService()).PrintLabel(Json<Shipment>(a[0]), Json<ShipmondoShipmentSettings>(a[1]), a[2], a[3], Enum.Parse<ShipmentType>(a[4]), a[5])))),
+            ("consignment CreateConsolidation <shipment> <settings>", a => Sync(() => Console.WriteLine(new ShipmondoConsignmentProvider(new MemoryCacheService()).CreateConsolidation(Json<Shipment>(a[0]), Json<ShipmondoShipmentSettings>(a[1]))))),
+            ("consignment ReprintLabel <shipmondoShipmentId> <printerName>", a => Sync(() => Console.WriteLine(new ShipmondoConsignmentProvider(new MemoryCacheService()).ReprintLabel(int.Parse(a[0]), a[1])))),
+            ("consignment RetrieveLabel <shipmondoShipmentId>", a => Sync(() => Console.WriteLine(Convert.ToBase64String(new ShipmondoConsignmentProvider(new MemoryCacheService()).RetrieveLabel(int.Parse(a[0])))))),
+            ("consignment CreateConsolidationShipment <consolidationShipment> <isDevelopment>", async a => Console.WriteLine(await new ConsolidationHandler(bool.Parse(a[1])).CreateConsolidationShipment(Json<ConsolidationShipment>(a[0])))),
+            ("lasernet RetrieveTranslations [<clientstate>]", a => new LasernetBroker().RetrieveTranslations(a.Length > 0 ? a[0] : "")),
+            ("shipping la-lts-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("la-lts-waybill", a[0], a[1], "", ""))),
+            ("shipping ccno-lts-waybill <parameter>", a => Sync(() => new ShippingBroker().RunCycle("ccno-lts-waybill", a[0], "", "", ""))),
+            ("shipping ccuk-lts-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("ccuk-lts-waybill", a[0], a[1], "", ""))),
+            ("shipping ccuk-excel-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("ccuk-excel-waybill", a[0], a[1], "", ""))),
+            ("shipping ccno-excel-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("ccno-excel-waybill", a[0], a[1], "", ""))),
+            ("shipping la-excel-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("la-excel-waybill", a[0], a[1], "", ""))),
+            ("shipping la-lts-orders <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("la-lts-orders", a[0], a[1], "", ""))),
+            ("shipping ccno-lts-orders <parameter> <transporter> <invoiceoption> <colli>", a => Sync(() => new ShippingBroker().RunCycle("ccno-lts-orders", a[0], a[1], a[2], a[3]))),
+            ("shipping ccuk-lts-orders <parameter> <transporter> <invoiceoption> <colli>", a => Sync(() => new ShippingBroker().RunCycle("ccuk-lts-orders", a[0], a[1], a[2], a[3]))),
+            ("shipping ccdk-lts-orders <parameter> <transporter> <invoiceoption> <colli>", a => Sync(() => new ShippingBroker().RunCycle("ccdk-lts-orders", a[0], a[1], a[2], a[3]))),
+            ("shipping CheckForReadyOutDocuments", a => Sync(() => new ShippingBroker().CheckForReadyOutDocuments())),
 
             // Order, Payment
 
@@ -71,6 +109,48 @@ namespace ValsaTor
             int required = words.Skip(2).Count(w => w.StartsWith('<'));
             int all = words.Length - 2;
             return words[0] == args[0] && words[1] == args[1] && args.Length - 2 >= required && args.Length - 2 <= all;
+        }
+
+        // Wms_v2, Consignment, Lasernet, Shipping
+        private static T Json<T>(string path)
+        {
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
+        }
+
+        /// <summary>
+        /// The first row of a warehouse label CSV file (no header, columns by position).
+        /// </summary>
+        private static CsvData ReadCsvData(string path)
+        {
+            using var csv = new CsvReader(new StreamReader(path), new CsvConfiguration(CultureInfo.InvariantCulture) { HasHeaderRecord = false, DetectDelimiter = true });
+            CsvData csvData = csv.GetRecords<CsvData>().First();
+            csvData.FileInfo = new FileInfo(path);
+            return csvData;
+        }
+
+        private static void TryProcessCsvData(string csvDataPath, string clientstate)
+        {
+            using var session = DocumentStore.For(VaultConnector.SecretsConnector.GetSecretValue("LabelBroker-DB-ConnectionString")).LightweightSession();
+            new RulesetHandler(clientstate, session).TryProcessCsvData(ReadCsvData(csvDataPath), out CsvData replacedCsvData);
+            Console.WriteLine(JsonConvert.SerializeObject(replacedCsvData, Formatting.Indented));
+        }
+
+        /// <summary>
+        /// The provider named in the consignment provider data does the work.
+        /// </summary>
+        private static Task ProcessConsignment(string[] a)
+        {
+            var providerData = Json<ConsignmentProviderData>(a[3]);
+            IConsignmentProvider provider = providerData.Provider switch
+            {
+                ConsignmentProvider.Shipmondo => new ShipmondoConsignmentProvider(new MemoryCacheService()).EnableCaching(),
+                ConsignmentProvider.Lasernet => new LasernetConsignmentProvider(),
+                ConsignmentProvider.Consignor => new ConsignorConsignmentProvider(false),
+                _ => throw new NotSupportedException($"No consignment provider for {providerData.Provider}"),
+            };
+            using var boxReader = new StreamReader(a[1]);
+            var boxNumberShippedHeader = (BoxNumberShippedHeader)new XmlSerializer(typeof(BoxNumberShippedHeader)).Deserialize(boxReader);
+            return provider.ProcessConsignment(ReadCsvData(a[0]), boxNumberShippedHeader, Json<BCWarehouseShipment>(a[2]), providerData);
         }
 
         private static Task Sync(Action job)

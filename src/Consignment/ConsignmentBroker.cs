@@ -568,7 +568,7 @@ namespace ValsaTor.Consignment
         /// carrier yields one product row plus its service, field, parcel field and package rows.
         /// If the report cannot be fetched, the process exits with code 1.
         /// </summary>
-        public async void TryImportCarrierSetup()
+        public async Task TryImportCarrierSetup()
         {
             ShipmondoRequestWrapper requestWrapper = new ShipmondoRequestWrapper();
 
@@ -581,8 +581,9 @@ namespace ValsaTor.Consignment
                         foreach(ShipmondoCarrierSetupInformation.ShipmondoCarrierSetupCountryCombination countryCombination in product.CountryCombinations)
                         {
                             // The insert methods contain no await, so each call runs to completion
-                            // on this thread before the next combination starts.
-                            InsertCarrierProductEntryShipmondo(carrierSetup.Code, carrierSetup.Name, product.Code, product.Name, product.ServicePointProduct, countryCombination);
+                            // on this thread before the next combination starts; a failed insert
+                            // ends the import.
+                            await InsertCarrierProductEntryShipmondo(carrierSetup.Code, carrierSetup.Name, product.Code, product.Name, product.ServicePointProduct, countryCombination);
                         }
                     }
                 }

@@ -22,7 +22,7 @@ namespace ValsaTor.Consignment
         /// </summary>
         public ConsignorAPIRequestWrapper(bool isDevelopment)
         {
-            string apiUrl = "https://shipserver.example/ShipServer/";
+            string apiUrl = SecretsConnector.GetSecretValue("nShift-Consignor-BaseUrl");
             string apiUsername = SecretsConnector.GetSecretValue("nShift-Consignor-ApiUsername");
             string apiPassword = SecretsConnector.GetSecretValue("nShift-Consignor-ApiPassword");
             
@@ -34,7 +34,7 @@ namespace ValsaTor.Consignment
 
             if (isDevelopment)
             {
-                apiUrl = "https://shipserver.example/ShipServer/";
+                apiUrl = SecretsConnector.GetSecretValue("nShift-Consignor-BaseUrl");
                 apiUsername = SecretsConnector.GetSecretValue("nShift-Consignor-ApiUsername");
                 apiPassword = SecretsConnector.GetSecretValue("nShift-Consignor-ApiPassword");
                 // Basic auth token is base64 of "username:password" in UTF-8, e.g. "u:p" becomes

@@ -8,6 +8,7 @@ namespace ValsaTor.Consignment
         /// <summary>
         /// For new consolidations; IDs stay null until inserted.
         /// </summary>
+        [Newtonsoft.Json.JsonConstructor]
         public Consolidation(string reference, List<ConsolidationBox> boxes)
         {
             Reference = reference;

@@ -8,6 +8,7 @@ namespace ValsaTor.Consignment
         /// <summary>
         /// For new boxes; ID and parent ID remain null until stored.
         /// </summary>
+        [Newtonsoft.Json.JsonConstructor]
         public ConsolidationBox(string boxNumber, List<ConsolidationBoxDetail> details, List<ConsolidationBoxOrdernumber> ordernumbers)
         {
             BoxNumber = boxNumber;

@@ -8,6 +8,7 @@ namespace ValsaTor.Consignment
         /// <summary>
         /// For new lines; ID and box ID default to 0 rather than null, so 0 means unsaved.
         /// </summary>
+        [Newtonsoft.Json.JsonConstructor]
         public ConsolidationBoxDetail(string itemnumber, string description, decimal quantity, decimal weight)
         {
             Itemnumber = itemnumber;

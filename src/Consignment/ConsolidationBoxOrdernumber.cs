@@ -5,6 +5,7 @@ namespace ValsaTor.Consignment
     /// </summary>
     public class ConsolidationBoxOrdernumber
     {
+        [Newtonsoft.Json.JsonConstructor]
         public ConsolidationBoxOrdernumber(string ordernumber)
         {
             Ordernumber = ordernumber;

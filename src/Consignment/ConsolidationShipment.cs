@@ -9,6 +9,7 @@ namespace ValsaTor.Consignment
         /// For new shipments: ID and carrier fields stay null until the record is stored and
         /// booked.
         /// </summary>
+        [Newtonsoft.Json.JsonConstructor]
         public ConsolidationShipment(string reference, List<Consolidation> consolidations)
         {
             Reference = reference;

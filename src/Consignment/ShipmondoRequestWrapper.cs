@@ -22,7 +22,7 @@ namespace ValsaTor.Consignment
 
         public ShipmondoRequestWrapper()
 		{
-            RequestWrapper = new HttpRequestWrapper("https://app.shipmondo.com/api/public/v3/");
+            RequestWrapper = new HttpRequestWrapper(VaultConnector.SecretsConnector.GetSecretValue("Shipmondo-BaseUrl"));
 		}
 
         public Shipment CreateShipment(Shipment shipment)

@@ -441,10 +441,10 @@ namespace ValsaTor.Shipping
             // Any client state not starting with "production" (case-insensitive) writes to the
             // TEST folder. The file name uses the bare order number, because the external number
             // is appended only after this point.
-            string folder = @"\\docserver.example\Incoming\InputTrack&Trace\PROD";
+            string folder = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["TrackAndTraceFolder"], "PROD");
             if (!currentClientState.ToLower().StartsWith("production"))
             {
-                folder = @"\\docserver.example\Incoming\InputTrack&Trace\TEST";
+                folder = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["TrackAndTraceFolder"], "TEST");
             }
             string strPathAndFileNameCombined = System.IO.Path.Combine(folder, "Laser-mailTandT-" + currentClientState + "-" + orderNumber + ".xml");
 
@@ -577,7 +577,7 @@ namespace ValsaTor.Shipping
                 {
                     continue;
                 }
-                string imageurl = @"\\fileserver.example\shared\Pictures\Products\Products280x280px\" + itemnumber + "_1.jpg";
+                string imageurl = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["ProductImageFolder"], itemnumber + "_1.jpg");
                 if (System.IO.File.Exists(imageurl))
                 {
                     // Read the file and convert it to a Base64 string
@@ -663,7 +663,7 @@ namespace ValsaTor.Shipping
 
                 // A second copy goes to the parent input folder. CreateNew there throws if a file
                 // of that name was left by an earlier run.
-                using (FileStream fs = new FileStream(Path.Combine(@"\\docserver.example\Incoming\InputTrack&Trace", Path.GetFileName(strPathAndFileNameCombined)),
+                using (FileStream fs = new FileStream(Path.Combine(System.Configuration.ConfigurationManager.AppSettings["TrackAndTraceFolder"], Path.GetFileName(strPathAndFileNameCombined)),
                    FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None))
                 using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
                 {

@@ -47,7 +47,7 @@ namespace ValsaTor.Consignment
             // Only active rulesets for this client state are loaded, once per handler, and they
             // run in ascending SequenceNumber order; later rulesets see the values earlier ones
             // wrote.
-            Rulesets = Session.Query<ConsignmentRuleset>().Where(x => x.ClientState == Clientstate && x.Active == true).OrderBy(x => x.SequenceNumber).ToList();
+            Rulesets = Session.Query<ConsignmentRuleset>().Where(x => x.ClientState == Clientstate && x.Active == true).OrderBy(x => x.SequenceNumber).ToListAsync().GetAwaiter().GetResult().ToList();
             csvDataProperties = typeof(CsvData).GetProperties().ToList();
             warehouseShipmentProperties = typeof(BCWarehouseShipment).GetProperties().ToList();
             ComplicatedActions = new Dictionary<string, Func<string, string>>();

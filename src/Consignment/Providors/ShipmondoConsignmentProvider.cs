@@ -311,10 +311,9 @@ namespace ValsaTor.Consignment.Providors
                 {
                     ShipmentParcel parcel = new ShipmentParcel();
 
-                    // Every '.' is stripped and the rest is read as an integer, so "1.250" becomes
-                    // 1250 and "2.5" becomes 25. The count of decimals in the CSV weight therefore
-                    // sets the scale of parcel.weight.
-                    int weightInt = Convert.ToInt32(csvData.Weight.Replace(".", ""));
+                    // The CSV weight is in kilograms (as stored with the shipment) and the parcel
+                    // weight in grams, so "1.250" and "1.25" both become 1250.
+                    int weightInt = (int)Math.Round(decimal.Parse(csvData.Weight, CultureInfo.InvariantCulture) * 1000);
 
                     parcel.quantity = 1;
                     parcel.weight = weightInt;

@@ -57,9 +57,12 @@ namespace ValsaTor.Consignment
 
                         foreach (var boxDetail in box.Details)
                         {
-                            // Detail lines are written against the consolidation's ID, not the box
-                            // ID returned above, and box weight is not passed.
-                            await InsertConsolidationDetailRecord(consolidationsId.Value, boxDetail.Itemnumber, boxDetail.Description, boxDetail.Quantity);
+                            await InsertConsolidationBoxDetailRecord(consolidationBox_ID, boxDetail.Itemnumber, boxDetail.Description, boxDetail.Quantity, boxDetail.Weight);
+                        }
+
+                        foreach (var boxOrdernumber in box.Ordernumbers)
+                        {
+                            await InsertConsolidationBoxOrdernumberRecord(consolidationBox_ID, boxOrdernumber.Ordernumber);
                         }
                     }
                 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using ValsaTor.Wms.Models.SalesOrderConfirmed;
 using ValsaTor.Shipping.Models;
 
 
@@ -10,14 +9,14 @@ namespace ValsaTor.Shipping.Mappers
 {
     public class BizBrainsDesadvMapper
     {
-        ValsaTor.Wms.Models.SalesOrderConfirmed.Header InDocument;
+        ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader InDocument;
         public BizBrainsDesadvMapper(StreamReader xmlStream)
         {
-            var serializer = new XmlSerializer(typeof(ValsaTor.Wms.Models.SalesOrderConfirmed.Header));
+            var serializer = new XmlSerializer(typeof(ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader));
 
             // Deserializing in the constructor means malformed XML throws here, before DoMapping
             // can run.
-            InDocument = (ValsaTor.Wms.Models.SalesOrderConfirmed.Header)serializer.Deserialize(xmlStream);
+            InDocument = (ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader)serializer.Deserialize(xmlStream);
 
         }
         public BizBrainsDesAdv DoMapping()

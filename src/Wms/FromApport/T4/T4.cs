@@ -90,6 +90,10 @@ public partial class SalesOrderInformationHeader
     public string? Order {get; set;}
 
     /// <remarks/>
+    [XmlAttribute("Client")]
+    public string? Client {get; set;}
+
+    /// <remarks/>
     [MaxLength(20)]
     [Required(AllowEmptyStrings = true)]
     [XmlAttribute("Picknote")]

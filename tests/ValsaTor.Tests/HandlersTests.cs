@@ -1,5 +1,6 @@
 using System.Net.Http.Json;
 using ValsaTor.BC;
+using ValsaTor.Helpers;
 using ValsaTor.Handlers;
 using Xunit;
 
@@ -99,14 +100,82 @@ namespace ValsaTor.Tests
             Assert.Equal(("PART-1", "10000", "2.5"), ((string)detail.Attribute("Material"), (string)detail.Attribute("Orderitem"), (string)detail.Attribute("Qtyreq")));
         }
 
+
         /// <summary>
-        /// FA-3 has no step before the database: it starts with the list of shipped orders the web
-        /// shop was not told about, so it ends at the Datahub connection.
+        /// FBC-1 hands each value of a webhook file to the handler its resource names: posted
+        /// sales invoices, sales orders and items.
         /// </summary>
         [Fact]
-        public void UpdateMagento_StartsAtTheDatahubConnection()
+        public void WebhookValues_GoToTheHandlerTheirResourceNames()
         {
-            Assert.ThrowsAny<Npgsql.NpgsqlException>(() => new FromApportMessageHandler("").UpdateMagento());
+            var message = Newtonsoft.Json.JsonConvert.DeserializeObject<BC.Models.Responses.BcWebhookMessage>(@"{""value"":[
+                {""clientState"":""ProductionDKSales-dksales"",""changeType"":""created"",""resource"":""api/pritelin/sales/v1.0/companies(c1)/postedSalesInvoices(i1)""},
+                {""clientState"":""ProductionDKSales-dksales"",""changeType"":""created"",""resource"":""api/v2.0/companies(c1)/salesOrders(s1)""},
+                {""clientState"":""ProductionCCGroup-CCHQ"",""changeType"":""updated"",""resource"":""api/pritelin/pim/v1.0/companies(c1)/pimItems(p1)""}]}");
+
+            Assert.Equal(new[] { Helpers.BcMessageType.PostedSalesInvoice, Helpers.BcMessageType.SalesOrder, Helpers.BcMessageType.Item },
+                message.value.Select(v => Helpers.BcHelper.GetEnityTypeFromResource(v.resource)));
+        }
+
+        /// <summary>
+        /// FBC-2 flags a changed item in the Datahub by the ERP id that its webhook resource carries.
+        /// </summary>
+        [Fact]
+        public void ItemWebhook_GivesTheErpIdOfTheChangedItem()
+        {
+            Assert.Equal("5a1f0c2a-0000-4000-8000-000000000001",
+                Helpers.BcHelper.SafeExtractBcID("api/pritelin/pim/v1.0/companies(3e3c3913-3d3f-ed11-97e8-000d3ab78230)/pimItems(5A1F0C2A-0000-4000-8000-000000000001)"));
+        }
+
+        /// <summary>
+        /// FBC-4 captures no payment for invoices paid by a method without a card transaction:
+        /// their transaction id becomes empty; a card transaction id stays.
+        /// </summary>
+        [Fact]
+        public void PostedInvoicePayment_HasNoTransactionToCaptureForNonCardMethods()
+        {
+            var clean = typeof(FromBCMessageHandler).GetMethod("CleanTransactionId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var handler = new FromBCMessageHandler();
+
+            Assert.Equal(new[] { "", "", "", "", "", "TX-77", null },
+                new[] { "checkmo", "EanPayment", "banktransfer", "cashondelivery", "free", "TX-77", null }.Select(id => (string)clean.Invoke(handler, new object[] { id })));
+        }
+
+        /// <summary>
+        /// FB2-1 sends the mapped telegram to the Apport interface; here an order cancellation (T42).
+        /// </summary>
+        [Fact]
+        public async Task SendToApportV2_PostsTheCancellationTelegramToApport()
+        {
+            var handler = new FromBCMessageHandler_V2();
+            typeof(FromBCMessageHandler_V2).GetField("RequestWrapper", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(handler, new ApportRequestWrapper(false));
+            string order = "C" + Guid.NewGuid().ToString("N").Substring(0, 10);
+
+            var (sent, message) = await handler.SendToApportV2(Wms_v2.Mappers.ApportCancelOrderMapper.ToApport(order, "PN-FB21"));
+
+            Assert.True(sent, message);
+            var telegrams = Newtonsoft.Json.Linq.JArray.Parse(await TestEnvironment.StandIn.GetStringAsync("/_standin/telegrams"));
+            Assert.Contains(telegrams, t => ((string)t["body"]).Contains($"Order=\"{order}\"") && ((string)t["body"]).Contains("Type=\"42\""));
+        }
+
+        public static TheoryData<string, Action> JobsThatStartAtTheDatabase => new TheoryData<string, Action>
+        {
+            { "FA-3", () => new FromApportMessageHandler("").UpdateMagento() },
+            { "FBC-5", () => new FromBCMessageHandler().UpdateDeltaItemsToDatahub() },
+            { "FBC-7", () => new FromBCMessageHandler().AdhocPostPayments() },
+            { "DH-1", () => new FromDatahubMessageHandler().DoForecastSync().GetAwaiter().GetResult() },
+        };
+
+        /// <summary>
+        /// These jobs read their work from the Datahub before anything else, so without SQL Server
+        /// they end at its connection (and the forecast job now lets its caller see that).
+        /// </summary>
+        [Theory]
+        [MemberData(nameof(JobsThatStartAtTheDatabase))]
+        public void Job_StartsAtTheDatahubConnection(string job, Action run)
+        {
+            Assert.ThrowsAny<Npgsql.NpgsqlException>(run);
         }
     }
 }

@@ -163,19 +163,21 @@ namespace ValsaTor.Tests
         {
             { "FA-3", () => new FromApportMessageHandler("").UpdateMagento() },
             { "FBC-5", () => new FromBCMessageHandler().UpdateDeltaItemsToDatahub() },
+            { "FBC-6", () => new FromBCMessageHandler("Production-HQ", "bcApportRequests").FindMissingWhsdocs() },
             { "FBC-7", () => new FromBCMessageHandler().AdhocPostPayments() },
             { "DH-1", () => new FromDatahubMessageHandler().DoForecastSync().GetAwaiter().GetResult() },
         };
 
         /// <summary>
-        /// These jobs read their work from the Datahub before anything else, so without SQL Server
-        /// they end at its connection (and the forecast job now lets its caller see that).
+        /// These jobs read their work (or, FBC-6, their priority rules) from the Datahub before
+        /// anything else, so without SQL Server they end at its connection (and the forecast job
+        /// now lets its caller see that).
         /// </summary>
         [Theory]
         [MemberData(nameof(JobsThatStartAtTheDatabase))]
         public void Job_StartsAtTheDatahubConnection(string job, Action run)
         {
-            Assert.ThrowsAny<Npgsql.NpgsqlException>(run);
+            Assert.ThrowsAny<System.Data.Common.DbException>(run);
         }
     }
 }

@@ -1,4 +1,8 @@
+using ValsaTor.AGR;
+using ValsaTor.AzureAI.datastorage;
 using ValsaTor.BC;
+using ValsaTor.Common;
+using ValsaTor.Masterdata.PriceLists;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -21,6 +25,16 @@ namespace ValsaTor
             // Order, Payment
 
             // Masterdata, Catalogues, POS, Images, AGR, AzureAI, Inventory
+            ("pricelists SyncronizePricelistsFromBC <fullload> <clientState>", a => Sync(() => new PriceListsFromBC(a[1]).SyncronizePricelistsFromBC(bool.Parse(a[0])))),
+            ("pricelists GetCustomerPricelistLines", a => Sync(() => new PriceListsFromBC(StaticVariables.CurrentHqClientState).GetCustomerPricelistLines())),
+            ("pricelists GenerateEduCatalogues", a => Sync(() => new PriceListsFromBC(StaticVariables.CurrentHqClientState).GenerateEduCatalogues())),
+            ("pricelists GetEduCatalogues <clientState>", a => Sync(() => new PriceListsFromBC(a[0]).GetEduCatalogues())),
+            ("customers SyncAllCustomers", a => Sync(() => new CustomersFromBC("", "").SyncAllCustomers())),
+            ("customers SyncAllCustomers <usertype> <clientState>", a => Sync(() => new CustomersFromBC("", "").SyncAllCustomers(a[0], a[1]))),
+            ("customers RunCustomerCleanup", a => Sync(() => new CustomersFromBC("", "").RunCustomerCleanup())),
+            ("customers GetMagentoLoginsPerCustomer <website>", a => Sync(() => new CustomersFromBC("", "").GetMagentoLoginsPerCustomer(a[0]))),
+            ("agr CheckAgrDwhUpdated", a => Sync(() => new AgrHandler().CheckAgrDwhUpdated())),
+            ("azureai ConnectAsync", a => new FeedAzureDatastorage().ConnectAsync(default)),
 
             // ShoppingFeed, EffectConnect, Bynder, Eventing
         };

@@ -7,7 +7,7 @@ namespace ValsaTor.AzureAI.datastorage
     public sealed class FeedAzureDatastorage
     {
         private const string TableName = "ordermappinglog";
-        private const string StorageConnectionString = "DefaultEndpointsProtocol=https;AccountName=<storage-account-name>;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net";
+        private static readonly string StorageConnectionString = VaultConnector.SecretsConnector.GetSecretValue("AzureAI-Storage-ConnectionString");
         private readonly DataTable _orderMappings;
 
         /// <summary>

@@ -8,20 +8,14 @@ using ValsaTor.Catalogues.Mappers;
 using ValsaTor.Catalogues.Models;
 using ValsaTor.Common;
 using ValsaTor.Common.Models;
-using ValsaTor.Constants;
 using ValsaTor.Helpers;
-using ValsaTor.Newsletters.Handlers;
-using ValsaTor.Tools;
-using ValsaTor.Tools.Logging;
 using Microsoft.ApplicationInsights.Extensibility.Implementation;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
 using RestSharp;
 using Serilog;
 using Serilog.Events;
-using static ValsaTor.Common.Models.VaultClientstateSettings;
 using static System.Formats.Asn1.AsnWriter;
-using Constants = ValsaTor.Catalogues.Mappers.Constants;
 using Environment = System.Environment;
 
 namespace ValsaTor.Catalogues

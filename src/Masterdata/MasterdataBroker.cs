@@ -18,8 +18,6 @@ using ValsaTor.Masterdata.Apport;
 using ValsaTor.Masterdata.FactoryClasses;
 using ValsaTor.Masterdata.InRiver;
 using ValsaTor.Masterdata.Models.Magento;
-using ValsaTor.ProductImages;
-using ValsaTor.Shopify.Models.Temp;
 using ValsaTor.Wms.Models.BC;
 using Newtonsoft.Json;
 using inRiver.Remoting.Objects;
@@ -614,7 +612,7 @@ namespace ValsaTor.Masterdata
             //Apport item
             if (item != null)
             {
-                itemnumber = itemMasterdata.number;
+                itemnumber = item.material;
                 if (itemnumber == null)
                 {
                     return;

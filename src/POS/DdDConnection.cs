@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Net;
-using ValsaTor.Extensions.CCUtilities;
 using ValsaTor.Helpers;
 using ValsaTor.POS.Models;
 using Newtonsoft.Json;

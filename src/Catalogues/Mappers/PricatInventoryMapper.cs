@@ -2,7 +2,6 @@ using System.Data;
 using System.Xml.Serialization;
 using ValsaTor.Catalogues.Models;
 using ValsaTor.Common;
-using LanriNia.Common;
 using LanriNia.Helpers;
 using System.Data.SqlClient;
 using Serilog;

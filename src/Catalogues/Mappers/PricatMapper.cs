@@ -240,7 +240,7 @@ namespace ValsaTor.Catalogues.Mappers
                 header.CreatedTime = row["Header_Interchange time"].ToString();
                 // Test runs always get document number 1. Production runs number from the count of
                 // earlier logged runs.
-                header.EDIRefNo = GetDocumentNumber(row["DEBREF"].ToString(), row["DOCID"].ToString(), istest);
+                header.EDIRefNo = GetDocumentNumber(currentDocid, currentCatalog.ReceiverVAT, istest);
                 header.Test = istest;
                 header.AcknowledgementRequest = "No";
                 header.MailBounce = false;
@@ -553,26 +553,26 @@ namespace ValsaTor.Catalogues.Mappers
                     }
 
 
-                    line.Mercel_UOM = firstItem["SalesPackUnit_Mercelvalue"].ToString();
-                    line.Mercel_UOM_LOGISTIC = firstItem["SalesQtyUnit"].ToString();
-                    line.Mercel_QUANTITY_UOM_LOGISTIC = firstItem["SalesPackQty"].ToString();
+                    line.Rensato_UOM = firstItem["SalesPackUnit_Mercelvalue"].ToString();
+                    line.Rensato_UOM_LOGISTIC = firstItem["SalesQtyUnit"].ToString();
+                    line.Rensato_QUANTITY_UOM_LOGISTIC = firstItem["SalesPackQty"].ToString();
 
                     var upp = firstItem["SalesPackQty"].ToString();
                     var upi = firstItem["SalesQty"].ToString();
                     var rpp = firstItem["RetailPackQty_PIMvalue"].ToString();
 
-                    line.Mercel_STOCK = "Lagervare";
-                    line.Mercel_LEAD = "2";
-                    line.Mercel_PACKED = firstItem["ItemSalesPackQTYDescription"].ToString();
-                    line.Mercel_SUPPLIER_CATEGORY = firstItem["categories"].ToString();
-                    line.Mercel_COUNTRY_CODE = firstItem["CountryOfOrigin"].ToString();
-                    line.Mercel_PRICE_ACTION = "UPDATE";
+                    line.Rensato_STOCK = "Lagervare";
+                    line.Rensato_LEAD = "2";
+                    line.Rensato_PACKED = firstItem["ItemSalesPackQTYDescription"].ToString();
+                    line.Rensato_SUPPLIER_CATEGORY = firstItem["categories"].ToString();
+                    line.Rensato_COUNTRY_CODE = firstItem["CountryOfOrigin"].ToString();
+                    line.Rensato_PRICE_ACTION = "UPDATE";
                     // double.ToString follows the current culture. Replacing the comma keeps a dot
                     // as the decimal separator, for example "12,5" becomes "12.5". Thousands
                     // separators are not present in the default format.
-                    line.Mercel_PRICE_AMOUNT = line.UnitPrice.ToString().Replace(",", ".");
-                    line.Mercel_PRICE_CURRENCY = "DKK";
-                    line.Mercel_PRICE_QUANTITY_UOM = "1";
+                    line.Rensato_PRICE_AMOUNT = line.UnitPrice.ToString().Replace(",", ".");
+                    line.Rensato_PRICE_CURRENCY = "DKK";
+                    line.Rensato_PRICE_QUANTITY_UOM = "1";
 
                     if (!String.IsNullOrEmpty(upp))
                     {
@@ -591,11 +591,11 @@ namespace ValsaTor.Catalogues.Mappers
 
                         double d = line.UnitPrice / multipler;
 
-                        line.Mercel_PRICE_COMPARE_PRICE = Math.Round(d, 2).ToString().Replace(",", ".");
+                        line.Rensato_PRICE_COMPARE_PRICE = Math.Round(d, 2).ToString().Replace(",", ".");
                     }
 
-                    line.Mercel_PRICE_COMPARE_UOM = firstItem["SalesQtyUnit"].ToString();
-                    line.Mercel_PRICE_CONTRACT_ITEM = asd;
+                    line.Rensato_PRICE_COMPARE_UOM = firstItem["SalesQtyUnit"].ToString();
+                    line.Rensato_PRICE_CONTRACT_ITEM = asd;
 
                     List<Models.ItemPriceByMOQ> itemDeals = new();
 

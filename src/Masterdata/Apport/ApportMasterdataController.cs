@@ -10,7 +10,6 @@ using ValsaTor.BC;
 using ValsaTor.BC.Models;
 using ValsaTor.Wms;
 using ValsaTor.Wms.Models.BC;
-using ValsaTor.Services;
 using ValsaTor.Wms.Mappers;
 using ValsaTor.Wms.ToApport.T1;
 using Serilog;
@@ -19,11 +18,8 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Data.SqlClient;
 using System.Text;
-using ValsaTor.Wms.Models.MAGNA;
 using LanriNia.Helpers;
 using MySql.Data.MySqlClient;
-using ValsaTor.Services.Asprova;
-using ValsaTor.Services.Asprova.AIL_translator;
 using System.Collections.Concurrent;
 
 namespace ValsaTor.Masterdata.Apport

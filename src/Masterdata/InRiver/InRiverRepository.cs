@@ -1,4 +1,3 @@
-using ValsaTor.Broker;
 using ValsaTor.Helpers;
 using inRiver.Remoting;
 using inRiver.Remoting.Extension;
@@ -24,8 +23,8 @@ namespace ValsaTor.Masterdata.InRiver
     {
         RemoteManager manager;
         inRiverContext context;
-        string apiendpoint = "https://remoting.productmarketingcloud.com";
-        string apikey = "<INRIVER_API_KEY>";
+        string apiendpoint = VaultConnector.SecretsConnector.GetSecretValue("InRiver-RemotingUrl");
+        string apikey = VaultConnector.SecretsConnector.GetSecretValue("InRiver-ApiKey");
 
         public InRiverRepository()
         {
@@ -198,7 +197,7 @@ namespace ValsaTor.Masterdata.InRiver
         /// Only rows with inriverdatatype 'String' are read, so Boolean, CVL and LocaleString
         /// fields are never written by this method.
         /// </summary>
-        public void UpdateEntity(string itemnumber, Entity item)
+        public void UpdateEntity(string itemnumber, Entity item = null)
         {
             {
 

@@ -89,6 +89,15 @@ namespace ValsaTor.POS.Models
     }
 
 
+    /// <summary>
+    /// One page of articles as the POS service returns it, with the number of pages in all.
+    /// </summary>
+    public class DdDArticles
+    {
+        public int totalNumberOfPages { get; set; }
+        public List<DdDArticle> results { get; set; }
+    }
+
 public class DdDCreateArticles
     {
         public DdDCreateArticle[] articleArray { get; set; }

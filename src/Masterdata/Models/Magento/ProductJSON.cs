@@ -1,4 +1,3 @@
-using ValsaTor.Utilities;
 using System;
 using System.Collections.Generic;
 

@@ -1,8 +1,12 @@
 using ValsaTor.AGR;
 using ValsaTor.AzureAI.datastorage;
 using ValsaTor.BC;
+using ValsaTor.Catalogues;
 using ValsaTor.Common;
+using ValsaTor.Images;
+using ValsaTor.Inventory;
 using ValsaTor.Masterdata.PriceLists;
+using ValsaTor.POS;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -34,7 +38,29 @@ namespace ValsaTor
             ("customers RunCustomerCleanup", a => Sync(() => new CustomersFromBC("", "").RunCustomerCleanup())),
             ("customers GetMagentoLoginsPerCustomer <website>", a => Sync(() => new CustomersFromBC("", "").GetMagentoLoginsPerCustomer(a[0]))),
             ("agr CheckAgrDwhUpdated", a => Sync(() => new AgrHandler().CheckAgrDwhUpdated())),
+            ("catalogue CreateInventoryCatalogue", a => Sync(() => new CatalogueBroker().CreateInventoryCatalogue())),
+            ("catalogue SendPriCatalogues", a => Sync(() => new CatalogueBroker().SendPriCatalogues())),
+            ("pos GetProducts <store>", a => Sync(() => new POSBroker().GetProducts(a[0]))),
+            ("pos GetItemGroups <store>", a => Sync(() => new POSBroker().GetItemGroups(a[0]))),
+            ("pos Gettransactions <shopId> <fromDate> <toDate>", a => Sync(() => new POSBroker().Gettransactions(a[0], a[1], a[2]))),
+            ("pos SendTransactionsToBC <clientState> <shopid>", a => Sync(() => new POSBroker().SendTransactionsToBC(a[0], a[1]))),
+            ("pos UpdateArticlesDdD <store>", a => Sync(() => new POSBroker().UpdateArticlesDdD(a[0]))),
+            ("pos UpdateBarcode <store>", a => Sync(() => new POSBroker().UpdateBarcode(a[0]))),
+            ("pos GenerateCustomerFile <clientState> <companyCode>", a => Sync(() => new POSBroker().GenerateCustomerFile(a[0], a[1]))),
+            ("pos CreateUpdateItems <companyCode>", a => Sync(() => new POSBroker().CreateUpdateItems(a[0]))),
+            ("pos RepairOldRnumberIssue <companyCode>", a => Sync(() => new POSBroker().RepairOldRnumberIssue(a[0]))),
+            ("images ProcessDeletedImages", a => Sync(() => new ImageBroker().ProcessDeletedImages())),
             ("azureai ConnectAsync", a => new FeedAzureDatastorage().ConnectAsync(default)),
+            ("inventory DoAvailabilitySync", a => Sync(() => new InventoryBroker().DoAvailabilitySync())),
+            ("inventory DoAvialableToPromiseSync", a => Sync(() => new InventoryBroker().DoAvialableToPromiseSync())),
+            ("inventory DoCapableToPromiseSync", a => Sync(() => new InventoryBroker().DoCapableToPromiseSync())),
+            ("inventory DoLogInventoryToHistory", a => Sync(() => new InventoryBroker().DoLogInventoryToHistory())),
+            ("inventory DoSyncFromWmsView", a => Sync(() => new InventoryBroker().DoSyncFromWmsView())),
+            ("inventory DoInventoryAdjustmentsFromS2k", a => Sync(() => new InventoryBroker().DoInventoryAdjustmentsFromS2k())),
+            ("inventory GenerateT9 [<test>]", a => new InventoryBroker().GenerateT9(a.Length > 0 && bool.Parse(a[0]))),
+            ("inventory SyncBCInventoryToDatahub [<test>]", a => Sync(() => new InventoryBroker().SyncBCInventoryToDatahub(a.Length > 0 && bool.Parse(a[0])))),
+            ("inventory SyncApportInventoryToDatahub", a => Sync(() => new InventoryBroker().SyncApportInventoryToDatahub())),
+            ("inventory RevertInventoryAdjust", a => Sync(() => new InventoryBroker().RevertInventoryAdjust())),
 
             // ShoppingFeed, EffectConnect, Bynder, Eventing
         };

@@ -6,9 +6,9 @@ namespace ValsaTor.Catalogues;
 /// </summary>
 public sealed class CatalogueDeliveryService : ICatalogueDeliveryService
 {
-    private const string DefaultCatalogueArchiveFolder = @"\\fileshare.example\shared\IT\CCTools\Catalogue";
-    private const string DefaultECatalogueArchiveFolder = @"\\fileshare.example\shared\IT\CCTools\ECatalogue";
-    private const string DefaultNShiftOutputFolder = @"\\printhost.example\Bizbrains\PROD";
+    private static readonly string DefaultCatalogueArchiveFolder = System.Configuration.ConfigurationManager.AppSettings["CatalogueArchiveFolder"];
+    private static readonly string DefaultECatalogueArchiveFolder = System.Configuration.ConfigurationManager.AppSettings["InventoryCatalogueArchiveFolder"];
+    private static readonly string DefaultNShiftOutputFolder = System.Configuration.ConfigurationManager.AppSettings["CatalogueDeliveryFolder"];
 
     private readonly string _catalogueArchiveFolder;
     private readonly string _eCatalogueArchiveFolder;

@@ -573,7 +573,7 @@ namespace ValsaTor.Inventory
         /// Sends all stock rows to the warehouse as type 9 stock retrieval messages. The test flag
         /// only changes the source schema.
         /// </summary>
-        public async void GenerateT9(bool test = false)
+        public async Task GenerateT9(bool test = false)
         {
             string clientRef = "[masterdb]";
             if (test)

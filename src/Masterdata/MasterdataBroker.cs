@@ -79,7 +79,7 @@ namespace ValsaTor.Masterdata
                 conn.DoExecuteNonQuery(gsqlInsert);
             }
             WebClient ws = new WebClient();
-            ws.DownloadString("https://www.webshop.example/wogw_integration/execute/idea?token=TOKEN_PLACEHOLDER");
+            ws.DownloadString(VaultConnector.SecretsConnector.GetSecretValue("Magento-IntegrationUrl") + "idea?token=TOKEN_PLACEHOLDER");
         }
 
         private List<string> GetReleasedInspirations()
@@ -973,9 +973,9 @@ namespace ValsaTor.Masterdata
             string sql2 = "SELECT * FROM [DatahubSubscriber_Webapi].[dbo].[vMagentoImageCheck]";
             DataTable result = dbFacade.GetDataTable(sql2);
 
-            var frombasedir = @"\\fileserver.example\shared\IT\_WorkingDirectory\VisualCron\SFTPFileSync\Staging\imgs-share\imgs";
+            var frombasedir = System.Configuration.ConfigurationManager.AppSettings["ImageSftpStagingFolder"];
 
-            var fromdir = @"\\fileserver.example\shared\Pictures\Products\Products280x280px\standard";
+            var fromdir = System.Configuration.ConfigurationManager.AppSettings["ProductImageFolder"];
 
             foreach (var item in result.Rows)
             {
@@ -1091,7 +1091,7 @@ namespace ValsaTor.Masterdata
             try
             {
                 WebClient ws = new WebClient();
-                var result = ws.DownloadString("https://www.webshop.example/wogw_integration/execute/getproductimages?token=TOKEN_PLACEHOLDER&sku=" + itemnumber);
+                var result = ws.DownloadString(VaultConnector.SecretsConnector.GetSecretValue("Magento-IntegrationUrl") + "getproductimages?token=TOKEN_PLACEHOLDER&sku=" + itemnumber);
 
                 ProductImage[] images = JsonConvert.DeserializeObject<ProductImage[]>(result);
 

@@ -73,7 +73,7 @@ namespace ValsaTor.POS
         /// </summary>
         private RestClient GetClient()
         {
-            var client = new RestClient("https://publicapi.dddretail.com/api/");
+            var client = new RestClient(SecretsConnector.GetSecretValue("DdDRetailAPI-BaseUrl"));
             return client;
         }
 

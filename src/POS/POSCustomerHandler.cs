@@ -22,7 +22,7 @@ namespace ValsaTor.POS
             ClientState = clientState;
             CompanyCode = companyCode;
             dBFacade = new DBFacade(false);
-            filepath = @"\\fileserver.example\shared\IT\_WorkingDirectory\VisualCron\Masterdata to partners\DdD\";
+            filepath = System.Configuration.ConfigurationManager.AppSettings["DdDCustomerFileFolder"];
         }
 
         /// <summary>
@@ -35,10 +35,10 @@ namespace ValsaTor.POS
             switch (CompanyCode)
             {
                 case "dk":
-                    filepath += @"RalreTec\Debitor.$$$";
+                    filepath = Path.Combine(filepath, "RalreTec", "Debitor.$$$");
                     break;
                 case "fi":
-                    filepath += @"Galvodex\Debitor.$$$";
+                    filepath = Path.Combine(filepath, "Galvodex", "Debitor.$$$");
                     break;
                 default:
                     return;

@@ -210,7 +210,7 @@ namespace ValsaTor.Catalogues.Mappers
 
 
 
-            for (int i = 1; i < InDocument.Rows.Count; i++)
+            for (int i = 0; i < InDocument.Rows.Count; i++)
             {
                 DataRow row = InDocument.Rows[i];
                 // The stock status is "" for active items and "Expired" for dead items or
@@ -268,11 +268,11 @@ namespace ValsaTor.Catalogues.Mappers
             // Example: docid "A/1" with suffix 42 gives BC_Pricat-inventory_out_A_1_42.xml.
             // Slashes are replaced so they cannot act as path separators.
             string filename = $"BC_Pricat-inventory_out_{docid.Replace("/", "_")}_{x}.xml";
-            string outPath = @"\\fileserver.example\shared\IT\AlleVik\ECatalogue\Test\";
-            string outFileSpecial = @"\\edi-share.example\Bizbrains\PROD";
+            string outPath = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["InventoryCatalogueArchiveFolder"], "Test");
+            string outFileSpecial = System.Configuration.ConfigurationManager.AppSettings["InventoryCatalogueDeliveryFolder"];
             // The subfolder is the client state's ShortName, so currentClientState must be a key
             // in Clientstates.
-            string file = Path.Combine(outPath + StaticVariables.Clientstates[currentClientState].ShortName + "\\", filename);
+            string file = Path.Combine(outPath, StaticVariables.Clientstates[currentClientState].ShortName, filename);
             string fileSpecial = Path.Combine(outFileSpecial, filename);
             try
             {

@@ -130,18 +130,18 @@ namespace ValsaTor.Catalogues.Mappers
             wb.SaveAs(stream);
             stream.Position = 0;
 
-            string path = "\\\\fileserver.example\\shared\\IT\\AlleVik\\Catalogue\\";
+            string path = System.Configuration.ConfigurationManager.AppSettings["CatalogueArchiveFolder"];
             if (IsTest)
-                path += "Test\\";
+                path = Path.Combine(path, "Test");
             else
-                path += "Prod\\";
+                path = Path.Combine(path, "Prod");
 
             // A null client state falls back to the DK sales state before the dictionary lookup.
             // The field itself is overwritten, so later calls see the default too.
             if (currentClientState == null)
                 currentClientState = "ProductionDKSales-dksales";
 
-            path += $"{StaticVariables.Clientstates[currentClientState].ShortName}\\";
+            path = Path.Combine(path, StaticVariables.Clientstates[currentClientState].ShortName);
 
             // The folder is the one SaveToArchive has already created for this run. This method
             // does not create it.
@@ -779,16 +779,16 @@ namespace ValsaTor.Catalogues.Mappers
             docid = string.IsNullOrWhiteSpace(docid) ? "skive" : docid;
             string filename = @"BC_Pricat_out_" + docid.Replace(@"/", @"_") + $"_{x}.xml";
 
-            var path = "\\\\fileserver.example\\shared\\IT\\AlleVik\\Catalogue\\";
+            var path = System.Configuration.ConfigurationManager.AppSettings["CatalogueArchiveFolder"];
             if (IsTest)
-                path += "Test\\";
+                path = Path.Combine(path, "Test");
             else
-                path += "Prod\\";
+                path = Path.Combine(path, "Prod");
 
             if (currentClientState == null)
                 currentClientState = "ProductionDKSales-dksales";
 
-            path += $"{StaticVariables.Clientstates[currentClientState].ShortName}\\";
+            path = Path.Combine(path, StaticVariables.Clientstates[currentClientState].ShortName);
 
             string fullPath = Path.Combine(path, filename);
 

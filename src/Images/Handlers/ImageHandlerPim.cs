@@ -16,7 +16,7 @@ namespace ValsaTor.Images.Handlers
 		private HttpRequestWrapper HttpRequestWrapper { get; set; }
 		public ImageHandlerPim()
 		{
-			this.HttpRequestWrapper = new HttpRequestWrapper("https://api-prod1a-euw.productmarketingcloud.com/api/v1.0.0/");
+			this.HttpRequestWrapper = new HttpRequestWrapper(VaultConnector.SecretsConnector.GetSecretValue("InRiver-RestUrl"));
 			this.HttpRequestWrapper.AddDefaultHeader("X-inRiver-APIKey", VaultConnector.SecretsConnector.GetSecretValue("InRiver-ApiKey"));
 		}
 

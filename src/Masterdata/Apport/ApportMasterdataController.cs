@@ -359,7 +359,7 @@ namespace ValsaTor.Masterdata.Apport
         /// </summary>
         private bool SerializeFile(object apporttelegram, string BcEnvironment, string inFilename, out string outfilename, string keyValue1 = "", string keyValue2 = "")
         {
-            string StorageRootMagna = "\\\\fileserver.example\\shared\\IT\\_WorkingDirectory\\ApportListener\\Prod\\CC";
+            string StorageRootMagna = System.Configuration.ConfigurationManager.AppSettings["ApportListenerFolder"];
             string targetfile = "";
             // The name is the current UTC time in 100-nanosecond ticks. Two writes within the same
             // tick would use the same name.

@@ -95,7 +95,7 @@ namespace ValsaTor.Masterdata.PriceLists
 			{
 
 				int rowId = Convert.ToInt32(dr["Datahub_RowId"]);
-				string requestparams = "https://www.webshop.example/wogw_integration/execute/getCustomer?token=<SHOP_API_TOKEN>";
+				string requestparams = VaultConnector.SecretsConnector.GetSecretValue("Magento-IntegrationUrl") + "getCustomer?token=<SHOP_API_TOKEN>";
 				requestparams += "&email=" + dr["email"].ToString();
 				requestparams += "&website=" + dr["country"].ToString();
 
@@ -161,7 +161,7 @@ namespace ValsaTor.Masterdata.PriceLists
 			foreach (DataRow dr in dt.Rows)
 			{
 				string ccnumber = dr["number"].ToString();
-				string requestparams = "https://www.webshop.example/wogw_integration/execute/getCustomers?token=<SHOP_API_TOKEN>";
+				string requestparams = VaultConnector.SecretsConnector.GetSecretValue("Magento-IntegrationUrl") + "getCustomers?token=<SHOP_API_TOKEN>";
 				requestparams += "&cc_customer=" + ccnumber + "&website=" + website;
 
 
@@ -279,7 +279,7 @@ namespace ValsaTor.Masterdata.PriceLists
 
 				if (!string.IsNullOrEmpty(email) && !string.IsNullOrEmpty(email))
 				{
-					string requestparams = "https://www.webshop.example/wogw_integration/execute/customerupdate?token=<SHOP_API_TOKEN>";
+					string requestparams = VaultConnector.SecretsConnector.GetSecretValue("Magento-IntegrationUrl") + "customerupdate?token=<SHOP_API_TOKEN>";
 					requestparams += "&email=" + email;
 					requestparams += "&cc_customer=" + ccNumber;
 

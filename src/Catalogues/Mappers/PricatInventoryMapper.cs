@@ -240,7 +240,7 @@ namespace ValsaTor.Catalogues.Mappers
                     Quantity = outInventoryReportInventoryReportLineQuantity,
                     Date = outInventoryReportInventoryReportLineDate,
                     Item = outInventoryReportInventoryReportLineItem,
-                    LineNumber = i.ToString()
+                    LineNumber = (i + 1).ToString()
                 };
 
                 outInventoryReport.InventoryReportLines.Add(outInventoryReportInventoryReportLine);

@@ -1,12 +1,16 @@
 using ValsaTor.AGR;
 using ValsaTor.AzureAI.datastorage;
 using ValsaTor.BC;
+using ValsaTor.Bynder;
 using ValsaTor.Catalogues;
 using ValsaTor.Common;
+using ValsaTor.EffectConnect;
+using ValsaTor.Eventing;
 using ValsaTor.Images;
 using ValsaTor.Inventory;
 using ValsaTor.Masterdata.PriceLists;
 using ValsaTor.POS;
+using ValsaTor.ShoppingFeed;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -63,6 +67,21 @@ namespace ValsaTor
             ("inventory RevertInventoryAdjust", a => Sync(() => new InventoryBroker().RevertInventoryAdjust())),
 
             // ShoppingFeed, EffectConnect, Bynder, Eventing
+            ("shoppingfeed GenerateFeeds", a => Sync(() => new ShoppingFeedBroker().GenerateFeeds())),
+            ("shoppingfeed UpdateInventory", a => Sync(() => new ShoppingFeedBroker().UpdateInventory())),
+            ("shoppingfeed AdviseShipments", a => Sync(() => new ShoppingFeedBroker().AdviseShipments())),
+            ("shoppingfeed CheckForCanceledOrders", a => Sync(() => new ShoppingFeedBroker().CheckForCanceledOrders())),
+            ("effectconnect RetrieveCategories", a => Sync(() => new EffectConnectBroker().RetrieveCategories())),
+            ("effectconnect CreateUpdateCategories", a => Sync(() => new EffectConnectBroker().CreateUpdateCategories())),
+            ("effectconnect DeleteCategories", a => Sync(() => new EffectConnectBroker().DeleteCategories())),
+            ("effectconnect RetrieveProducts", a => Sync(() => new EffectConnectBroker().RetrieveProducts())),
+            ("effectconnect CreateUpdateProducts", a => Sync(() => new EffectConnectBroker().CreateUpdateProducts())),
+            ("effectconnect DeleteProducts", a => Sync(() => new EffectConnectBroker().DeleteProducts())),
+            ("effectconnect UpdateInventory", a => Sync(() => new EffectConnectBroker().UpdateInventory())),
+            ("bynder SyncMetaProperties", a => new BynderBroker().SyncMetaProperties()),
+            ("bynder SyncAssets", a => new BynderBroker().SyncAssets()),
+            ("bynder SyncCollections", a => new BynderBroker().SyncCollections()),
+            ("eventing TriggerDatabaseEvents <environment>", a => Sync(() => new EventingBroker(a[0]).TriggerDatabaseEvents())),
         };
 
         public static async Task<int> Main(string[] args)

@@ -406,10 +406,10 @@ namespace ValsaTor.POS
             // The dates go in as query values exactly as given.
             var request = new RestRequest($"giftcertificate/issued/timespan?dateFrom={fromDate}&dateTo={toDate}");
             var country = "";
-            if(dkStores.Contains(shopid)){
+            if(dkStores.Contains(shopid) || shopid == "dk"){
                 country = "dk";
 
-            }else if(fiStores.Contains(shopid))
+            }else if(fiStores.Contains(shopid) || shopid == "fi")
             {
                 country = "fi";
             }
@@ -515,10 +515,10 @@ namespace ValsaTor.POS
             var client = GetClient();
             var request = new RestRequest($"giftcertificate/redeemed/timespan?dateFrom={fromDate}&dateTo={toDate}");
             var country = "";
-            if(dkStores.Contains(shopid)){
+            if(dkStores.Contains(shopid) || shopid == "dk"){
                 country = "dk";
 
-            }else if(fiStores.Contains(shopid))
+            }else if(fiStores.Contains(shopid) || shopid == "fi")
             {
                 country = "fi";
             }

@@ -137,7 +137,8 @@ namespace ValsaTor.Masterdata.Apport
                         string serializeFilename = "T1-" + Itemnumber;
                         // The file name is built from a timestamp, so the returned name does not
                         // contain the item number.
-                        SerializeFile(outdoc, StaticVariables.CurrentHqClientState, serializeFilename, out serializeFilename, Itemnumber, "T1");
+                        if (!SerializeFile(outdoc, StaticVariables.CurrentHqClientState, serializeFilename, out serializeFilename, Itemnumber, "T1"))
+                            continue;
 
                         // The queue row is cleared by the item number in the mapped message
                         // together with the source table of the row.

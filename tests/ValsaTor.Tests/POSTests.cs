@@ -1,4 +1,5 @@
 using System.Data;
+using ValsaTor.POS;
 using ValsaTor.POS.Mappers;
 using Xunit;
 
@@ -40,6 +41,20 @@ namespace ValsaTor.Tests
             Assert.Equal(new[] { 11, 21 }, order.posSalesTransLinesBuffer.Select(l => l.dataHubRowId));
             Assert.Equal(100m, order.posSalesTransLinesBuffer[1].payAmount);
             Assert.Null(orders.Single(o => o.RecieptNo == "502").customerNo);
+        }
+
+        /// <summary>
+        /// POS-1 (pos GetProducts): the articles are read page by page up to the page count the
+        /// first page gives, and only then loaded into staging (SQL Server, absent here).
+        /// </summary>
+        [Fact]
+        public void GetProducts_ReadsEveryArticlePageBeforeLoadingStaging()
+        {
+            using var api = new LocalApi(5094, path => "{\"totalNumberOfPages\":2,\"results\":[{\"variantId\":1,\"barcode\":\"5701234567890\"}]}");
+
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => new POSBroker().GetProducts("dk"));
+
+            Assert.Equal(new[] { "/api/article/page/1/pagesize/1000/", "/api/article/page/1/pagesize/1000/", "/api/article/page/2/pagesize/1000/" }, api.Requests.Select(r => r.Path));
         }
     }
 }

@@ -5,7 +5,6 @@ using ValsaTor.Helpers;
 using ValsaTor.Models;
 using ValsaTor.Order.Mappers.BC;
 using ValsaTor.Order.Models.Inbound.BizBrains;
-using ValsaTor.SL;
 using ValsaTor.Wms.Models.BC;
 using LanriNia;
 using LanriNia.Helpers;
@@ -35,6 +34,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
         private const string Processed = "Processed";
         private const string Error = "Error";
         private const string SKIContractNumber = "50210124";
+        private static readonly string C5ProxyDirectory = ConfigurationManager.AppSettings["BizBrainsC5ProxyDirectory"];
         private DBFacade dbFacade;
         private string Provider { get; set; }
         private string Environment { get; set; }
@@ -102,7 +102,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     var filename = ds.Rows[0][0].ToString(); ;
                     // find file in destination folder
 
-                    var destinationPath = @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\";
+                    var destinationPath = C5ProxyDirectory;
 
                     // Searches every subfolder, so a file already moved to Processed or Error can
                     // be run again.
@@ -145,7 +145,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     }
                     catch (InvalidOperationException ex)
                     {
-                        HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\InvalidOperationException");
+                        HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "InvalidOperationException"));
                         continue;
                     }
                     catch (Exception ex)
@@ -253,11 +253,11 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                             System.IO.Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderNo, gln,
                                 (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, mappingError, "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "OK", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "OK", orderNo, bizErpOrder.customerNumber);
 
                             // The file moves after the test send, so when the live send is also on
                             // it may no longer be at file.FullName.
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Processed");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Processed"));
                         }
                         catch (Exception ex)
                         {
@@ -266,9 +266,9 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                                 (int)response.HttpStatusCode, response.Content, mappingError,
                                 "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "ERROR", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Error");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
                         }
                     }
 
@@ -294,7 +294,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             // Stores the inbound document and the mapped order before sending, so
                             // the pair is kept even if the send fails.
-                            LogOrderToDatabase(sa1, sa2, orderNo, gln);
+                            LogOrderToDatabase(sa1, sa2, orderNo, gln, bizErpOrder.customerName1);
 
                             if (useGlnMapping)
                             {
@@ -321,11 +321,11 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                                 System.IO.Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderNo, gln,
                                 (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, mappingError, "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "OK", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "OK", orderNo, bizErpOrder.customerNumber);
 
                             // Live and test sends can each log and move the file independently, so
                             // one file may get both an OK and an ERROR message.
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Processed");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Processed"));
                         }
                         catch (Exception ex)
                         {
@@ -333,9 +333,9 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                                 System.IO.Path.GetFileName(file.FullName), "Read but not forwarded", "ERROR", orderNo, gln,
                                 (int)response.HttpStatusCode, response.Content, mappingError, "", "", "", "", "");
 
-                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "ERROR", orderNo);
+                            LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
-                            HelperFunctions.MoveFileToFolder(file.FullName, @"\\fileserver.example\shared\IT\_WorkingDirectory\EDI\importproxy\BizBrainsC5Proxy\Error");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
                         }
                     }
                 }

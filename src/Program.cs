@@ -1,16 +1,33 @@
+using System.Globalization;
+using System.Xml.Serialization;
+using CsvHelper.Configuration;
+using CsvHelper;
+using LanriNia.Services;
+using Marten;
+using Newtonsoft.Json;
 using ValsaTor.AGR;
 using ValsaTor.AzureAI.datastorage;
+using ValsaTor.BC.Models.Responses;
 using ValsaTor.BC;
 using ValsaTor.Bynder;
 using ValsaTor.Catalogues;
 using ValsaTor.Common;
+using ValsaTor.Consignment.Models.Enums;
+using ValsaTor.Consignment.Models.Shipmondo;
+using ValsaTor.Consignment.Models;
+using ValsaTor.Consignment.Providers;
+using ValsaTor.Consignment.Providors;
+using ValsaTor.Consignment;
 using ValsaTor.EffectConnect;
 using ValsaTor.Eventing;
 using ValsaTor.Images;
 using ValsaTor.Inventory;
+using ValsaTor.Lasernet;
 using ValsaTor.Masterdata.PriceLists;
 using ValsaTor.POS;
+using ValsaTor.Shipping;
 using ValsaTor.ShoppingFeed;
+using ValsaTor.Wms.FromApport.T48;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -29,6 +46,33 @@ namespace ValsaTor
             ("bcsubscriptions HandleSubscriptions", a => Sync(() => new BCSubscriptionHandler().HandleSubscriptions())),
 
             // Wms_v2, Consignment, Lasernet, Shipping
+            ("apport HandleMessage <messageId> <message> <telegramType>", a => Sync(() => new Wms_v2.FromApportHandler().HandleMessage(int.Parse(a[0]), File.ReadAllText(a[1]), Enum.Parse<CCUtilities.Models.Eventing.Apport.ApportTelegramType>(a[2])))),
+            ("apport TrySendApportMessage <message> <environment>", a => Sync(() => TrySendApportMessage(a[0], a[1]))),
+            ("consignment ImportConsignorCarrierSetup <isDevelopment>", a => new ConsignmentBroker(bool.Parse(a[0])).ImportConsignorCarrierSetup()),
+            ("consignment TryImportCarrierSetup", a => new ConsignmentBroker(false).TryImportCarrierSetup()),
+            ("consignment TryProcessCsvData <csvData> <clientstate>", a => Sync(() => TryProcessCsvData(a[0], a[1]))),
+            ("consignment ProcessConsignment <csvData> <boxNumberShippedHeader> <warehouseShipment> <consignmentProviderData>", a => ProcessConsignment(a)),
+            ("consignment PrintLabel <shipment> <settings> <ordernumber> <boxId> <shipmentType> <createdBy>", a => Sync(() => Console.WriteLine(new ShipmondoConsignmentProvider(new MemoryCacheService()).PrintLabel(Json<Shipment>(a[0]), Json<ShipmondoShipmentSettings>(a[1]), a[2], a[3], Enum.Parse<ShipmentType>(a[4]), a[5])))),
+            ("consignment CreateConsolidation <shipment> <settings>", a => Sync(() => Console.WriteLine(new ShipmondoConsignmentProvider(new MemoryCacheService()).CreateConsolidation(Json<Shipment>(a[0]), Json<ShipmondoShipmentSettings>(a[1]))))),
+            ("consignment ReprintLabel <shipmondoShipmentId> <printerName>", a => Sync(() => Console.WriteLine(new ShipmondoConsignmentProvider(new MemoryCacheService()).ReprintLabel(int.Parse(a[0]), a[1])))),
+            ("consignment RetrieveLabel <shipmondoShipmentId>", a => Sync(() => Console.WriteLine(Convert.ToBase64String(new ShipmondoConsignmentProvider(new MemoryCacheService()).RetrieveLabel(int.Parse(a[0])))))),
+            ("consignment CreateConsolidationShipment <consolidationShipment> <isDevelopment>", async a => Console.WriteLine(await new ConsolidationHandler(bool.Parse(a[1])).CreateConsolidationShipment(Json<ConsolidationShipment>(a[0])))),
+            ("lasernet RetrieveTranslations [<clientstate>]", a => new LasernetBroker().RetrieveTranslations(a.Length > 0 ? a[0] : "")),
+            ("shipping la-lts-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("la-lts-waybill", a[0], a[1], "", ""))),
+            ("shipping ccno-lts-waybill <parameter>", a => Sync(() => new ShippingBroker().RunCycle("ccno-lts-waybill", a[0], "", "", ""))),
+            ("shipping ccuk-lts-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("ccuk-lts-waybill", a[0], a[1], "", ""))),
+            ("shipping ccuk-excel-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("ccuk-excel-waybill", a[0], a[1], "", ""))),
+            ("shipping ccno-excel-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("ccno-excel-waybill", a[0], a[1], "", ""))),
+            ("shipping la-excel-waybill <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("la-excel-waybill", a[0], a[1], "", ""))),
+            ("shipping la-lts-orders <parameter> <transporter>", a => Sync(() => new ShippingBroker().RunCycle("la-lts-orders", a[0], a[1], "", ""))),
+            ("shipping ccno-lts-orders <parameter> <transporter> <invoiceoption> <colli>", a => Sync(() => new ShippingBroker().RunCycle("ccno-lts-orders", a[0], a[1], a[2], a[3]))),
+            ("shipping ccuk-lts-orders <parameter> <transporter> <invoiceoption> <colli>", a => Sync(() => new ShippingBroker().RunCycle("ccuk-lts-orders", a[0], a[1], a[2], a[3]))),
+            ("shipping ccdk-lts-orders <parameter> <transporter> <invoiceoption> <colli>", a => Sync(() => new ShippingBroker().RunCycle("ccdk-lts-orders", a[0], a[1], a[2], a[3]))),
+            ("shipping CheckForReadyOutDocuments", a => Sync(() => new ShippingBroker().CheckForReadyOutDocuments())),
+            ("shippingautomations RunShippingUpdateStatus", a => Sync(() => new ShippingAutomations().RunShippingUpdateStatus())),
+            ("shippingautomations RunWebapiOrderStatusStatus", a => Sync(() => new ShippingAutomations().RunWebapiOrderStatusStatus())),
+            ("shippingautomations CheckAndUpdateParcelnumberInfo", a => Sync(() => new ShippingAutomations().CheckAndUpdateParcelnumberInfo())),
+            ("shippingautomations MigrationCleanup", a => Sync(() => new ShippingAutomations().MigrationCleanup())),
 
             // Order, Payment
             ("order magento [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("magento", a.Length > 0 ? a[0] : ""))),
@@ -149,10 +193,66 @@ namespace ValsaTor
             return words[0] == args[0] && words[1] == args[1] && args.Length - 2 >= required && args.Length - 2 <= all;
         }
 
+        // Wms_v2, Consignment, Lasernet, Shipping
+        private static T Json<T>(string path)
+        {
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path));
+        }
+
+        /// <summary>
+        /// The first row of a warehouse label CSV file (no header, columns by position).
+        /// </summary>
+        private static CsvData ReadCsvData(string path)
+        {
+            using var csv = new CsvReader(new StreamReader(path), new CsvConfiguration(CultureInfo.InvariantCulture) { HasHeaderRecord = false, DetectDelimiter = true });
+            CsvData csvData = csv.GetRecords<CsvData>().First();
+            csvData.FileInfo = new FileInfo(path);
+            return csvData;
+        }
+
+        private static void TryProcessCsvData(string csvDataPath, string clientstate)
+        {
+            using var session = DocumentStore.For(VaultConnector.SecretsConnector.GetSecretValue("LabelBroker-DB-ConnectionString")).LightweightSession();
+            new RulesetHandler(clientstate, session).TryProcessCsvData(ReadCsvData(csvDataPath), out CsvData replacedCsvData);
+            Console.WriteLine(JsonConvert.SerializeObject(replacedCsvData, Formatting.Indented));
+        }
+
+        /// <summary>
+        /// The provider named in the consignment provider data does the work.
+        /// </summary>
+        private static Task ProcessConsignment(string[] a)
+        {
+            var providerData = Json<ConsignmentProviderData>(a[3]);
+            IConsignmentProvider provider = providerData.Provider switch
+            {
+                ConsignmentProvider.Shipmondo => new ShipmondoConsignmentProvider(new MemoryCacheService()).EnableCaching(),
+                ConsignmentProvider.Lasernet => new LasernetConsignmentProvider(),
+                ConsignmentProvider.Consignor => new ConsignorConsignmentProvider(false),
+                _ => throw new NotSupportedException($"No consignment provider for {providerData.Provider}"),
+            };
+            using var boxReader = new StreamReader(a[1]);
+            var boxNumberShippedHeader = (BoxNumberShippedHeader)new XmlSerializer(typeof(BoxNumberShippedHeader)).Deserialize(boxReader);
+            return provider.ProcessConsignment(ReadCsvData(a[0]), boxNumberShippedHeader, Json<BCWarehouseShipment>(a[2]), providerData);
+        }
+
         private static Task Sync(Action job)
         {
             job();
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// A ToApport telegram file is read with the header class of its Type
+        /// (ValsaTor.Wms.ToApport.T&lt;Type&gt;); prints whether it was sent, else the reasons.
+        /// </summary>
+        private static void TrySendApportMessage(string message, string environment)
+        {
+            string xml = File.ReadAllText(message);
+            string type = System.Xml.Linq.XDocument.Parse(xml).Root.Attribute("Type")?.Value;
+            Type telegramType = typeof(Program).Assembly.GetTypes().Single(t => t.Namespace == "ValsaTor.Wms.ToApport.T" + type && t.IsDefined(typeof(System.Xml.Serialization.XmlRootAttribute), false));
+            object telegram = new System.Xml.Serialization.XmlSerializer(telegramType).Deserialize(new StringReader(xml));
+            bool sent = Wms_v2.ApportService.CreateForEnvironment(environment).TrySendApportMessage((dynamic)telegram, out List<string> responses);
+            Console.WriteLine(sent ? "Sent" : "Not sent: " + string.Join("; ", responses));
         }
     }
 }

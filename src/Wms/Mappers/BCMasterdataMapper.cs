@@ -3,7 +3,7 @@ using ValsaTor.Wms.Models.BC;
 using System;
 using System.Collections.Generic;
 using ValsaTor.Wms.Models.ApportMasterdata;
-using ValsaTor.Wms.Helpers;
+using Detail = ValsaTor.Wms.Models.BC.Detail;
 
 namespace ValsaTor.Wms.Mappers
 {

@@ -23,7 +23,9 @@ using ValsaTor.Eventing;
 using ValsaTor.Images;
 using ValsaTor.Inventory;
 using ValsaTor.Lasernet;
+using ValsaTor.Masterdata.Apport;
 using ValsaTor.Masterdata.PriceLists;
+using ValsaTor.Masterdata;
 using ValsaTor.POS;
 using ValsaTor.Shipping;
 using ValsaTor.ShoppingFeed;
@@ -94,6 +96,27 @@ namespace ValsaTor
             ("payment RefundPayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().RefundPayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6]), Newtonsoft.Json.Formatting.Indented)))),
 
             // Masterdata, Catalogues, POS, Images, AGR, AzureAI, Inventory
+            ("masterdata StartApportMasterdataFullSync <fullload> <test>", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).StartApportMasterdataFullSync(bool.Parse(a[0]), bool.Parse(a[1])))),
+            ("masterdata GetInspiration", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).GetInspiration())),
+            ("masterdata PatchItemsWithImage <clientState>", a => Sync(() => new MasterdataBroker(a[0]).PatchItemsWithImage())),
+            ("masterdata PatchItemsWithImage <itemNumber> <clientState>", a => Sync(() => new MasterdataBroker(a[1]).PatchItemsWithImage(a[0]))),
+            ("masterdata GetAllBCItems <clientState>", a => Sync(() => new MasterdataBroker(a[0]).GetAllBCItems())),
+            ("masterdata GetAllBCItemData <clientState>", a => Sync(() => new MasterdataBroker(a[0]).GetAllBCItemData())),
+            ("masterdata GetAllRetailItems <clientState>", a => Sync(() => new MasterdataBroker(a[0]).GetAllRetailItems())),
+            ("masterdata InitiateAttributeHandler", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateAttributeHandler())),
+            ("masterdata InitiateMessageHandler", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateMessageHandler())),
+            ("masterdata InitiateMessageHandlerPimUnits", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateMessageHandlerPimUnits())),
+            ("masterdata InitiateMessageTranslationHandler", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateMessageTranslationHandler())),
+            ("masterdata CleanBcStaging", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).CleanBcStaging())),
+            ("masterdata CheckAndCreateItemInPIM <itemnumber>", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).CheckAndCreateItemInPIM(a[0]))),
+            ("masterdata ForceProductImageFilesToWebapi", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).ForceProductImageFilesToWebapi())),
+            ("masterdata ForceProductToMagento", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).ForceProductToMagento())),
+            ("masterdata GetAllImages", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).GetAllImages())),
+            ("masterdata GetMagentoImage <itemnumber>", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).GetMagentoImage(a[0]))),
+            ("masterdata SyncBomItems", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).SyncBomItems())),
+            ("masterdata AddBomitemsToPIM", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).AddBomitemsToPIM())),
+            ("masterdata DoItemSubstitutionSync", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).DoItemSubstitutionSync())),
+            ("apportmasterdata UpdateApportFromDatahub [<deltaDays>]", a => Sync(() => { if (a.Length > 0) new ApportMasterdataController().UpdateApportFromDatahub(int.Parse(a[0])); else new ApportMasterdataController().UpdateApportFromDatahub(); })),
             ("pricelists SyncronizePricelistsFromBC <fullload> <clientState>", a => Sync(() => new PriceListsFromBC(a[1]).SyncronizePricelistsFromBC(bool.Parse(a[0])))),
             ("pricelists GetCustomerPricelistLines", a => Sync(() => new PriceListsFromBC(StaticVariables.CurrentHqClientState).GetCustomerPricelistLines())),
             ("pricelists GenerateEduCatalogues", a => Sync(() => new PriceListsFromBC(StaticVariables.CurrentHqClientState).GenerateEduCatalogues())),

@@ -1,11 +1,15 @@
 using System.Data;
+using System.Reflection;
 using System.Text;
 using ValsaTor.BC;
 using ValsaTor.BC.FactoryClasses;
 using ValsaTor.Common;
+using ValsaTor.Masterdata.Apport;
 using ValsaTor.Masterdata.FactoryClasses;
 using ValsaTor.Masterdata.InRiver;
 using ValsaTor.Masterdata.PriceLists;
+using ValsaTor.Wms.ToApport.T1;
+using ApportMasterdata = ValsaTor.Wms.Models.ApportMasterdata;
 using inRiver.Remoting.Objects;
 using Newtonsoft.Json;
 using Xunit;
@@ -111,6 +115,39 @@ namespace ValsaTor.Tests
 
             repository.RemoveLinkFromItem(pimItem, link);
             Assert.Empty(repository.GetEntity("PART-" + suffix, InRiverEntity.Item, LoadLevel.ShallowWithLinks).Links);
+        }
+
+        private static T CleanUp<T>(T item) =>
+            (T)typeof(ApportMasterdataController).GetMethod("DoCleanupOfDuplicateEANcodesFromBC", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(T) })
+                .Invoke(new ApportMasterdataController(), new object[] { item });
+
+        /// <summary>
+        /// MD-1 (masterdata StartApportMasterdataFullSync): before an item goes to the warehouse, an
+        /// inner or master unit that repeats a barcode of the single unit is dropped.
+        /// </summary>
+        [Fact]
+        public void ItemToWarehouse_DropsPackUnitsThatRepeatTheSingleUnitBarcode()
+        {
+            var header = new MasterDataHeader { Material = "ITEM-1" };
+            header.Detail.Add(new MasterDataDetail { Uom = "STK", Baseqty = 1, Detailinformation = { new MasterDataDetailinformation { Ean = "5701234567890" } } });
+            header.Detail.Add(new MasterDataDetail { Uom = "INNER", Baseqty = 6, Detailinformation = { new MasterDataDetailinformation { Ean = "5701234567890" } } });
+            header.Detail.Add(new MasterDataDetail { Uom = "MASTER", Baseqty = 24, Detailinformation = { new MasterDataDetailinformation { Ean = "5701234567999" } } });
+
+            Assert.Equal(new[] { "STK", "MASTER" }, CleanUp(header).Detail.Select(d => d.Uom));
+        }
+
+        /// <summary>
+        /// AMD-1 (apportmasterdata UpdateApportFromDatahub): the item file drops the inner and master
+        /// units together when they hold base quantities 2 and 3.
+        /// </summary>
+        [Fact]
+        public void ItemFile_DropsInnerAndMasterOfBaseQuantitiesTwoAndThree()
+        {
+            ApportMasterdata.Detail Unit(string uom, string baseqty, string ean) =>
+                new ApportMasterdata.Detail { Uom = uom, Baseqty = baseqty, Detailinformation = new List<ApportMasterdata.Detailinformation> { new ApportMasterdata.Detailinformation { Ean = ean } } };
+            var header = new ApportMasterdata.Header { Material = "ITEM-2", Detail = new List<ApportMasterdata.Detail> { Unit("STK", "1", "5701"), Unit("INNER", "2", "5702"), Unit("MASTER", "3", "5703") } };
+
+            Assert.Equal(new[] { "STK" }, CleanUp(header).Detail.Select(d => d.Uom));
         }
     }
 }

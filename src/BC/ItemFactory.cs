@@ -1336,8 +1336,8 @@ public class ItemFactory : FactoryClasses.Factory
         var escapedItemNumber = Uri.EscapeDataString(itemnumber);
         var imageUrls = new[]
         {
-            $"https://images.example/ProductMasterData/GetImageBySku/{escapedItemNumber}",
-            $"https://webshop.example/wimage?sku={escapedItemNumber}"
+            $"{VaultConnector.SecretsConnector.GetSecretValue("ProductImageService-BaseUrl")}ProductMasterData/GetImageBySku/{escapedItemNumber}",
+            $"{VaultConnector.SecretsConnector.GetSecretValue("Webshop-BaseUrl")}wimage?sku={escapedItemNumber}"
         };
 
         // Sources are tried in order and the first one that returns a usable image wins; if all

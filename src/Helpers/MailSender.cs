@@ -11,12 +11,12 @@ namespace ValsaTor.Helpers
 
         public string SendMail(MailMessage mail)
         {
-            var client = new SmtpClient("smtp.mandrillapp.com");
+            var client = new SmtpClient(VaultConnector.SecretsConnector.GetSecretValue("Mail-SmtpHost"));
 
             // Every message is sent as HTML, whatever the caller set.
             mail.IsBodyHtml = true;
 
-            client.Port = 587;
+            client.Port = int.Parse(VaultConnector.SecretsConnector.GetSecretValue("Mail-SmtpPort"));
             client.Credentials = new NetworkCredential("<SMTP_USERNAME>", "<SMTP_PASSWORD>");
             client.EnableSsl = true;
 

@@ -149,5 +149,25 @@ namespace ValsaTor.Tests
 
             Assert.Equal(new[] { "STK" }, CleanUp(header).Detail.Select(d => d.Uom));
         }
+
+        /// <summary>
+        /// MD-12 (masterdata CheckAndCreateItemInPIM): an item that is already in the PIM is kept as
+        /// it is, not created a second time.
+        /// </summary>
+        [Fact]
+        public void CreateEntity_KeepsAnItemThatIsAlreadyInThePim()
+        {
+            var repository = new InRiverRepository();
+            string number = "ITEM-" + Guid.NewGuid().ToString("N");
+            Entity existing = Entity.CreateEntity(repository.GetEntityTypeByName("Item"));
+            existing.GetField("ItemNumber").Data = number;
+            existing.GetField("ItemName").Data = "Brush";
+            inRiver.Remoting.RemoteManager.CreateInstance(VaultConnector.SecretsConnector.GetSecretValue("InRiver-RemotingUrl"), "").DataService.AddEntity(existing);
+
+            Entity entity = repository.CreateEntity(number);
+
+            Assert.Equal(existing.Id, entity.Id);
+            Assert.Equal("Brush", entity.GetField("ItemName").Data);
+        }
     }
 }

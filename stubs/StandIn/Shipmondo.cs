@@ -2,8 +2,10 @@
 // /shipmondo/: shipments and draft shipments are created (200 with the record, a new integer id
 // and, for shipments, a package number) and read; GET shipments/{id}/labels serves the shipment's
 // label (seeded "labels", else one made from the record in the format asked for); POST print_jobs
-// (a reprint) is recorded. Records live in the Store as "shipmondo/shipments",
-// "shipmondo/draft_shipments" and "shipmondo/print_jobs" and can be seeded under those keys.
+// (a reprint) is recorded; GET setups/carriers reports the carrier setup report COMPLETED, and the
+// report lists "shipmondo/carrier_setups" (POST carrier_setups adds one). Records live in the Store
+// as "shipmondo/shipments", "shipmondo/draft_shipments", "shipmondo/print_jobs" and
+// "shipmondo/carrier_setups" and can be seeded under those keys.
 using System.Text;
 using System.Text.Json.Nodes;
 using static StandIn.StandInServer;
@@ -29,6 +31,10 @@ public static class Shipmondo
         app.MapPost("/shipmondo/shipments", (HttpRequest req) => Create(req.HttpContext, store, "shipments"));
         app.MapPost("/shipmondo/draft_shipments", (HttpRequest req) => Create(req.HttpContext, store, "draft_shipments"));
         app.MapPost("/shipmondo/print_jobs", (HttpRequest req) => Create(req.HttpContext, store, "print_jobs"));
+        app.MapPost("/shipmondo/carrier_setups", (HttpRequest req) => Create(req.HttpContext, store, "carrier_setups"));
+        app.MapGet("/shipmondo/setups/carriers", (HttpRequest req) =>
+            Json(new JsonObject { ["status"] = "COMPLETED", ["url"] = $"{req.Scheme}://{req.Host}/shipmondo/setups/carriers/report" }));
+        app.MapGet("/shipmondo/setups/carriers/report", () => { lock (store.Lock) return Json(store.Collection("shipmondo/carrier_setups").DeepClone()); });
         app.MapGet("/shipmondo/shipments/{id}/labels", (HttpContext ctx, string id) =>
         {
             lock (store.Lock)

@@ -1,6 +1,10 @@
 using System.Configuration;
 using System.Reflection;
+using System.Text;
 using LanriNia.Services;
+using Newtonsoft.Json;
+using ValsaTor.BC;
+using ValsaTor.BC.FactoryClasses;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Consignment;
 using ValsaTor.Consignment.Models;
@@ -103,6 +107,81 @@ namespace ValsaTor.Tests
             Assert.Contains(TestEnvironment.Records("shipmondo/print_jobs"), r => (int)r["document_id"] == id && (string)r["printer_name"] == "Zebra-Pack-07");
             Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(provider.RetrieveLabel(id), 0, 4));
             Assert.Throws<ConsignmentErrorException>(() => provider.RetrieveLabel(id + 100000));
+        }
+
+        /// <summary>
+        /// CON-6: the consolidated shipment is booked at Shipmondo as given; each returned parcel's
+        /// consolidation reference is then looked up in SQL Server (absent here), which ends the job
+        /// with that lookup's error document.
+        /// </summary>
+        [Fact]
+        public void CreateConsolidation_BooksTheShipmentBeforeLinkingItsParcels()
+        {
+            string reference = "CONS" + Random.Shared.Next(100000, 999999);
+            var shipment = new Shipment
+            {
+                product_code = "GLSDK_PAL", reference = reference, receiver = new ShipmentReceiver { name = "Depot 1" },
+                parcels = new List<ShipmentParcel> { new ShipmentParcel { weight = 120000, internal_reference = reference + "-A" }, new ShipmentParcel { weight = 80000, internal_reference = reference + "-B" } },
+            };
+
+            var error = Assert.Throws<ConsignmentErrorException>(() => new ShipmondoConsignmentProvider(new MemoryCacheService())
+                .CreateConsolidation(shipment, new ShipmondoShipmentSettings { CarrierCode = "gls", ProductCode = "GLSDK_PAL" }));
+
+            Assert.Equal("Shipmondo GetShipmentIdsByConsolidationReferences", error.ErrorDocument.ErrorSource);
+            var booked = TestEnvironment.Records("shipmondo/shipments").Single(r => (string)r["reference"] == reference);
+            Assert.Equal("GLSDK_PAL", (string)booked["product_code"]);
+            Assert.Equal(new[] { reference + "-A", reference + "-B" }, booked["parcels"].Select(p => (string)p["internal_reference"]));
+            Assert.Equal(120000, (int)booked["parcels"][0]["weight"]);
+        }
+
+        /// <summary>
+        /// CON-2 reads Shipmondo's carrier setup report once it is completed (every country
+        /// combination is then written to SQL Server, absent here).
+        /// </summary>
+        [Fact]
+        public async Task TryGetCarrierSetupReport_ReadsTheCompletedReport()
+        {
+            string code = "carrier" + Random.Shared.Next(100000, 999999);
+            var setup = new
+            {
+                code, name = "GLS",
+                products = new[] { new { code = "GLSDK_SD", name = "Parcel", service_point_product = true, country_combinations = new[] { new
+                {
+                    sender_country_code = "DK", receiver_country_code = "SE", own_agreement_available = true, customs_declaration_required = false,
+                    required_fields = new[] { "receiver" }, required_services = new[] { new { code = "EMAIL_NT" } },
+                    available_services = new[] { new { code = "EMAIL_NT", name = "E-mail notification", required_fields = new[] { "email" } } },
+                    package_types = new[] { new { code = "PC", description = "Parcel" } },
+                } } } },
+            };
+            Assert.True((await TestEnvironment.StandIn.PostAsync("/shipmondo/carrier_setups", new StringContent(JsonConvert.SerializeObject(setup)))).IsSuccessStatusCode);
+
+            Assert.True(new ShipmondoRequestWrapper().TryGetCarrierSetupReport(out var setups));
+
+            var product = setups.Single(s => s.Code == code).Products.Single();
+            Assert.True(product.ServicePointProduct);
+            var combination = product.CountryCombinations.Single();
+            Assert.Equal(("DK", "SE", true), (combination.SenderCountryCode, combination.ReceiverCountryCode, combination.OwnAgreementAvailable));
+            Assert.Equal(("EMAIL_NT", "email", "EMAIL_NT", "PC"), (combination.AvailableServices[0].Code, combination.AvailableServices[0].RequiredFields[0], combination.RequiredServices[0].Code, combination.PackageTypes[0].Code));
+        }
+
+        /// <summary>
+        /// LN-1 reads the HQ company's translation sources (an empty client state) with their
+        /// targets expanded, before writing them to SQL Server (absent here).
+        /// </summary>
+        [Fact]
+        public void RetrieveTranslations_ReadsTheSourcesWithTheirTargets()
+        {
+            var conn = new BcConnect(Common.StaticVariables.CurrentHqClientState);
+            string id = Guid.NewGuid().ToString();
+            var source = new { id, description = "Track and trace mail", sourceText = "Track your parcel", translationTargets = new[] { new { sourceSystemId = id, languageCode = "DAN", targetText = "Følg din pakke" } } };
+            var body = new StringContent(JsonConvert.SerializeObject(source), Encoding.UTF8, "application/json");
+            Assert.True(conn.Post($"/api/pritelin/lasernet/v1.0/companies({conn.GetCompanyGuid()})/translationSources", new List<string[]>(), "json", body).IsSuccessStatusCode);
+
+            var read = new LasernetFactory("").RetrieveTranslations().value.Single(s => s.id == id);
+
+            Assert.Equal("Track your parcel", read.sourceText);
+            var target = read.translationTargets.Single();
+            Assert.Equal((id, "DAN", "Følg din pakke"), (target.sourceSystemId, target.languageCode, target.targetText));
         }
 
         /// <summary>

@@ -2,8 +2,11 @@ using System.Collections;
 using System.Configuration;
 using System.Data;
 using System.Xml.Linq;
+using ClosedXML.Excel;
 using ValsaTor.BC.Models.Responses;
+using ValsaTor.Helpers;
 using ValsaTor.Shipping;
+using ValsaTor.Shipping.Customs;
 using ValsaTor.Shipping.Mappers;
 using ValsaTor.Shipping.Models.Apport;
 using Xunit;
@@ -13,14 +16,11 @@ namespace ValsaTor.Tests
     public class ShippingTests
     {
         /// <summary>
-        /// SHP-7: the SelbeVel invoice file of the listed order becomes one LTS invoice XML in the
-        /// customs report folder; the freight item only sets the freight amount, and an item the
-        /// warehouse does not know gets the fallback weight.
+        /// A SelbeVel UBL invoice file of order "L" + invoiceId in the invoice folder: item 1001
+        /// (3 x 100, VAT 75) and the freight item 1655 (40).
         /// </summary>
-        [Fact]
-        public void LaLtsOrders_WritesTheLtsInvoiceOfTheOrdersInvoiceFile()
+        private static void WriteInvoiceFile(string invoiceId)
         {
-            string invoiceId = "LA" + Random.Shared.Next(100000, 999999);
             const string cbc = "urn:oasis:names:specification:ubl:schema:xsd:CommonBasicComponents-2";
             const string cac = "urn:oasis:names:specification:ubl:schema:xsd:CommonAggregateComponents-2";
             string Line(string id, string item, string qty, string price, string tax) =>
@@ -33,6 +33,18 @@ namespace ValsaTor.Tests
                 $"<Invoice xmlns=\"urn:oasis:names:specification:ubl:schema:xsd:Invoice-2\" xmlns:cac=\"{cac}\" xmlns:cbc=\"{cbc}\"><cbc:ID>{invoiceId}</cbc:ID><cbc:IssueDate>2026-12-01</cbc:IssueDate>"
                 + $"<cac:OrderReference><cbc:SalesOrderID>{invoiceId}</cbc:SalesOrderID></cac:OrderReference><cac:LegalMonetaryTotal><cbc:LineExtensionAmount currencyID=\"DKK\">340</cbc:LineExtensionAmount><cbc:TaxExclusiveAmount currencyID=\"DKK\">85</cbc:TaxExclusiveAmount></cac:LegalMonetaryTotal>"
                 + Line("1", "1001", "3", "100.00", "75.00") + Line("2", "1655", "1", "40.00", "10.00") + "</Invoice>");
+        }
+
+        /// <summary>
+        /// SHP-7: the SelbeVel invoice file of the listed order becomes one LTS invoice XML in the
+        /// customs report folder; the freight item only sets the freight amount, and an item the
+        /// warehouse does not know gets the fallback weight.
+        /// </summary>
+        [Fact]
+        public void LaLtsOrders_WritesTheLtsInvoiceOfTheOrdersInvoiceFile()
+        {
+            string invoiceId = "LA" + Random.Shared.Next(100000, 999999);
+            WriteInvoiceFile(invoiceId);
 
             new ShippingBroker().RunCycle("la-lts-orders", "L" + invoiceId, "DHL", "", "");
 
@@ -42,6 +54,26 @@ namespace ValsaTor.Tests
             Assert.Equal(invoiceId + "-1", (string)line.Element("InvoiceLineId"));
             var variant = line.Descendants("Variant").Single();
             Assert.Equal(("1001", "3", "6.48", "95030070"), ((string)variant.Element("VariantSKU"), (string)variant.Element("VariantQty"), (string)variant.Element("VariantGrossMass"), (string)variant.Element("VariantCommodityCode")));
+        }
+
+        /// <summary>
+        /// SHP-4 to SHP-6 write the invoices as one Excel sheet instead (their waybill lookup
+        /// needs SQL Server; the SelbeVel invoice files are reached here by order list), one row
+        /// per invoice line, with the colli on the invoice's first line.
+        /// </summary>
+        [Fact]
+        public void ExcelCustomsReport_WritesOneSheetRowPerInvoiceLine()
+        {
+            string invoiceId = "LX" + Random.Shared.Next(100000, 999999);
+            WriteInvoiceFile(invoiceId);
+
+            new CreateCustomsReport().CreateLtsReportFromWaybill("L" + invoiceId, CompanyCode.SelbeVel, false, "DHL", "", "2", "excel");
+
+            using var workbook = new XLWorkbook(Path.Combine(ConfigurationManager.AppSettings["CustomsReportFolder"], $"SelbeVel-L{invoiceId}.xlsx"));
+            var sheet = workbook.Worksheet("Customs");
+            Assert.Equal(2, sheet.LastRowUsed().RowNumber());
+            Assert.Equal(new[] { invoiceId, "2026-12-01", "DKK", "1001", "3", "95030070", "CN", "6.48", "2" },
+                new[] { 1, 2, 3, 4, 6, 8, 9, 10, 12 }.Select(c => sheet.Cell(2, c).GetFormattedString()));
         }
 
         /// <summary>
@@ -101,6 +133,23 @@ namespace ValsaTor.Tests
             var brush = invoice.InvoiceLines.InvoiceLine[1].Products.Product.Variants.Variant.Single();
             Assert.Equal(("95030070", "CN", "0.000"), (brush.VariantCommodityCode, brush.CountryOfOrigin, brush.VariantGrossMass));
             Assert.Equal("1.25", invoice.InvoiceLines.InvoiceLine[0].Products.Product.Variants.Variant.Single().VariantGrossMass);
+        }
+
+        /// <summary>
+        /// SHP-11 reads the warehouse's type 4 telegrams (SQL Server) and parses each with
+        /// DeserializeXml before building the track-and-trace mail; a DOCTYPE is refused.
+        /// </summary>
+        [Fact]
+        public void DeserializeXml_ReadsTheType4TelegramAndRefusesADoctype()
+        {
+            string xml = "<Header Type=\"4\" Typename=\"SalesOrderInformation\" Created=\"2026-12-01T10:00:00\" Order=\"S123\"><Detail Orderitem=\"1\" Material=\"2001\" Desc=\"Blå maling\" Qtyconf=\"2\"/></Header>";
+
+            var telegram = (ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader)new ShippingBroker().DeserializeXml(xml, typeof(ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader));
+
+            var detail = telegram.Detail.Single();
+            Assert.Equal(("S123", "2001", "Blå maling", 2m), (telegram.Order, detail.Material, detail.Desc, detail.Qtyconf));
+            var refused = Assert.Throws<InvalidOperationException>(() => new ShippingBroker().DeserializeXml("<!DOCTYPE Header []>" + xml, typeof(ValsaTor.Wms.FromApport.T4.SalesOrderInformationHeader)));
+            Assert.IsType<System.Xml.XmlException>(refused.InnerException);
         }
     }
 }

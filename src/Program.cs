@@ -1,25 +1,35 @@
 using System.Globalization;
 using System.Xml.Serialization;
-using CsvHelper;
 using CsvHelper.Configuration;
+using CsvHelper;
 using LanriNia.Services;
 using Marten;
 using Newtonsoft.Json;
-using ValsaTor.BC;
+using ValsaTor.AGR;
+using ValsaTor.AzureAI.datastorage;
 using ValsaTor.BC.Models.Responses;
-using ValsaTor.Consignment;
-using ValsaTor.Consignment.Models;
+using ValsaTor.BC;
+using ValsaTor.Bynder;
+using ValsaTor.Catalogues;
+using ValsaTor.Common;
 using ValsaTor.Consignment.Models.Enums;
 using ValsaTor.Consignment.Models.Shipmondo;
+using ValsaTor.Consignment.Models;
 using ValsaTor.Consignment.Providers;
 using ValsaTor.Consignment.Providors;
-using ValsaTor.Lasernet;
-using ValsaTor.Shipping;
-using ValsaTor.Wms.FromApport.T48;
-using ValsaTor.Bynder;
+using ValsaTor.Consignment;
 using ValsaTor.EffectConnect;
 using ValsaTor.Eventing;
+using ValsaTor.Images;
+using ValsaTor.Inventory;
+using ValsaTor.Lasernet;
+using ValsaTor.Masterdata.Apport;
+using ValsaTor.Masterdata.PriceLists;
+using ValsaTor.Masterdata;
+using ValsaTor.POS;
+using ValsaTor.Shipping;
 using ValsaTor.ShoppingFeed;
+using ValsaTor.Wms.FromApport.T48;
 using ValsaTor.Wms;
 
 namespace ValsaTor
@@ -86,6 +96,59 @@ namespace ValsaTor
             ("payment RefundPayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().RefundPayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6]), Newtonsoft.Json.Formatting.Indented)))),
 
             // Masterdata, Catalogues, POS, Images, AGR, AzureAI, Inventory
+            ("masterdata StartApportMasterdataFullSync <fullload> <test>", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).StartApportMasterdataFullSync(bool.Parse(a[0]), bool.Parse(a[1])))),
+            ("masterdata GetInspiration", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).GetInspiration())),
+            ("masterdata PatchItemsWithImage <clientState>", a => Sync(() => new MasterdataBroker(a[0]).PatchItemsWithImage())),
+            ("masterdata PatchItemsWithImage <itemNumber> <clientState>", a => Sync(() => new MasterdataBroker(a[1]).PatchItemsWithImage(a[0]))),
+            ("masterdata GetAllBCItems <clientState>", a => Sync(() => new MasterdataBroker(a[0]).GetAllBCItems())),
+            ("masterdata GetAllBCItemData <clientState>", a => Sync(() => new MasterdataBroker(a[0]).GetAllBCItemData())),
+            ("masterdata GetAllRetailItems <clientState>", a => Sync(() => new MasterdataBroker(a[0]).GetAllRetailItems())),
+            ("masterdata InitiateAttributeHandler", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateAttributeHandler())),
+            ("masterdata InitiateMessageHandler", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateMessageHandler())),
+            ("masterdata InitiateMessageHandlerPimUnits", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateMessageHandlerPimUnits())),
+            ("masterdata InitiateMessageTranslationHandler", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).InitiateMessageTranslationHandler())),
+            ("masterdata CleanBcStaging", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).CleanBcStaging())),
+            ("masterdata CheckAndCreateItemInPIM <itemnumber>", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).CheckAndCreateItemInPIM(a[0]))),
+            ("masterdata ForceProductImageFilesToWebapi", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).ForceProductImageFilesToWebapi())),
+            ("masterdata ForceProductToMagento", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).ForceProductToMagento())),
+            ("masterdata GetAllImages", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).GetAllImages())),
+            ("masterdata GetMagentoImage <itemnumber>", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).GetMagentoImage(a[0]))),
+            ("masterdata SyncBomItems", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).SyncBomItems())),
+            ("masterdata AddBomitemsToPIM", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).AddBomitemsToPIM())),
+            ("masterdata DoItemSubstitutionSync", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).DoItemSubstitutionSync())),
+            ("apportmasterdata UpdateApportFromDatahub [<deltaDays>]", a => Sync(() => { if (a.Length > 0) new ApportMasterdataController().UpdateApportFromDatahub(int.Parse(a[0])); else new ApportMasterdataController().UpdateApportFromDatahub(); })),
+            ("pricelists SyncronizePricelistsFromBC <fullload> <clientState>", a => Sync(() => new PriceListsFromBC(a[1]).SyncronizePricelistsFromBC(bool.Parse(a[0])))),
+            ("pricelists GetCustomerPricelistLines", a => Sync(() => new PriceListsFromBC(StaticVariables.CurrentHqClientState).GetCustomerPricelistLines())),
+            ("pricelists GenerateEduCatalogues", a => Sync(() => new PriceListsFromBC(StaticVariables.CurrentHqClientState).GenerateEduCatalogues())),
+            ("pricelists GetEduCatalogues <clientState>", a => Sync(() => new PriceListsFromBC(a[0]).GetEduCatalogues())),
+            ("customers SyncAllCustomers", a => Sync(() => new CustomersFromBC("", "").SyncAllCustomers())),
+            ("customers SyncAllCustomers <usertype> <clientState>", a => Sync(() => new CustomersFromBC("", "").SyncAllCustomers(a[0], a[1]))),
+            ("customers RunCustomerCleanup", a => Sync(() => new CustomersFromBC("", "").RunCustomerCleanup())),
+            ("customers GetMagentoLoginsPerCustomer <website>", a => Sync(() => new CustomersFromBC("", "").GetMagentoLoginsPerCustomer(a[0]))),
+            ("agr CheckAgrDwhUpdated", a => Sync(() => new AgrHandler().CheckAgrDwhUpdated())),
+            ("catalogue CreateInventoryCatalogue", a => Sync(() => new CatalogueBroker().CreateInventoryCatalogue())),
+            ("catalogue SendPriCatalogues", a => Sync(() => new CatalogueBroker().SendPriCatalogues())),
+            ("pos GetProducts <store>", a => Sync(() => new POSBroker().GetProducts(a[0]))),
+            ("pos GetItemGroups <store>", a => Sync(() => new POSBroker().GetItemGroups(a[0]))),
+            ("pos Gettransactions <shopId> <fromDate> <toDate>", a => Sync(() => new POSBroker().Gettransactions(a[0], a[1], a[2]))),
+            ("pos SendTransactionsToBC <clientState> <shopid>", a => Sync(() => new POSBroker().SendTransactionsToBC(a[0], a[1]))),
+            ("pos UpdateArticlesDdD <store>", a => Sync(() => new POSBroker().UpdateArticlesDdD(a[0]))),
+            ("pos UpdateBarcode <store>", a => Sync(() => new POSBroker().UpdateBarcode(a[0]))),
+            ("pos GenerateCustomerFile <clientState> <companyCode>", a => Sync(() => new POSBroker().GenerateCustomerFile(a[0], a[1]))),
+            ("pos CreateUpdateItems <companyCode>", a => Sync(() => new POSBroker().CreateUpdateItems(a[0]))),
+            ("pos RepairOldRnumberIssue <companyCode>", a => Sync(() => new POSBroker().RepairOldRnumberIssue(a[0]))),
+            ("images ProcessDeletedImages", a => Sync(() => new ImageBroker().ProcessDeletedImages())),
+            ("azureai ConnectAsync", a => new FeedAzureDatastorage().ConnectAsync(default)),
+            ("inventory DoAvailabilitySync", a => Sync(() => new InventoryBroker().DoAvailabilitySync())),
+            ("inventory DoAvialableToPromiseSync", a => Sync(() => new InventoryBroker().DoAvialableToPromiseSync())),
+            ("inventory DoCapableToPromiseSync", a => Sync(() => new InventoryBroker().DoCapableToPromiseSync())),
+            ("inventory DoLogInventoryToHistory", a => Sync(() => new InventoryBroker().DoLogInventoryToHistory())),
+            ("inventory DoSyncFromWmsView", a => Sync(() => new InventoryBroker().DoSyncFromWmsView())),
+            ("inventory DoInventoryAdjustmentsFromS2k", a => Sync(() => new InventoryBroker().DoInventoryAdjustmentsFromS2k())),
+            ("inventory GenerateT9 [<test>]", a => new InventoryBroker().GenerateT9(a.Length > 0 && bool.Parse(a[0]))),
+            ("inventory SyncBCInventoryToDatahub [<test>]", a => Sync(() => new InventoryBroker().SyncBCInventoryToDatahub(a.Length > 0 && bool.Parse(a[0])))),
+            ("inventory SyncApportInventoryToDatahub", a => Sync(() => new InventoryBroker().SyncApportInventoryToDatahub())),
+            ("inventory RevertInventoryAdjust", a => Sync(() => new InventoryBroker().RevertInventoryAdjust())),
 
             // ShoppingFeed, EffectConnect, Bynder, Eventing
             ("shoppingfeed GenerateFeeds", a => Sync(() => new ShoppingFeedBroker().GenerateFeeds())),

@@ -9,12 +9,9 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
-using LorraBex.Constants;
 using LorraBex.Events;
 using ValsaTor;
-using ValsaTor.FromApport;
 using ValsaTor.Wms.Models.BC;
-using ValsaTor.BC.BcRestfulApiRequests;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Common;
 using ValsaTor.Connections;
@@ -576,7 +573,7 @@ namespace ValsaTor.Inventory
         /// Sends all stock rows to the warehouse as type 9 stock retrieval messages. The test flag
         /// only changes the source schema.
         /// </summary>
-        public async void GenerateT9(bool test = false)
+        public async Task GenerateT9(bool test = false)
         {
             string clientRef = "[masterdb]";
             if (test)

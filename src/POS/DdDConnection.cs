@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Net;
-using ValsaTor.Extensions.CCUtilities;
 using ValsaTor.Helpers;
 using ValsaTor.POS.Models;
 using Newtonsoft.Json;
@@ -74,7 +73,7 @@ namespace ValsaTor.POS
         /// </summary>
         private RestClient GetClient()
         {
-            var client = new RestClient("https://publicapi.dddretail.com/api/");
+            var client = new RestClient(SecretsConnector.GetSecretValue("DdDRetailAPI-BaseUrl"));
             return client;
         }
 
@@ -407,10 +406,10 @@ namespace ValsaTor.POS
             // The dates go in as query values exactly as given.
             var request = new RestRequest($"giftcertificate/issued/timespan?dateFrom={fromDate}&dateTo={toDate}");
             var country = "";
-            if(dkStores.Contains(shopid)){
+            if(dkStores.Contains(shopid) || shopid == "dk"){
                 country = "dk";
 
-            }else if(fiStores.Contains(shopid))
+            }else if(fiStores.Contains(shopid) || shopid == "fi")
             {
                 country = "fi";
             }
@@ -516,10 +515,10 @@ namespace ValsaTor.POS
             var client = GetClient();
             var request = new RestRequest($"giftcertificate/redeemed/timespan?dateFrom={fromDate}&dateTo={toDate}");
             var country = "";
-            if(dkStores.Contains(shopid)){
+            if(dkStores.Contains(shopid) || shopid == "dk"){
                 country = "dk";
 
-            }else if(fiStores.Contains(shopid))
+            }else if(fiStores.Contains(shopid) || shopid == "fi")
             {
                 country = "fi";
             }

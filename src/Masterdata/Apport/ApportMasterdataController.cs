@@ -10,7 +10,6 @@ using ValsaTor.BC;
 using ValsaTor.BC.Models;
 using ValsaTor.Wms;
 using ValsaTor.Wms.Models.BC;
-using ValsaTor.Services;
 using ValsaTor.Wms.Mappers;
 using ValsaTor.Wms.ToApport.T1;
 using Serilog;
@@ -19,11 +18,8 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Data.SqlClient;
 using System.Text;
-using ValsaTor.Wms.Models.MAGNA;
 using LanriNia.Helpers;
 using MySql.Data.MySqlClient;
-using ValsaTor.Services.Asprova;
-using ValsaTor.Services.Asprova.AIL_translator;
 using System.Collections.Concurrent;
 
 namespace ValsaTor.Masterdata.Apport
@@ -141,7 +137,8 @@ namespace ValsaTor.Masterdata.Apport
                         string serializeFilename = "T1-" + Itemnumber;
                         // The file name is built from a timestamp, so the returned name does not
                         // contain the item number.
-                        SerializeFile(outdoc, StaticVariables.CurrentHqClientState, serializeFilename, out serializeFilename, Itemnumber, "T1");
+                        if (!SerializeFile(outdoc, StaticVariables.CurrentHqClientState, serializeFilename, out serializeFilename, Itemnumber, "T1"))
+                            continue;
 
                         // The queue row is cleared by the item number in the mapped message
                         // together with the source table of the row.
@@ -363,7 +360,7 @@ namespace ValsaTor.Masterdata.Apport
         /// </summary>
         private bool SerializeFile(object apporttelegram, string BcEnvironment, string inFilename, out string outfilename, string keyValue1 = "", string keyValue2 = "")
         {
-            string StorageRootMagna = "\\\\fileserver.example\\shared\\IT\\_WorkingDirectory\\ApportListener\\Prod\\CC";
+            string StorageRootMagna = System.Configuration.ConfigurationManager.AppSettings["ApportListenerFolder"];
             string targetfile = "";
             // The name is the current UTC time in 100-nanosecond ticks. Two writes within the same
             // tick would use the same name.

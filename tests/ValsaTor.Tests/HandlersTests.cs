@@ -179,5 +179,49 @@ namespace ValsaTor.Tests
         {
             Assert.ThrowsAny<System.Data.Common.DbException>(run);
         }
+
+        /// <summary>
+        /// FA-1 posts a completed production order (T17) to the ERP and files the telegram under
+        /// Processed (before the mend, every posted T17 landed in Error); the status row it then
+        /// writes needs the database.
+        /// </summary>
+        [Fact]
+        public async Task StartMessageProcessing_PostsTheCompletedAssemblyOrderAndFilesItAsProcessed()
+        {
+            string inbound = Directory.CreateDirectory(Path.Combine(Common.StaticVariables.FromApportMessagesToBC, "FromApport")).FullName;
+            string order = "AO-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string name = "t17_" + order + ".xml";
+            File.WriteAllText(Path.Combine(inbound, name),
+                $@"<Header Type=""17"" Typename=""Produktionsordre"" Created=""2026-12-13T10:00:00"" Order=""{order}""><Detail Orderitem=""10000"" Material=""KIT-1"" Qtyconf=""2"" /></Header>");
+
+            await Assert.ThrowsAnyAsync<System.Data.Common.DbException>(() => new FromApportMessageHandler(name).StartMessageProcessing());
+
+            Assert.True(File.Exists(Path.Combine(inbound, "Processed", name)));
+            Assert.Contains(TestEnvironment.Records("assemblyOrderCompletions"), r => (string)r["order"] == order && (double)r["lines"][0]["qtyConf"] == 2);
+        }
+
+        /// <summary>
+        /// FB2-2 writes each pending HQ request for the warehouse as a "created" webhook file for
+        /// the request handlers, and deletes item requests in the ERP instead.
+        /// </summary>
+        [Fact]
+        public async Task InitiatePullBcApportRequestHandler_WritesWebhookFilesAndDeletesItemRequests()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(System.Configuration.ConfigurationManager.AppSettings["BcApportRequestPullFolder"], "FromBC", "Production-HQ", "bcApportRequests")).FullName;
+            string shipmentRequest = Guid.NewGuid().ToString(), itemRequest = Guid.NewGuid().ToString();
+            Seed(ErpPath(Hq, "warehouse", "bcApportRequests"), new { id = shipmentRequest, requestType = "T4", sourceDocumentType = "Sales Order", sourceNo = "S-FB22" });
+            Seed(ErpPath(Hq, "warehouse", "bcApportRequests"), new { id = itemRequest, requestType = "Item", sourceNo = "ITEM-FB22" });
+
+            await new FromBCMessageHandler_V2().InitiatePullBcApportRequestHandler(false);
+
+            var webhook = Newtonsoft.Json.JsonConvert.DeserializeObject<BC.Models.Responses.BcWebhookMessage>(
+                File.ReadAllText(Path.Combine(folder, $"bcApportRequsts_{shipmentRequest}_{Hq}.json"))).value.Single();
+            Assert.Equal(("created", Hq), (webhook.changeType, webhook.clientState));
+            Assert.EndsWith($"/bcApportRequests({shipmentRequest})", webhook.resource);
+            Assert.False(File.Exists(Path.Combine(folder, $"bcApportRequsts_{itemRequest}_{Hq}.json")));
+            var requests = TestEnvironment.Records(ErpPath(Hq, "warehouse", "bcApportRequests")).Select(r => (string)r["id"]).ToList();
+            Assert.Contains(shipmentRequest, requests);
+            Assert.DoesNotContain(itemRequest, requests);
+        }
     }
 }

@@ -292,7 +292,7 @@ namespace ValsaTor.Tests
 
         public List<(string Method, string Path, string Body)> Requests { get; } = new List<(string, string, string)>();
 
-        public LocalApi(int port, Func<string, string> answer)
+        public LocalApi(int port, Func<string, string> answer, int status = 200)
         {
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
@@ -318,6 +318,7 @@ namespace ValsaTor.Tests
                     }
 
                     context.Response.ContentType = "application/json";
+                    context.Response.StatusCode = status;
                     context.Response.Headers["X-Ratelimit-Remaining"] = "50";
                     byte[] bytes = Encoding.UTF8.GetBytes(path.Contains("token") ? "{\"access_token\":\"local\",\"expires_in\":3600}" : answer(path));
                     context.Response.OutputStream.Write(bytes);

@@ -175,7 +175,8 @@ public static class BusinessCentral
 
     /// <summary>
     /// The record as sent: nested arrays of records (lines) only when named in $expand (an
-    /// expanded name that is missing gives []), and only the $select fields when it is given.
+    /// expanded name that is missing gives []), and only the $select and $expand fields when
+    /// $select is given.
     /// </summary>
     static JsonObject Shape(JsonObject record, string context, Dictionary<string, string> query)
     {
@@ -186,7 +187,8 @@ public static class BusinessCentral
         foreach (var (field, value) in record)
         {
             bool nested = value is JsonArray array && array.All(x => x is JsonObject);
-            if (nested ? !expand.Contains(field) : select.Count > 0 && !field.StartsWith("@odata.") && !select.Contains(field))
+            bool expanded = expand.Contains(field);
+            if (nested ? !expanded : !expanded && select.Count > 0 && !field.StartsWith("@odata.") && !select.Contains(field))
                 continue;
             shaped[field] = value?.DeepClone();
         }

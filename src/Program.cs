@@ -20,6 +20,7 @@ using ValsaTor.Consignment.Providors;
 using ValsaTor.Consignment;
 using ValsaTor.EffectConnect;
 using ValsaTor.Eventing;
+using ValsaTor.Handlers;
 using ValsaTor.Images;
 using ValsaTor.Inventory;
 using ValsaTor.Lasernet;
@@ -43,6 +44,30 @@ namespace ValsaTor
         {
             // Handlers, Wms
             ("wms ProcessFilesAsync", a => new WmsBrokerFromApport().ProcessFilesAsync()),
+            ("fromapport StartMessageProcessing [<filename>]", a => new FromApportMessageHandler(a.Length > 0 ? a[0] : "").StartMessageProcessing()),
+            ("fromapport CheckForErrorT4Telegrams <path> <subPath> <searchPattern>", a => Sync(() => new FromApportMessageHandler("").CheckForErrorT4Telegrams(a[0], a[1], a[2]))),
+            ("fromapport UpdateMagento", a => Sync(() => new FromApportMessageHandler("").UpdateMagento())),
+            ("fromapport ManualCancelWhsdoc <whsdoc>", a => Sync(() => new FromApportMessageHandler("").ManualCancelWhsdoc(a[0]))),
+            ("frombc InitiateMessageHandler <folder> <subfolder> [<filename>] [<excludedSubFolders>]", a => FromBC(a).InitiateMessageHandler()),
+            ("frombc InitiateMessageHandlerAsync <folder> <subfolder> [<filename>] [<excludedSubFolders>]", a => FromBC(a).InitiateMessageHandlerAsync()),
+            ("frombc HandleItemMasterdataMessagesFromBC <folder> <subfolder> [<filename>] [<excludedSubFolders>]", a => Sync(() => FromBC(a).HandleItemMasterdataMessagesFromBC())),
+            ("frombc InitiateBcApportRequestHandler <folder> <subfolder> [<filename>] [<excludedSubFolders>]", a => FromBC(a).InitiateBcApportRequestHandler()),
+            ("frombc InitiateBcApportRequestHandlerAsync <folder> <subfolder> [<filename>] [<excludedSubFolders>]", a => FromBC(a).InitiateBcApportRequestHandlerAsync()),
+            ("frombc InitiatePullPostedSalesInvoiceRequestHandlerAllClientStates", a => new FromBCMessageHandler().InitiatePullPostedSalesInvoiceRequestHandlerAllClientStates()),
+            ("frombc InitiatePullPostedSalesInvoiceRequestHandler <clientstate> <entryNumber>", a => new FromBCMessageHandler().InitiatePullPostedSalesInvoiceRequestHandler(a[0], int.Parse(a[1]))),
+            ("frombc UpdateDeltaItemsToDatahub", a => Sync(() => new FromBCMessageHandler().UpdateDeltaItemsToDatahub())),
+            ("frombc UpdateDeltaItems", a => Sync(() => new FromBCMessageHandler().UpdateDeltaItems())),
+            ("frombc UpdateSIngleItem <itemnumber>", a => Sync(() => new FromBCMessageHandler().UpdateSIngleItem(a[0]))),
+            ("frombc UpdateAllItems", a => Sync(() => new FromBCMessageHandler().UpdateAllItems())),
+            ("frombc FindMissingApportTelegrams", a => Sync(() => new FromBCMessageHandler("Production-HQ", "bcApportRequests").FindMissingApportTelegrams())),
+            ("frombc FindMissingWhsdocs", a => Sync(() => new FromBCMessageHandler("Production-HQ", "bcApportRequests").FindMissingWhsdocs())),
+            ("frombc FindMissingPayments", a => Sync(() => new FromBCMessageHandler().FindMissingPayments())),
+            ("frombc AdhocPostPayments", a => Sync(() => new FromBCMessageHandler().AdhocPostPayments())),
+            ("frombc CountCustomOrders <clientState>", a => Sync(() => Console.WriteLine(new FromBCMessageHandler().CountCustomOrders(a[0])))),
+            ("frombc2 InitiateBcApportRequestHandlerV2 <folder> <subfolder>", a => new FromBCMessageHandler_V2(a[0], a[1]).InitiateBcApportRequestHandlerV2()),
+            ("frombc2 InitiateBcApportRequestHandlerV2 <test> <folder> <subfolder>", a => new FromBCMessageHandler_V2(a[1], a[2]).InitiateBcApportRequestHandlerV2(bool.Parse(a[0]))),
+            ("frombc2 InitiatePullBcApportRequestHandler <isDevelopment>", a => new FromBCMessageHandler_V2().InitiatePullBcApportRequestHandler(bool.Parse(a[0]))),
+            ("datahub DoForecastSync", a => new FromDatahubMessageHandler().DoForecastSync()),
 
             // BC
             ("bcsubscriptions HandleSubscriptions", a => Sync(() => new BCSubscriptionHandler().HandleSubscriptions())),
@@ -262,6 +287,15 @@ namespace ValsaTor
         {
             job();
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The webhook handler of <c>&lt;folder&gt; &lt;subfolder&gt; [&lt;filename&gt;] [&lt;excludedSubFolders&gt;]</c>;
+        /// the excluded subfolders are given comma-separated.
+        /// </summary>
+        private static FromBCMessageHandler FromBC(string[] a)
+        {
+            return new FromBCMessageHandler(a[0], a[1], a.Length > 2 ? a[2] : "", a.Length > 3 ? a[3].Split(',') : null);
         }
 
         /// <summary>

@@ -27,6 +27,8 @@ using ValsaTor.Lasernet;
 using ValsaTor.Masterdata.Apport;
 using ValsaTor.Masterdata.PriceLists;
 using ValsaTor.Masterdata;
+using ValsaTor.Order;
+using ValsaTor.Payment;
 using ValsaTor.POS;
 using ValsaTor.Shipping;
 using ValsaTor.ShoppingFeed;
@@ -102,23 +104,23 @@ namespace ValsaTor
             ("shippingautomations MigrationCleanup", a => Sync(() => new ShippingAutomations().MigrationCleanup())),
 
             // Order, Payment
-            ("order magento [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("magento", a.Length > 0 ? a[0] : ""))),
-            ("order magentocustomer [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("magentocustomer", a.Length > 0 ? a[0] : ""))),
-            ("order truecommerce", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("truecommerce", ""))),
-            ("order bizbrains [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("bizbrains", a.Length > 0 ? a[0] : ""))),
-            ("order hubbroker", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("hubbroker", ""))),
-            ("order webapi [<parameter>]", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("webapi", a.Length > 0 ? a[0] : ""))),
-            ("order shoppingfeed", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("shoppingfeed", ""))),
-            ("order feedAIdatastorage", a => Sync(() => new ValsaTor.Order.OrderBroker("prod").RunCycle("feedAIdatastorage", ""))),
+            ("order magento [<parameter>]", a => Sync(() => new OrderBroker("prod").RunCycle("magento", a.Length > 0 ? a[0] : ""))),
+            ("order magentocustomer [<parameter>]", a => Sync(() => new OrderBroker("prod").RunCycle("magentocustomer", a.Length > 0 ? a[0] : ""))),
+            ("order truecommerce", a => Sync(() => new OrderBroker("prod").RunCycle("truecommerce", ""))),
+            ("order bizbrains [<parameter>]", a => Sync(() => new OrderBroker("prod").RunCycle("bizbrains", a.Length > 0 ? a[0] : ""))),
+            ("order hubbroker", a => Sync(() => new OrderBroker("prod").RunCycle("hubbroker", ""))),
+            ("order webapi [<parameter>]", a => Sync(() => new OrderBroker("prod").RunCycle("webapi", a.Length > 0 ? a[0] : ""))),
+            ("order shoppingfeed", a => Sync(() => new OrderBroker("prod").RunCycle("shoppingfeed", ""))),
+            ("order feedAIdatastorage", a => Sync(() => new OrderBroker("prod").RunCycle("feedAIdatastorage", ""))),
             ("orderfactory DoCleanup <clientState>", a => Sync(() => new OrderFactory(a[0]).DoCleanup())),
             ("orderfactory DoCleanupAndReinsert <clientState>", a => Sync(() => new OrderFactory(a[0]).DoCleanupAndReinsert())),
             ("orderfactory DoCleanup2 <clientState>", a => Sync(() => new OrderFactory(a[0]).DoCleanup2())),
-            ("payment ProcessPaymentCaptureBatch", a => Sync(() => new ValsaTor.Payment.PaymentAutomations().ProcessPaymentCaptureBatch())),
-            ("payment CreatePayment <paymentProvider> <dataset> <value> <terminal> <currency> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().CreatePayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], a[5], bool.Parse(a[6]), a[7]), Newtonsoft.Json.Formatting.Indented)))),
-            ("payment CapturePayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber> <currency> [<subPaymentProvider>]", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().CapturePayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6], a[7], a.Length > 8 ? a[8] : ""), Newtonsoft.Json.Formatting.Indented)))),
-            ("payment GetTransactionInfo <paymentProvider> <dataset> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().GetTransactionInfo(a[0], a[1], a[2], a[3], bool.Parse(a[4]), a[5]), Newtonsoft.Json.Formatting.Indented)))),
-            ("payment GetPaymentInfo <paymentProvider> <dataset> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().GetPaymentInfo(a[0], a[1], a[2], bool.Parse(a[3]), a[4]), Newtonsoft.Json.Formatting.Indented)))),
-            ("payment RefundPayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(new ValsaTor.Payment.PaymentBroker().RefundPayment(a[0], a[1], double.Parse(a[2], System.Globalization.CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6]), Newtonsoft.Json.Formatting.Indented)))),
+            ("payment ProcessPaymentCaptureBatch", a => Sync(() => new PaymentAutomations().ProcessPaymentCaptureBatch())),
+            ("payment CreatePayment <paymentProvider> <dataset> <value> <terminal> <currency> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Print(new PaymentBroker().CreatePayment(a[0], a[1], double.Parse(a[2], CultureInfo.InvariantCulture), a[3], a[4], a[5], bool.Parse(a[6]), a[7])))),
+            ("payment CapturePayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber> <currency> [<subPaymentProvider>]", a => Sync(() => Print(new PaymentBroker().CapturePayment(a[0], a[1], double.Parse(a[2], CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6], a[7], a.Length > 8 ? a[8] : "")))),
+            ("payment GetTransactionInfo <paymentProvider> <dataset> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Print(new PaymentBroker().GetTransactionInfo(a[0], a[1], a[2], a[3], bool.Parse(a[4]), a[5])))),
+            ("payment GetPaymentInfo <paymentProvider> <dataset> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Print(new PaymentBroker().GetPaymentInfo(a[0], a[1], a[2], bool.Parse(a[3]), a[4])))),
+            ("payment RefundPayment <paymentProvider> <dataset> <value> <transactionID> <systemID> <testmode> <ERPordernumber>", a => Sync(() => Print(new PaymentBroker().RefundPayment(a[0], a[1], double.Parse(a[2], CultureInfo.InvariantCulture), a[3], a[4], bool.Parse(a[5]), a[6])))),
 
             // Masterdata, Catalogues, POS, Images, AGR, AzureAI, Inventory
             ("masterdata StartApportMasterdataFullSync <fullload> <test>", a => Sync(() => new MasterdataBroker(StaticVariables.CurrentHqClientState).StartApportMasterdataFullSync(bool.Parse(a[0]), bool.Parse(a[1])))),
@@ -283,6 +285,14 @@ namespace ValsaTor
             return provider.ProcessConsignment(ReadCsvData(a[0]), boxNumberShippedHeader, Json<BCWarehouseShipment>(a[2]), providerData);
         }
 
+        /// <summary>
+        /// Prints a job's result as indented JSON.
+        /// </summary>
+        private static void Print(object result)
+        {
+            Console.WriteLine(JsonConvert.SerializeObject(result, Formatting.Indented));
+        }
+
         private static Task Sync(Action job)
         {
             job();
@@ -306,8 +316,8 @@ namespace ValsaTor
         {
             string xml = File.ReadAllText(message);
             string type = System.Xml.Linq.XDocument.Parse(xml).Root.Attribute("Type")?.Value;
-            Type telegramType = typeof(Program).Assembly.GetTypes().Single(t => t.Namespace == "ValsaTor.Wms.ToApport.T" + type && t.IsDefined(typeof(System.Xml.Serialization.XmlRootAttribute), false));
-            object telegram = new System.Xml.Serialization.XmlSerializer(telegramType).Deserialize(new StringReader(xml));
+            Type telegramType = typeof(Program).Assembly.GetTypes().Single(t => t.Namespace == "ValsaTor.Wms.ToApport.T" + type && t.IsDefined(typeof(XmlRootAttribute), false));
+            object telegram = new XmlSerializer(telegramType).Deserialize(new StringReader(xml));
             bool sent = Wms_v2.ApportService.CreateForEnvironment(environment).TrySendApportMessage((dynamic)telegram, out List<string> responses);
             Console.WriteLine(sent ? "Sent" : "Not sent: " + string.Join("; ", responses));
         }

@@ -48,6 +48,8 @@ public static class BusinessCentral
         string method = req.Method.ToUpperInvariant();
         var query = Query(req.QueryString.Value);
         var segs = req.Path.Value.Trim('/').Split('/').ToList();
+        // An empty segment (e.g. a whole URL pasted into the path) names nothing the API serves.
+        if (segs.Contains("")) return Json(Error("NotFound", $"No resource at {req.Path.Value}"), 404);
 
         // A trailing Microsoft.NAV.<action> or $count applies to what the path before it names.
         string action = null;

@@ -12,7 +12,7 @@ namespace ValsaTor.Tests
 
         /// <summary>The path under the stand-in of a collection of the company API of a client state.</summary>
         static string ErpPath(string clientState, string api, string collection) =>
-            $"bc/v2.0/TENANT_ID/{clientState.Split('-')[0]}/api/pritelin/{api}/v1.0/companies({new BcConnect(clientState).GetCompanyGuid()})/{collection}";
+            $"{TestEnvironment.ErpRoot(clientState)}/api/pritelin/{api}/v1.0/companies({new BcConnect(clientState).GetCompanyGuid()})/{collection}";
 
         static void Seed(string path, object record)
         {

@@ -96,13 +96,15 @@ namespace ValsaTor.Tests
 
         /// <summary>
         /// INV-8 (inventory SyncBCInventoryToDatahub): the inventory of each location is read by its
-        /// location code, so CWH and the broken stock stay apart.
+        /// location code, so CWH and the broken stock stay apart, and every page of it is read
+        /// (the stand-in pages by two; the HQ company's next links must lead back to its environment).
         /// </summary>
         [Fact]
         public void AgrInventory_IsReadPerLocation()
         {
             string item = Unique();
-            Seed("agr", "agrSimpleItemsInventory", new { itemNo = item, locationCode = "CWH", inventory = 12.0 }, new { itemNo = item, locationCode = "TO_BROKEN", inventory = 2.0 });
+            Seed("agr", "agrSimpleItemsInventory", new { itemNo = Unique(), locationCode = "TO_BROKEN", inventory = 1.0 }, new { itemNo = Unique(), locationCode = "TO_BROKEN", inventory = 1.0 },
+                new { itemNo = item, locationCode = "CWH", inventory = 12.0 }, new { itemNo = item, locationCode = "TO_BROKEN", inventory = 2.0 });
 
             var broken = new InventoryFactory(StaticVariables.CurrentHqClientState).GetFullListOfInventoryFromAgrEndpoint("TO_BROKEN").value.Where(i => i.itemNo == item);
 

@@ -255,7 +255,7 @@ namespace ValsaTor.Tests
         }
 
         static string CustomOrdersPath(string clientState) =>
-            $"bc/v2.0/TENANT_ID/{clientState.Split('-')[0]}/api/pritelin/sales/v1.0/companies({new BcConnect(clientState).GetCompanyGuid()})/customSalesOrders";
+            $"{TestEnvironment.ErpRoot(clientState)}/api/pritelin/sales/v1.0/companies({new BcConnect(clientState).GetCompanyGuid()})/customSalesOrders";
 
         static void Seed(string clientState, params (string Number, string Broker)[] orders)
         {

@@ -8,7 +8,8 @@ namespace ValsaTor.Tests
     /// <summary>
     /// Starts one stand-in server for the whole test run on a free port, before any test runs, and
     /// points the program's secrets and app settings at it (their 127.0.0.1:5080 addresses
-    /// replaced).
+    /// replaced). Its ERP collections come in pages of two, so a job that reads more follows the
+    /// next links.
     /// </summary>
     internal static class TestEnvironment
     {
@@ -19,7 +20,7 @@ namespace ValsaTor.Tests
         [ModuleInitializer]
         internal static void Start()
         {
-            var app = global::StandIn.StandInServer.Start("http://127.0.0.1:0");
+            var app = global::StandIn.StandInServer.Start("http://127.0.0.1:0", 2);
             StandInUrl = app.Urls.First();
             StandIn = new HttpClient { BaseAddress = new Uri(StandInUrl) };
 
@@ -37,6 +38,13 @@ namespace ValsaTor.Tests
             config.Save();
             ConfigurationManager.RefreshSection("appSettings");
         }
+
+        /// <summary>
+        /// The path of the ERP environment that the program's connection for the client state
+        /// reaches, e.g. "bc/v2.0/TENANT_ID/ProductionNorlaNia".
+        /// </summary>
+        public static string ErpRoot(string clientState) =>
+            new Uri((string)typeof(ValsaTor.BC.BcConnect).GetField("bcUrlNoCompany", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(new ValsaTor.BC.BcConnect(clientState))).AbsolutePath.Trim('/');
 
         /// <summary>
         /// The stand-in's records of every collection path ending in the given suffix.

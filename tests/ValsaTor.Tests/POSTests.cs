@@ -24,7 +24,8 @@ namespace ValsaTor.Tests
         /// <summary>
         /// POS-4 (pos SendTransactionsToBC): the queued item and payment rows of one receipt become
         /// one ERP POS transaction whose lines carry their queue rows, so they can be removed once
-        /// posted; another receipt becomes its own transaction.
+        /// posted; another receipt becomes its own transaction, and so does each gift certificate
+        /// (type 650, carrying its own queue row).
         /// </summary>
         [Fact]
         public void MapTransactions_MakesOneErpTransactionPerReceiptWithItemAndPaymentLines()
@@ -44,6 +45,13 @@ namespace ValsaTor.Tests
             Assert.Equal(new[] { 11, 21 }, order.posSalesTransLinesBuffer.Select(l => l.dataHubRowId));
             Assert.Equal(100m, order.posSalesTransLinesBuffer[1].payAmount);
             Assert.Null(orders.Single(o => o.RecieptNo == "502").customerNo);
+
+            var vouchers = new DataTable();
+            foreach (string column in new[] { "SourceTable", "SourceRowID", "voucherNumber", "amount", "issuedAtShopId", "issuedTransactionNumber", "issuedDate" }) vouchers.Columns.Add(column);
+            vouchers.Rows.Add("DddGiftCertificate", "31", "GV-1001", "250", "639001", "77", "2026-12-01T12:00:00");
+            var voucher = Assert.Single(new TransactionMapperToBC().MapGiftCertificates(vouchers));
+            Assert.Equal((650, 31, "DddGiftCertificate", "639001", "2026-12-01"), (voucher.transactiontype, voucher.dataHubRowId, voucher.dataHubSourceTable, voucher.storeNo, voucher.date));
+            Assert.Equal(("GV-1001", 250m), (voucher.posSalesTransLinesBuffer.Single().no, voucher.posSalesTransLinesBuffer.Single().payAmount));
         }
 
         /// <summary>

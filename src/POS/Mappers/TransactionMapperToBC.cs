@@ -11,12 +11,13 @@ namespace ValsaTor.POS.Mappers
 {
     /// <summary>
     /// Maps the POS sales rows queued for the ERP into POS sales transactions: one transaction per
-    /// shop, register and receipt, with one line per sold item and one per payment.
+    /// shop, register and receipt, with one line per sold item and one per payment, and one per
+    /// queued gift certificate.
     /// </summary>
     public class TransactionMapperToBC
     {
         /// <summary>
-        /// Reads the queued item and payment rows of the shop and maps them. Each line and each
+        /// Reads the queued item, payment and gift certificate rows of the shop and maps them. Each line and each
         /// transaction carries the queue row it came from, so the caller can remove it once posted.
         /// </summary>
         public List<BcOrderFromDdDv2> MapDdDTransactionV3(string clientState, string shopid)
@@ -30,8 +31,57 @@ namespace ValsaTor.POS.Mappers
 
             DataTable items = dbFacade.GetDataTable(string.Format(sql, "DddSalesItems"), new List<SqlParameter> { new SqlParameter("@sourceTable", "DddSalesItems"), new SqlParameter("@shopId", shopid) });
             DataTable payments = dbFacade.GetDataTable(string.Format(sql, "DddSalesPayment"), new List<SqlParameter> { new SqlParameter("@sourceTable", "DddSalesPayment"), new SqlParameter("@shopId", shopid) });
+            DataTable giftCertificates = dbFacade.GetDataTable(@"SELECT t.SourceTable, t.SourceRowID, s.*
+                           FROM [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] t
+                           JOIN [DatahubMaster].[masterdb].[DddGiftCertificate] s ON t.SourceRowID = s.Datahub_RowId
+                           WHERE t.SourceTable = @sourceTable AND s.issuedAtShopId = @shopId
+                           ORDER BY s.issuedDate", new List<SqlParameter> { new SqlParameter("@sourceTable", "DddGiftCertificate"), new SqlParameter("@shopId", shopid) });
 
-            return MapTransactions(items, payments);
+            return MapTransactions(items, payments).Concat(MapGiftCertificates(giftCertificates)).ToList();
+        }
+
+        /// <summary>
+        /// Maps each queued gift certificate to a transaction of its own, type 650, at the shop and
+        /// on the date it was issued, with one payment line of the voucher's amount. The transaction
+        /// carries the certificate's queue row, which the poster removes once posted.
+        /// </summary>
+        public List<BcOrderFromDdDv2> MapGiftCertificates(DataTable giftCertificates)
+        {
+            var orders = new List<BcOrderFromDdDv2>();
+            foreach (DataRow row in giftCertificates.Rows)
+            {
+                var order = new BcOrderFromDdDv2
+                {
+                    dataHubRowId = Convert.ToInt32(row["SourceRowID"]),
+                    dataHubSourceTable = Text(row, "SourceTable"),
+                    RecieptNo = Text(row, "issuedTransactionNumber"),
+                    transactiontype = 650,
+                    amount = Convert.ToDecimal(row["amount"]),
+                    transactionNo = $"{Text(row, "issuedAtShopId")}-{Text(row, "voucherNumber")}",
+                    storeNo = Text(row, "issuedAtShopId"),
+                    date = Convert.ToDateTime(row["issuedDate"]).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                };
+                order.posSalesTransLinesBuffer = new List<posSalesTransLinesBuffer>
+                {
+                    new posSalesTransLinesBuffer
+                    {
+                        RecieptNo = order.RecieptNo,
+                        transactiontype = order.transactiontype,
+                        date = order.date,
+                        transactionNo = order.transactionNo,
+                        storeNo = order.storeNo,
+                        lineNo = 10000,
+                        lineType = "Payment",
+                        no = Text(row, "voucherNumber"),
+                        paymentType = "GiftCertificate",
+                        quantity = 1,
+                        payAmount = order.amount,
+                    },
+                };
+                orders.Add(order);
+            }
+
+            return orders;
         }
 
         /// <summary>

@@ -14,6 +14,8 @@ namespace ValsaTor.Wms.Models.BC
         public string gtin { get; set; }
         public string baseUnitOfMeasureCode { get; set; }
         public string itemCategoryCode { get; set; }
+        public string blocked { get; set; }
+        public string lastModifiedDateTime { get; set; }
         public BCItemPicture picture { get; set; }
     }
 }

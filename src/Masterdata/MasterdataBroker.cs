@@ -975,7 +975,7 @@ namespace ValsaTor.Masterdata
 
             var frombasedir = System.Configuration.ConfigurationManager.AppSettings["ImageSftpStagingFolder"];
 
-            var fromdir = System.Configuration.ConfigurationManager.AppSettings["ProductImageFolder"];
+            var fromdir = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["ProductImageFolder"], "standard");
 
             foreach (var item in result.Rows)
             {

@@ -66,28 +66,36 @@ namespace ValsaTor.Tests
 
         /// <summary>
         /// MD-2 (masterdata GetInspiration): an inspiration becomes the shop JSON with its fields as
-        /// attributes (translated ones per language) and its linked items.
+        /// attributes (translated ones per language), its date, picture and steps and its linked
+        /// items.
         /// </summary>
         [Fact]
         public void MapInspiration_GivesFieldsAsShopAttributesAndTheLinkedItems()
         {
             var inspiration = new DataTable();
-            inspiration.Columns.AddRange(new[] { new DataColumn("Itemnumber"), new DataColumn("EntityName"), new DataColumn("EntityDescription"), new DataColumn("PictureUrl") });
-            inspiration.Rows.Add("INSP-7", "Autumn leaves", "Print with leaves", "https://images.example/insp7.jpg");
+            inspiration.Columns.AddRange(new[] { new DataColumn("Itemnumber"), new DataColumn("EntityName"), new DataColumn("EntityDescription"), new DataColumn("PictureUrl"), new DataColumn("Datahub_ModifiedDate", typeof(DateTime)) });
+            inspiration.Rows.Add("INSP-7", "Autumn leaves", "Print with leaves", "https://images.example/insp7.jpg", new DateTime(2026, 3, 1));
             var fields = new DataTable();
-            fields.Columns.AddRange(new[] { new DataColumn("FieldId"), new DataColumn("FieldValue"), new DataColumn("Translation", typeof(bool)), new DataColumn("DKvalue"), new DataColumn("ENvalue") });
-            fields.Rows.Add("Difficulty", "2", false, "", "");
-            fields.Rows.Add("Headline", "", true, "Efterårsblade", "Autumn leaves");
+            fields.Columns.AddRange(new[] { new DataColumn("FieldId"), new DataColumn("FieldValue"), new DataColumn("Translation", typeof(bool)), new DataColumn("DKvalue"), new DataColumn("ENvalue"), new DataColumn("Itemnumber") });
+            fields.Rows.Add("Difficulty", "2", false, "", "", "INSP-7");
+            fields.Rows.Add("Headline", "", true, "Efterårsblade", "Autumn leaves", "INSP-7");
+            fields.Rows.Add("StepText", "Press the leaf", false, "", "", "STEP-1");
+            var steps = new DataTable();
+            steps.Columns.AddRange(new[] { new DataColumn("Itemnumber"), new DataColumn("InspirationDescription"), new DataColumn("StepIndex", typeof(int)), new DataColumn("Datahub_ModifiedDate", typeof(DateTime)), new DataColumn("PictureUrl") });
+            steps.Rows.Add("STEP-1", "Print with leaves", 1, new DateTime(2026, 3, 2), "https://images.example/step1.jpg");
             var items = new DataTable();
             items.Columns.AddRange(new[] { new DataColumn("LinkType"), new DataColumn("Itemnumber"), new DataColumn("SortOrder", typeof(int)), new DataColumn("Quantity", typeof(int)) });
             items.Rows.Add("InspirationItem", "ITEM-1", 1, 2);
 
-            string json = JsonConvert.SerializeObject(new InspirationFactory().MapInspiration(inspiration.Rows[0], fields, items));
+            string json = JsonConvert.SerializeObject(new InspirationFactory().MapInspiration(inspiration.Rows[0], fields, items, steps));
 
             Assert.Contains("\"fieldName\":\"Difficulty\",\"value\":{\"global\":\"2\"}", json);
             Assert.Contains("\"fieldName\":\"Headline\",\"value\":{\"da-DK\":\"Efterårsblade\",\"en-GB\":\"Autumn leaves\"}", json);
             Assert.Contains("\"ccitemnumber\":\"ITEM-1\"", json);
             Assert.Contains("\"Quantity\":2", json);
+            Assert.Contains("\"Datahub_ModifiedDate\":\"2026-03-01T00:00:00\"", json);
+            Assert.Contains("\"imageData\":[{\"mediaType\":null,\"url\":\"https://images.example/insp7.jpg\"", json);
+            Assert.Contains("\"Itemnumber\":\"STEP-1\",\"Datahub_ModifiedDate\":\"2026-03-02T00:00:00\",\"Masterdata\":[{\"fieldName\":\"StepText\",\"value\":{\"global\":\"Press the leaf\"}}],\"ImageData\":[{\"mediaType\":null,\"url\":\"https://images.example/step1.jpg\"", json);
         }
 
         /// <summary>

@@ -153,7 +153,9 @@ namespace ValsaTor.Payment.PaymentServiceProviders
                 new KeyValuePair<string, string>("PAYMENTREQUEST_0_PAYMENTACTION", "Authorization"),
                 new KeyValuePair<string, string>("PAYMENTREQUEST_0_AMT", amount),
                 new KeyValuePair<string, string>("PAYMENTREQUEST_0_CURRENCYCODE", currency),
-                new KeyValuePair<string, string>("PAYMENTREQUEST_0_INVNUM", orderid)
+                new KeyValuePair<string, string>("PAYMENTREQUEST_0_INVNUM", orderid),
+                new KeyValuePair<string, string>("RETURNURL", GetSecretValue("PayPalAPI-NVP-ReturnUrl")),
+                new KeyValuePair<string, string>("CANCELURL", GetSecretValue("PayPalAPI-NVP-CancelUrl"))
             }, status);
         }
 
@@ -187,7 +189,8 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         }
 
         /// <summary>
-        /// 0 when ACK is exactly "Success", otherwise 1.
+        /// 0 when ACK is exactly "Success", otherwise 1; on success the payment link is the checkout
+        /// address with the returned token.
         /// </summary>
         public PaymentBrokerStatus ProcessCreatePaymentResponse(PaymentBrokerStatus status, string systemID, string dataset, bool testmode, string ERPordernumber)
         {
@@ -203,6 +206,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
                 status.BrokerStatusCode = 0;
                 status.BrokerStatusText = "Success";
                 status.BrokerStatusReason = res.TryGetValue("TOKEN", out var token) ? token : "";
+                status.PaymentLinkUrl = GetSecretValue("PayPalAPI-NVP-CheckoutUrl") + "?token=" + HttpUtility.UrlEncode(status.BrokerStatusReason);
             }
             else
             {

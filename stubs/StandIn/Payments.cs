@@ -1,8 +1,9 @@
 // Stands in for the payment providers: the AltaPay merchant API (XML answers, under
 // /altapay/merchant/API/<method>) and the PayPal NVP API (POST /paypal/nvp, name=value answers).
 // By default every payment is unknown, so nothing is ever paid: AltaPay answers with Result Error
-// and no Transactions, PayPal with ACK=Failure. Only POST /_standin/payments (a test's own call)
-// registers a reserved payment, which can then be looked up, captured, refunded or released.
+// and no Transactions, PayPal with ACK=Failure (a search with no results). A PayPal checkout only
+// hands out a new token. Only POST /_standin/payments (a test's own call) registers a reserved
+// payment, which can then be looked up, captured, refunded or released.
 // GET /_standin/payments shows the registered payments and every call made.
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -173,11 +174,15 @@ public static class Payments
             string id = method == "DoCapture" ? p.GetValueOrDefault("AUTHORIZATIONID") : p.GetValueOrDefault("TRANSACTIONID");
             var payment = FindPayment(store, "paypal", "transactionId", id);
             decimal amount = decimal.TryParse(p.GetValueOrDefault("AMT"), NumberStyles.Float, CultureInfo.InvariantCulture, out var a) ? a : 0;
+            decimal refundable = payment == null ? 0 : Amount(payment, "capturedAmount") - Amount(payment, "refundedAmount");
             string error = null;
-            if (method is not ("DoCapture" or "GetTransactionDetails")) error = $"Method {method} is not supported by the stand-in";
-            else if (payment == null) error = "Transaction id is invalid: no payment is registered for it";
+            if (method is not ("DoCapture" or "GetTransactionDetails" or "RefundTransaction" or "SetExpressCheckout" or "TransactionSearch"))
+                error = $"Method {method} is not supported by the stand-in";
+            else if (payment == null && method is not ("SetExpressCheckout" or "TransactionSearch")) error = "Transaction id is invalid: no payment is registered for it";
             else if (method == "DoCapture" && (Text(payment["status"]) != "preauth" || amount <= 0 || amount > Amount(payment, "amount")))
                 error = $"Cannot capture {Format(amount)} of authorization {id} ({Text(payment["status"])}, {Format(Amount(payment, "amount"))})";
+            else if (method == "RefundTransaction" && (amount <= 0 || amount > refundable))
+                error = $"Cannot refund {Format(amount)}: {Format(refundable)} is captured and not refunded";
 
             if (error != null)
             {
@@ -185,6 +190,34 @@ public static class Payments
                 answer["L_SHORTMESSAGE0"] = "Transaction refused";
                 answer["L_LONGMESSAGE0"] = error;
                 answer["L_SEVERITYCODE0"] = "Error";
+            }
+            else if (method == "SetExpressCheckout")
+            {
+                answer["ACK"] = "Success";
+                answer["TOKEN"] = "EC-" + Guid.NewGuid().ToString("N")[..17].ToUpperInvariant();
+            }
+            else if (method == "TransactionSearch")
+            {
+                // Newest first, as PayPal lists them.
+                var found = store.Payments.OfType<JsonObject>().Where(x => Text(x["provider"]) == "paypal"
+                    && Text(Field(x, "shopOrderId")) == p.GetValueOrDefault("INVNUM")).Reverse().ToList();
+                for (int i = 0; i < found.Count; i++)
+                {
+                    answer["L_TRANSACTIONID" + i] = Text(found[i]["transactionId"]);
+                    answer["L_STATUS" + i] = PayPalStatus(found[i]);
+                    answer["L_CURRENCYCODE" + i] = Text(Field(found[i], "currency")) ?? "";
+                }
+                answer["ACK"] = "Success";
+            }
+            else if (method == "RefundTransaction")
+            {
+                payment["refundedAmount"] = Format(Amount(payment, "refundedAmount") + amount);
+                payment["status"] = "refunded";
+                answer["ACK"] = "Success";
+                answer["REFUNDTRANSACTIONID"] = Guid.NewGuid().ToString("N")[..12];
+                answer["GROSSREFUNDAMT"] = Format(amount);
+                answer["FEEREFUNDAMT"] = "0.00";
+                answer["CURRENCYCODE"] = Text(Field(payment, "currency")) ?? "";
             }
             else
             {
@@ -199,11 +232,14 @@ public static class Payments
                 answer["AMT"] = Format(method == "DoCapture" ? amount : Amount(payment, "amount"));
                 answer["FEEAMT"] = "0.00";
                 answer["CURRENCYCODE"] = Text(Field(payment, "currency")) ?? p.GetValueOrDefault("CURRENCYCODE") ?? "";
-                answer["PAYMENTSTATUS"] = Text(payment["status"]) == "captured" ? "Completed" : "Pending";
+                answer["PAYMENTSTATUS"] = PayPalStatus(payment);
                 answer["INVNUM"] = Text(Field(payment, "shopOrderId")) ?? p.GetValueOrDefault("INVNUM") ?? "";
             }
             Log(store, "paypal", method, p, answer["ACK"]);
         }
         return Results.Text(string.Join('&', answer.Select(x => x.Key + "=" + HttpUtility.UrlEncode(x.Value))), "text/plain");
     }
+
+    static string PayPalStatus(JsonObject payment) =>
+        Text(payment["status"]) switch { "captured" => "Completed", "refunded" => "Refunded", _ => "Pending" };
 }

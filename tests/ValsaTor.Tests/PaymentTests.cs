@@ -46,6 +46,19 @@ namespace ValsaTor.Tests
             Assert.Equal("createPaymentRequest_terminal=Shop DKK_shop_orderid=SO-3001_amount=249.5_currency=DKK", status.InDoc);
         }
 
+        /// <summary>PAY-2 and PAY-5 through PayPal: the checkout sends its return addresses and links to the token; an unregistered refund fails.</summary>
+        [Fact]
+        public void CreatePayment_PayPalLinksToTheTokenAndRefundsRegisteredPaymentsOnly()
+        {
+            var status = new PaymentBroker().CreatePayment("paypal", "CC", 249.5, "Shop DKK", "DKK", "BC", true, "SO-3008");
+            var refund = PaymentProviderFactory.GetPaymentProvider("paypal", true).RefundCaptureReservation("10", "UNKNOWN", new PaymentBrokerStatus("RefundPayment", "Test", "CC"));
+
+            Assert.Equal((0, TestEnvironment.StandInUrl + "/paypal/checkout?token=" + status.BrokerStatusReason), (status.BrokerStatusCode, status.PaymentLinkUrl));
+            Assert.StartsWith("EC-", status.BrokerStatusReason);
+            Assert.Equal(TestEnvironment.StandInUrl + "/paypal/return", (string)Calls().Last(c => (string)c["method"] == "SetExpressCheckout")["parameters"]["RETURNURL"]);
+            Assert.Equal("Failure", ((Dictionary<string, string>)refund.PSPResponse)["ACK"]);
+        }
+
         [Fact]
         public void CreatePayment_UnknownProviderComesBackAsError()
         {

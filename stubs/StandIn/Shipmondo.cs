@@ -1,11 +1,11 @@
 // Stands in for the Shipmondo carrier API (public v3) as the consignment code calls it, under
 // /shipmondo/: shipments and draft shipments are created (200 with the record, a new integer id
-// and, for shipments, a package number) and read; GET shipments/{id}/labels serves the shipment's
-// label (seeded "labels", else one made from the record in the format asked for); POST print_jobs
-// (a reprint) is recorded; GET setups/carriers reports the carrier setup report COMPLETED, and the
-// report lists "shipmondo/carrier_setups" (POST carrier_setups adds one). Records live in the Store
-// as "shipmondo/shipments", "shipmondo/draft_shipments", "shipmondo/print_jobs" and
-// "shipmondo/carrier_setups" and can be seeded under those keys.
+// and, for shipments, a package number for it and each parcel) and read; GET shipments/{id}/labels
+// serves the shipment's label (seeded "labels", else one made from the record in the format asked
+// for); POST print_jobs (a reprint) is recorded; GET setups/carriers reports the carrier setup
+// report COMPLETED, and the report lists "shipmondo/carrier_setups" (POST carrier_setups adds one).
+// Records live in the Store as "shipmondo/shipments", "shipmondo/draft_shipments",
+// "shipmondo/print_jobs" and "shipmondo/carrier_setups" and can be seeded under those keys.
 using System.Text;
 using System.Text.Json.Nodes;
 using static StandIn.StandInServer;
@@ -65,6 +65,9 @@ public static class Shipmondo
             int id = list.OfType<JsonObject>().Select(r => int.TryParse(Text(Field(r, "id")), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
             record["id"] = id;
             if (kind == "shipments" && Field(record, "pkg_no") == null) record["pkg_no"] = $"STANDIN{id:D8}";
+            if (kind == "shipments" && Field(record, "parcels") is JsonArray parcels)
+                for (int i = 0; i < parcels.Count; i++)
+                    if (parcels[i] is JsonObject parcel && Field(parcel, "pkg_no") == null) parcel["pkg_no"] = $"STANDIN{id:D8}-{i + 1}";
             record["created_at"] = DateTimeOffset.UtcNow.ToString("o");
             list.Add(record);
             return Json(record);

@@ -222,7 +222,10 @@ namespace ValsaTor
             }
             catch (Exception ex)
             {
-                logging.LogError(ex, $"Job {args[0]} {args[1]} failed: {ex.Message}");
+                // A consignment error carries its reason in its error document.
+                string reason = ex is ValsaTor.Exceptions.ConsignmentErrorException { ErrorDocument: not null } consignmentError
+                    ? $" ({consignmentError.ErrorDocument.ErrorSource}: {consignmentError.ErrorDocument.ErrorDetails})" : "";
+                logging.LogError(ex, $"Job {args[0]} {args[1]} failed: {ex.Message}{reason}");
                 return 1;
             }
             finally

@@ -1166,7 +1166,7 @@ namespace ValsaTor.Handlers
                 .ToList())).FirstOrDefault();
 
             string token = "<magento-integration-token>";
-            string prodEndpoint = @"https://shop.example/wogw_integration/execute/orderupdate?token=" + token;
+            string prodEndpoint = VaultConnector.SecretsConnector.GetSecretValue("Magento-IntegrationUrl") + "orderupdate?token=" + token;
 
             // Only orders that arrived as web shop inbound messages are reported back.
             if (CheckIfOrderIsFromWeb(tmpOrderno))

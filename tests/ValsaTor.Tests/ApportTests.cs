@@ -29,6 +29,20 @@ namespace ValsaTor.Tests
             Assert.Contains(TelegramBodies(), body => body.Contains($"Order=\"{order}\""));
         }
 
+        /// <summary>
+        /// APP-2 with a purchase order telegram (T3) of the order type the purchase mappers write.
+        /// </summary>
+        [Fact]
+        public void TrySendApportMessage_SendsAPurchaseOrderTelegram()
+        {
+            string order = "PO-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var telegram = new Wms.ToApport.T3.GoodsReceptionInformationHeader { Type = "3", Typename = "IndkøbStamData", Created = DateTime.Now, Ordertype = "Indkøb", Order = order, Supplier = "V100", Suppliername = "Paper Mill", Deliverydate = DateTime.Today };
+            telegram.Detail.Add(new Wms.ToApport.T3.GoodsReceptionInformationDetail { Orderitem = "10000", Material = "500600", Deliverydate = DateTime.Today, Qtyreq = 12 });
+
+            Assert.True(ApportService.CreateForEnvironment("Development").TrySendApportMessage(telegram, out List<string> responses), string.Join("; ", responses));
+            Assert.Contains(TelegramBodies(), body => body.Contains($"Order=\"{order}\""));
+        }
+
         [Fact]
         public void TrySendApportMessage_SendsNoInvalidTelegramAndReturnsItsErrors()
         {

@@ -34,7 +34,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
         private const string Processed = "Processed";
         private const string Error = "Error";
         private const string SKIContractNumber = "50210124";
-        private static readonly string C5ProxyDirectory = ConfigurationManager.AppSettings["BizBrainsC5ProxyDirectory"];
+        private static readonly string C5ProxyDirectory = Path.GetFullPath(ConfigurationManager.AppSettings["BizBrainsC5ProxyDirectory"]);
         private DBFacade dbFacade;
         private string Provider { get; set; }
         private string Environment { get; set; }

@@ -40,8 +40,8 @@ namespace ValsaTor.Order.SpecificOrderHandlers
             Config = config;
 
             // The app setting key is "<ConfigName>_<Environment>_BCFileLocationIn"; the In,
-            // Processed and Error paths are built from it.
-            BaseDirectory = System.Configuration.ConfigurationManager.AppSettings[Provider + "_" + Environment + "_BCFileLocationIn"];
+            // Processed and Error paths are built from it as full paths.
+            BaseDirectory = Path.GetFullPath(System.Configuration.ConfigurationManager.AppSettings[Provider + "_" + Environment + "_BCFileLocationIn"]);
             InDirectory = Path.Combine(BaseDirectory, In);
             ProcessedDirectory = Path.Combine(BaseDirectory, Processed);
             ErrorDirectory = Path.Combine(BaseDirectory, Error);
@@ -109,7 +109,11 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     sent &= SendToClientState(bcOrder, migrationConfig.PreprodClientState, orderNo, gln, orderData, file.Name);
                 }
 
-                HelperFunctions.MoveFileToFolder(file.FullName, sent ? ProcessedDirectory : ErrorDirectory);
+                // With neither send switched on, the file stays in In.
+                if (migrationConfig.InsertOrderInBcProd || migrationConfig.InsertOrderInBcPreProd)
+                {
+                    HelperFunctions.MoveFileToFolder(file.FullName, sent ? ProcessedDirectory : ErrorDirectory);
+                }
             }
         }
 

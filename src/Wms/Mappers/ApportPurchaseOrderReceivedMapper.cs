@@ -1,5 +1,5 @@
 using ValsaTor.Helpers;
-using Header = ValsaTor.Wms.FromApport.T3.GoodsReceptionInformationHeader;
+using ValsaTor.Wms.Models.ApportPurchaseOrderRecieved;
 using System.IO;
 using System.Xml.Serialization;
 

@@ -24,11 +24,10 @@ namespace ValsaTor.Wms.ToApport.T3
 
         /// <summary>
         /// Whole-value match, so only these four words pass; any other spelling, casing or extra
-        /// text fails. The first word is given as stored bytes and must match the incoming text
-        /// exactly as written.
+        /// text fails.
         /// </summary>
         [MaxLength(50)]
-        [RegularExpression("IndkÃ¸b|Retur|Purchase|Return")]
+        [RegularExpression("Indkøb|Retur|Purchase|Return")]
         [Required(AllowEmptyStrings = true)]
         [System.Xml.Serialization.XmlAttributeAttribute("Ordertype")]
         public string Ordertype { get; set; }

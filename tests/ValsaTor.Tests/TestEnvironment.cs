@@ -7,7 +7,7 @@ namespace ValsaTor.Tests
 {
     /// <summary>
     /// Starts one stand-in server for the whole test run on a free port, before any test runs, and
-    /// points the program's secrets and app settings at it (their 127.0.0.1:5080 addresses
+    /// points the program's secrets and app settings at it (their local stand-in addresses
     /// replaced). Its ERP collections come in pages of two, so a job that reads more follows the
     /// next links.
     /// </summary>
@@ -26,7 +26,10 @@ namespace ValsaTor.Tests
 
             string secrets = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "secrets.json"));
             string file = Path.Combine(Path.GetTempPath(), $"valsator-test-secrets-{Environment.ProcessId}.json");
-            File.WriteAllText(file, secrets.Replace("http://127.0.0.1:5080", StandInUrl));
+            // The stand-in is where the ERP base URL points, on whichever port; the other local
+            // services (e.g. the POS and shop APIs that tests serve themselves) keep their ports.
+            string standIn = Regex.Match((string)JObject.Parse(secrets)["BC-BaseUrl"], @"http://127\.0\.0\.1:\d+").Value;
+            File.WriteAllText(file, secrets.Replace(standIn, StandInUrl));
             Environment.SetEnvironmentVariable("VAULT_SECRETS_FILE", file);
 
             var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);

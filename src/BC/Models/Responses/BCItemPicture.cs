@@ -9,13 +9,4 @@ namespace ValsaTor.BC.Models.Responses
         public int width { get; set; }
         public int height { get; set; }
     }
-
-    /// <summary>
-    /// A sales quote of the ERP's standard salesQuotes API.
-    /// </summary>
-    public class BCSalesQuote
-    {
-        public string id { get; set; }
-        public string number { get; set; }
-    }
 }

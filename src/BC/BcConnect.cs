@@ -102,14 +102,9 @@ namespace ValsaTor.BC
                     bcUrlNoCompany = baseUrl + printnodeurl;
                     break;
 
-                case ("ProductionNorlaNia-RENVIRO"):
-                    companyGuid = "3e3c3913-3d3f-ed11-97e8-000d3ab78230";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
-                    env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
-                    break;
-
+                // HQ's company lives in the ProductionNorlaNia environment, so the name is written out.
                 case ("ProductionCCGroup-CCHQ"):
+                case ("ProductionNorlaNia-RENVIRO"):
                     companyGuid = "3e3c3913-3d3f-ed11-97e8-000d3ab78230";
                     bcUrl = baseUrl + "ProductionNorlaNia/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";

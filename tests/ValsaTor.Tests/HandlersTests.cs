@@ -10,10 +10,6 @@ namespace ValsaTor.Tests
     {
         static readonly string Hq = Common.StaticVariables.CurrentHqClientState;
 
-        /// <summary>The path under the stand-in of a collection of the company API of a client state.</summary>
-        static string ErpPath(string clientState, string api, string collection) =>
-            $"{TestEnvironment.ErpRoot(clientState)}/api/pritelin/{api}/v1.0/companies({new BcConnect(clientState).GetCompanyGuid()})/{collection}";
-
         static void Seed(string path, object record)
         {
             TestEnvironment.StandIn.PostAsJsonAsync(path, record).Result.EnsureSuccessStatusCode();
@@ -55,8 +51,8 @@ namespace ValsaTor.Tests
         {
             string id = Guid.NewGuid().ToString();
             string whsdoc = "WS-" + id.Substring(0, 8);
-            Seed(ErpPath(Hq, "warehouse", "warehouseShipments"), new { id, pickNote = whsdoc, orderNo = "S-FA4" });
-            Seed(ErpPath(Hq, "warehouse", "warehouseShipmentUpdates"), new { id });
+            Seed(TestEnvironment.ErpPath(Hq, "warehouse", "warehouseShipments"), new { id, pickNote = whsdoc, orderNo = "S-FA4" });
+            Seed(TestEnvironment.ErpPath(Hq, "warehouse", "warehouseShipmentUpdates"), new { id });
 
             new FromApportMessageHandler("").ManualCancelWhsdoc(whsdoc);
 
@@ -69,8 +65,8 @@ namespace ValsaTor.Tests
         public void CountCustomOrders_GivesTheCompanysCustomSalesOrderCount()
         {
             string clientState = Common.StaticVariables.CurrentGBSalesClientState;
-            Seed(ErpPath(clientState, "sales", "customSalesOrders"), new { number = "GB-1" });
-            Seed(ErpPath(clientState, "sales", "customSalesOrders"), new { number = "GB-2" });
+            Seed(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders"), new { number = "GB-1" });
+            Seed(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders"), new { number = "GB-2" });
 
             Assert.Equal("2", new FromBCMessageHandler().CountCustomOrders(clientState));
         }
@@ -209,8 +205,8 @@ namespace ValsaTor.Tests
         {
             string folder = Directory.CreateDirectory(Path.Combine(System.Configuration.ConfigurationManager.AppSettings["BcApportRequestPullFolder"], "FromBC", "Production-HQ", "bcApportRequests")).FullName;
             string shipmentRequest = Guid.NewGuid().ToString(), itemRequest = Guid.NewGuid().ToString();
-            Seed(ErpPath(Hq, "warehouse", "bcApportRequests"), new { id = shipmentRequest, requestType = "T4", sourceDocumentType = "Sales Order", sourceNo = "S-FB22" });
-            Seed(ErpPath(Hq, "warehouse", "bcApportRequests"), new { id = itemRequest, requestType = "Item", sourceNo = "ITEM-FB22" });
+            Seed(TestEnvironment.ErpPath(Hq, "warehouse", "bcApportRequests"), new { id = shipmentRequest, requestType = "T4", sourceDocumentType = "Sales Order", sourceNo = "S-FB22" });
+            Seed(TestEnvironment.ErpPath(Hq, "warehouse", "bcApportRequests"), new { id = itemRequest, requestType = "Item", sourceNo = "ITEM-FB22" });
 
             await new FromBCMessageHandler_V2().InitiatePullBcApportRequestHandler(false);
 
@@ -219,7 +215,7 @@ namespace ValsaTor.Tests
             Assert.Equal(("created", Hq), (webhook.changeType, webhook.clientState));
             Assert.EndsWith($"/bcApportRequests({shipmentRequest})", webhook.resource);
             Assert.False(File.Exists(Path.Combine(folder, $"bcApportRequsts_{itemRequest}_{Hq}.json")));
-            var requests = TestEnvironment.Records(ErpPath(Hq, "warehouse", "bcApportRequests")).Select(r => (string)r["id"]).ToList();
+            var requests = TestEnvironment.Records(TestEnvironment.ErpPath(Hq, "warehouse", "bcApportRequests")).Select(r => (string)r["id"]).ToList();
             Assert.Contains(shipmentRequest, requests);
             Assert.DoesNotContain(itemRequest, requests);
         }

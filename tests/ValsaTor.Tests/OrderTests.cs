@@ -254,14 +254,11 @@ namespace ValsaTor.Tests
             Assert.Equal(("25310", 40.0), (bcOrder.customSalesOrderLines[1].lineObjectNumber, bcOrder.customSalesOrderLines[1].unitPrice));
         }
 
-        static string CustomOrdersPath(string clientState) =>
-            $"{TestEnvironment.ErpRoot(clientState)}/api/pritelin/sales/v1.0/companies({new BcConnect(clientState).GetCompanyGuid()})/customSalesOrders";
-
         static void Seed(string clientState, params (string Number, string Broker)[] orders)
         {
             foreach (var (number, broker) in orders)
             {
-                TestEnvironment.StandIn.PostAsJsonAsync(CustomOrdersPath(clientState), new { number, externalDocumentNumber = number, orderBroker = broker, e_mail = "x@shop.example" })
+                TestEnvironment.StandIn.PostAsJsonAsync(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders"), new { number, externalDocumentNumber = number, orderBroker = broker, e_mail = "x@shop.example" })
                     .Result.EnsureSuccessStatusCode();
             }
         }
@@ -276,7 +273,7 @@ namespace ValsaTor.Tests
             var response = new OrderFactory(clientState).DoCleanup();
 
             Assert.True(response.IsSuccessStatusCode);
-            Assert.Empty(TestEnvironment.Records(CustomOrdersPath(clientState)));
+            Assert.Empty(TestEnvironment.Records(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders")));
         }
 
         /// <summary>OF-2: the company's web orders are deleted and re-imported one by one; the re-import needs the database.</summary>
@@ -288,7 +285,7 @@ namespace ValsaTor.Tests
 
             Assert.ThrowsAny<Exception>(() => new OrderFactory(clientState).DoCleanupAndReinsert());
 
-            Assert.Equal(new[] { "SE-2" }, TestEnvironment.Records(CustomOrdersPath(clientState)).Select(r => (string)r["number"]));
+            Assert.Equal(new[] { "SE-2" }, TestEnvironment.Records(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders")).Select(r => (string)r["number"]));
         }
 
         /// <summary>OF-3: every custom sales order of the company gets the test e-mail address.</summary>
@@ -300,7 +297,7 @@ namespace ValsaTor.Tests
 
             new OrderFactory(clientState).DoCleanup2();
 
-            var records = TestEnvironment.Records(CustomOrdersPath(clientState));
+            var records = TestEnvironment.Records(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders"));
             Assert.Equal(2, records.Count);
             Assert.All(records, r => Assert.Equal("perftest@shop.example", (string)r["e_mail"]));
         }

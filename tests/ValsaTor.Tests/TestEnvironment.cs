@@ -43,11 +43,15 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// The path of the ERP environment that the program's connection for the client state
-        /// reaches, e.g. "bc/v2.0/TENANT_ID/ProductionNorlaNia".
+        /// The stand-in path of a collection of the company API of a client state, under the ERP
+        /// environment that the program's connection for it reaches.
         /// </summary>
-        public static string ErpRoot(string clientState) =>
-            new Uri((string)typeof(ValsaTor.BC.BcConnect).GetField("bcUrlNoCompany", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(new ValsaTor.BC.BcConnect(clientState))).AbsolutePath.Trim('/');
+        public static string ErpPath(string clientState, string api, string collection)
+        {
+            var conn = new ValsaTor.BC.BcConnect(clientState);
+            string root = new Uri((string)typeof(ValsaTor.BC.BcConnect).GetField("bcUrlNoCompany", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(conn)).AbsolutePath.Trim('/');
+            return $"{root}/api/pritelin/{api}/v1.0/companies({conn.GetCompanyGuid()})/{collection}";
+        }
 
         /// <summary>
         /// The stand-in's records of every collection path ending in the given suffix.

@@ -23,19 +23,18 @@ namespace ValsaTor.POS.Mappers
         public List<BcOrderFromDdDv2> MapDdDTransactionV3(string clientState, string shopid)
         {
             DBFacade dbFacade = new DBFacade(false);
+            // {0} is the queued table, {1} its shop column and {2} its date column.
             string sql = @"SELECT t.SourceTable, t.SourceRowID, s.*
                            FROM [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] t
                            JOIN [DatahubMaster].[masterdb].[{0}] s ON t.SourceRowID = s.Datahub_RowId
-                           WHERE t.SourceTable = @sourceTable AND s.shopId = @shopId
-                           ORDER BY s.transactionDateTime";
+                           WHERE t.SourceTable = @sourceTable AND s.{1} = @shopId
+                           ORDER BY s.{2}";
+            DataTable Queued(string table, string shopColumn, string dateColumn) =>
+                dbFacade.GetDataTable(string.Format(sql, table, shopColumn, dateColumn), new List<SqlParameter> { new SqlParameter("@sourceTable", table), new SqlParameter("@shopId", shopid) });
 
-            DataTable items = dbFacade.GetDataTable(string.Format(sql, "DddSalesItems"), new List<SqlParameter> { new SqlParameter("@sourceTable", "DddSalesItems"), new SqlParameter("@shopId", shopid) });
-            DataTable payments = dbFacade.GetDataTable(string.Format(sql, "DddSalesPayment"), new List<SqlParameter> { new SqlParameter("@sourceTable", "DddSalesPayment"), new SqlParameter("@shopId", shopid) });
-            DataTable giftCertificates = dbFacade.GetDataTable(@"SELECT t.SourceTable, t.SourceRowID, s.*
-                           FROM [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] t
-                           JOIN [DatahubMaster].[masterdb].[DddGiftCertificate] s ON t.SourceRowID = s.Datahub_RowId
-                           WHERE t.SourceTable = @sourceTable AND s.issuedAtShopId = @shopId
-                           ORDER BY s.issuedDate", new List<SqlParameter> { new SqlParameter("@sourceTable", "DddGiftCertificate"), new SqlParameter("@shopId", shopid) });
+            DataTable items = Queued("DddSalesItems", "shopId", "transactionDateTime");
+            DataTable payments = Queued("DddSalesPayment", "shopId", "transactionDateTime");
+            DataTable giftCertificates = Queued("DddGiftCertificate", "issuedAtShopId", "issuedDate");
 
             return MapTransactions(items, payments).Concat(MapGiftCertificates(giftCertificates)).ToList();
         }

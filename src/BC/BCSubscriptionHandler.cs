@@ -199,7 +199,7 @@ namespace ValsaTor.BC
             BCSubscriptions subs = new BCSubscriptions();
 
             var cmdText =
-                @"SELECT distinct [ClientState], BCSubscriptionUrl, BcDatabase
+                @"SELECT distinct [ClientState], BCSubscriptionUrl
                   FROM [DatahubConfig].[Config].[BCSubscriptions]
                   where BcEnvironment='" + environment + @"' ";
 

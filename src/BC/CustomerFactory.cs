@@ -73,12 +73,12 @@ namespace ValsaTor.BC
 
         public BcCustomerValue LookupCustomerFromGuid(string guid)
         {
-            // A by-key request returns a single entity, not a value array, so this parse expects
-            // the collection shape.
+            // A by-key request returns a single entity, not a value array, so it is parsed as
+            // one customer.
             string endpoint = "/customers(" + guid + ")/";
 
-            ValsaTor.BC.Models.Requests.Customer.BCCustomer customer = Newtonsoft.Json.JsonConvert.DeserializeObject<ValsaTor.BC.Models.Requests.Customer.BCCustomer>(conn.Get(endpoint, new List<string[]>(), "json", new List<string[]>()).Content);
-            if (customer != null && customer.value.Count > 0) return customer.value[0];
+            BcCustomerValue customer = Newtonsoft.Json.JsonConvert.DeserializeObject<BcCustomerValue>(conn.Get(endpoint, new List<string[]>(), "json", new List<string[]>()).Content);
+            if (customer != null) return customer;
             return null;
         }
 

@@ -97,8 +97,8 @@ namespace ValsaTor.BC.FactoryClasses
 		{
 			var url = $"/api/pritelin/sales/v1.0/companies({conn.GetCompanyGuid()})/salesItems?$filter=no eq '{itemnumber}'";
 			var salesItemsList = JsonConvert.DeserializeObject<BCSalesItems>(conn.Get(url, new System.Collections.Generic.List<string[]>(), "json", new System.Collections.Generic.List<string[]>()).Content);
-			// Throws if the filter matches nothing, since value[0] is read without a count check.
-			if (salesItemsList != null) return salesItemsList.value[0];
+			// Returns null if the filter matches nothing.
+			if (salesItemsList != null && salesItemsList.value.Count > 0) return salesItemsList.value[0];
 			return null;
 		}
 
@@ -144,9 +144,8 @@ namespace ValsaTor.BC.FactoryClasses
 	        if (string.IsNullOrEmpty(itemnumber)) return null;
 	        var url = $"/api/pritelin/sales/v1.0/companies({conn.GetCompanyGuid()})/itemAvailabilityRepAdvs?$filter=itemNo eq '{itemnumber}'";
 	        var itemAvailabilityRep = JsonConvert.DeserializeObject<BcItemAvailabilities>(conn.Get(url, new System.Collections.Generic.List<string[]>(), "json", new System.Collections.Generic.List<string[]>()).Content);
-	        // A present but empty value list still throws on value[0]; only a missing list returns
-	        // null.
-	        if (itemAvailabilityRep != null && itemAvailabilityRep.value != null) return itemAvailabilityRep.value[0];
+	        // A missing or empty value list returns null.
+	        if (itemAvailabilityRep != null && itemAvailabilityRep.value != null && itemAvailabilityRep.value.Count > 0) return itemAvailabilityRep.value[0];
 	        return null;
         }
 

@@ -121,13 +121,15 @@ namespace ValsaTor.BC.FactoryClasses
 
 					var url = $"/api/v2.0/companies({conn.GetCompanyGuid()})/salesInvoices({id})/pdfDocument/pdfDocumentContent";
 			        var callresult = conn.Get(url, new System.Collections.Generic.List<string[]>(), "json", new System.Collections.Generic.List<string[]>());
+			        if (!callresult.IsSuccessStatusCode || callresult.ByteArrayContent == null || callresult.ByteArrayContent.Length == 0)
+			        {
+				        return null;
+			        }
 
 			        using (var sourceStream = new FileStream(filename,
 				               FileMode.Create, FileAccess.Write))
 			        {
-				        // Writes the raw response bytes without checking the status, so a failed
-				        // download can leave a bad file that the existence check above then keeps
-				        // returning.
+				        // Writes the raw response bytes of a successful, non-empty download.
 				        sourceStream.Write(callresult.ByteArrayContent, 0, callresult.ByteArrayContent.Length);
 			        }
 
@@ -149,7 +151,7 @@ namespace ValsaTor.BC.FactoryClasses
 		{
 			var safeOrdernumber = ordernumber?.Replace("'", "''");
 			var safeDataset = dataset?.Replace("'", "''");
-			// divideby counts the rows per sold item, so a BOM line that splits into components
+			// divideby counts the rows per sold document line, so a BOM line that splits into components
 			// shares its price; for example, a price of 30 over 3 components gives 10 each, and a
 			// zero result falls back to 10.
 			return HelperFunctions.GetDataTable(
@@ -175,7 +177,7 @@ namespace ValsaTor.BC.FactoryClasses
 
 	                           ,COALESCE(REPLACE(c2.INTRASTATCODE, CHAR(2), ''), REPLACE(c.INTRASTATCODE, CHAR(2), '')) AS COUNTRYOFORIGIN
 	                           ,COALESCE(kbt2.TARIFFNUMBER, kbt.TARIFFNUMBER) AS TARIFFNUMBER
-	                           ,COUNT(*) OVER (PARTITION BY sla.ITEMNUMBER ORDER BY sla.ITEMNUMBER) AS divideby
+	                           ,COUNT(*) OVER (PARTITION BY sla.NUMBER_, sla.TRANSACTION_, sla.LINENUMBER ORDER BY sla.ITEMNUMBER) AS divideby
 	                        FROM [C5_2012].[dbo].[SALESTABLEARCH] sta WITH (NOLOCK)
 	                        JOIN [C5_2012].[dbo].[SALESLINEARCH] sla WITH (NOLOCK)
 		                        ON sta.NUMBER_ = sla.NUMBER_

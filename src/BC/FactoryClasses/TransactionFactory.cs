@@ -52,10 +52,10 @@ namespace ValsaTor.BC.FactoryClasses
     "application/json"
 );
                 RestfulResponse result = conn.Post(endpoint, new List<string[]>(), "json", request, new List<string[]>());
-                // The body is deserialized before the status is checked, so an error body must
-                // still parse as this type or this line throws.
-                BcOrderResponseDdD orderResponse = JsonConvert.DeserializeObject<BcOrderResponseDdD>(result.Content);
-                string guid = orderResponse.id;
+                // The body is deserialized only after a successful post, so an error body need
+                // not parse as this type.
+                BcOrderResponseDdD orderResponse = result.IsSuccessStatusCode ? JsonConvert.DeserializeObject<BcOrderResponseDdD>(result.Content) : null;
+                string guid = orderResponse?.id;
                 // Rows are removed only after a successful post. On failure they stay in place,
                 // with the error recorded.
                 if (result.IsSuccessStatusCode)

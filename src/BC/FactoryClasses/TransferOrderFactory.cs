@@ -171,9 +171,13 @@ namespace ValsaTor.BC.FactoryClasses
                         theLine = lookup.value[0].warehouseReceiptLinesTra.Where(x => x.material.ToLower() == itemnumber.ToLower()).First();
                     }
                     var warehouseReceiptLineId = theLine.warehouseReceiptLineId;
-                    // Quantities from every incoming line with this material are summed, so lines
-                    // that are split by orderItem add up.
-                    var sumQty = root.warehouseReceiptLinesTra.Where(x => x.material.ToLower() == itemnumber.ToLower()).Sum(x => x.qtyReq);
+                    // Quantities from every incoming line that resolves to this same receipt line
+                    // are summed, so split lines add up.
+                    var receiptLines = lookup.value[0].warehouseReceiptLinesTra;
+                    var sameLines = root.warehouseReceiptLinesTra.Where(x => x.material.ToLower() == itemnumber.ToLower()
+                        && (receiptLines.FirstOrDefault(r => r.material.ToLower() == itemnumber.ToLower() && r.orderItem == x.orderItem)
+                            ?? receiptLines.First(r => r.material.ToLower() == itemnumber.ToLower())) == theLine).ToList();
+                    var sumQty = sameLines.Sum(x => x.qtyReq);
                     double ammendedQty = sumQty;
                     // The patched quantity is capped at the expected quantity. Example: lines of 6
                     // and 7 against an expected 10 give a sum of 13 and a patch of 10.
@@ -198,16 +202,16 @@ namespace ValsaTor.BC.FactoryClasses
                     var response = conn.Patch(request, new List<string[]>(), "json", request2, new List<string[]>(), true, true, 1);
 
                     returnResponses.Add(response);
-                    // Only this line's own quantity is compared with the expected one. Example: 12
-                    // against 10 posts a deviation of 2 with an empty reason code. The 6 and 7
-                    // above post nothing.
-                    if (line.qtyReq > theLine.qtyReq)
+                    // The summed quantity is compared with the expected one, once, on the last
+                    // line of the group. Example: 12 against 10 posts a deviation of 2 with an
+                    // empty reason code. The 6 and 7 above post 3.
+                    if (sumQty > theLine.qtyReq && sameLines.Last() == line)
                     {
                         request = $"/api/pritelin/warehouse/v1.0/companies({conn.GetCompanyGuid()})/transferDeviation({warehouseReceiptLineId})/Microsoft.NAV.postDeviation";
                         var request3 = new StringContent(
                         JsonConvert.SerializeObject(new
                         {
-                            qty = (line.qtyReq - theLine.qtyReq),
+                            qty = (sumQty - theLine.qtyReq),
                             returnReasonCode = "",
                             postingDate = DateTime.Now.ToString("yyyy-MM-dd"),
                             employeeNumber = root.warehouseEmployee

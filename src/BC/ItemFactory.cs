@@ -1146,10 +1146,9 @@ public class ItemFactory : FactoryClasses.Factory
         }
         else
         {
-            // Parses with the invariant culture, so "12.5" reads as 12.5 on every machine; "12,5"
-            // throws a FormatException, because in the invariant culture the comma is a group
-            // separator and not a decimal point.
-            var convertedvalue = Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
+            // A comma is turned into a decimal point before parsing with the invariant culture, so
+            // "12.5" and "12,5" both read as 12.5 on every machine.
+            var convertedvalue = Convert.ToDouble(value.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
             
             var update = new Dictionary<string, object>
             {

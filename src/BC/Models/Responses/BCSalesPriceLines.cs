@@ -70,10 +70,9 @@ public class BCSalesPriceLine
     public DateTime systemModifiedAt { get; set; }
     public string systemModifiedBy { get; set; }
     /// <summary>
-    /// unitCost is an int, so a fractional cost in the reply fails to convert. unitPrice beside it
-    /// is a double.
+    /// unitCost is a double like unitPrice beside it, so a fractional cost in the reply converts.
     /// </summary>
-    public int unitCost { get; set; }
+    public double unitCost { get; set; }
     public double unitPrice { get; set; }
     public string unitOfMeasureCode { get; set; }
     public string unitOfMeasureCodeLookup { get; set; }

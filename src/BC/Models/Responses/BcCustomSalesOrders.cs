@@ -107,7 +107,7 @@ namespace ValsaTor.BC.Models.Responses
         public string billToContactNo { get; set; }
         public string billToContactName { get; set; }
         /// <summary>
-        /// The shipping charge is a double, while the line amounts below are ints.
+        /// The shipping charge is a double, while the line amounts below are decimals.
         /// </summary>
         public double shippingChargeAmount { get; set; }
         public string assignedUserID { get; set; }
@@ -155,25 +155,24 @@ namespace ValsaTor.BC.Models.Responses
         public string description2 { get; set; }
         public string shipmentDate { get; set; }
         /// <summary>
-        /// Quantities are ints, so the JSON must carry whole numbers. A value such as 1.5 does not
-        /// deserialize.
+        /// Quantities are decimals, so the JSON may carry fractional values such as 1.5.
         /// </summary>
-        public int quantity { get; set; }
-        public int qtyToInvoice { get; set; }
-        public int qtyToShip { get; set; }
+        public decimal quantity { get; set; }
+        public decimal qtyToInvoice { get; set; }
+        public decimal qtyToShip { get; set; }
         /// <summary>
-        /// Prices and amounts are ints here. A fractional value such as 12.50 in the JSON fails to
-        /// deserialize.
+        /// Prices and amounts are decimals here. A fractional value such as 12.50 in the JSON
+        /// deserializes.
         /// </summary>
-        public int unitPrice { get; set; }
-        public int vat { get; set; }
+        public decimal unitPrice { get; set; }
+        public decimal vat { get; set; }
         public string lineDiscountCalculation { get; set; }
-        public int lineDiscountValue { get; set; }
-        public int amount { get; set; }
-        public int amountIncludingVAT { get; set; }
+        public decimal lineDiscountValue { get; set; }
+        public decimal amount { get; set; }
+        public decimal amountIncludingVAT { get; set; }
         public string currencyCode { get; set; }
-        public int invDiscountAmount { get; set; }
-        public int lineAmount { get; set; }
+        public decimal invDiscountAmount { get; set; }
+        public decimal lineAmount { get; set; }
         public string itemReferenceNo { get; set; }
         public string itemReferenceType { get; set; }
         public string itemReferenceTypeNo { get; set; }
@@ -183,9 +182,9 @@ namespace ValsaTor.BC.Models.Responses
         public string transportMethod { get; set; }
         public string unitOfMeasureCode { get; set; }
         /// <summary>
-        /// The VAT base is a whole number, like the other amounts on this line.
+        /// The VAT base is a decimal, like the other amounts on this line.
         /// </summary>
-        public int vatBaseAmount { get; set; }
+        public decimal vatBaseAmount { get; set; }
         public string vatProdPostingGroup { get; set; }
         public string variantCode { get; set; }
         public string campaignCode { get; set; }

@@ -79,7 +79,7 @@ namespace ValsaTor.Bynder.Handlers
             var assetEndpoint = "v4/media?limit=40";
             if(nextPageCursor != null)
             {
-                assetEndpoint += $"&cursor={nextPageCursor}";
+                assetEndpoint += $"&cursor={Uri.EscapeDataString(nextPageCursor)}";
             }
             var request = new RestRequest(assetEndpoint, Method.Get);
             var response = await _httpRequestWrapper.ExecuteRequest(request);

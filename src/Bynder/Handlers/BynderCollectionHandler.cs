@@ -82,7 +82,7 @@ namespace ValsaTor.Bynder.Handlers
 
         /// <summary>
         /// Requests one collection per page and recurses until the number gathered reaches the
-        /// total reported by the first page. Example: a count of 12 gives 12 requests and 12 levels
+        /// total reported by the first page, or a page comes back empty. Example: a count of 12 gives 12 requests and 12 levels
         /// of recursion.
         /// </summary>
         async Task<List<BynderRetrieveCollectionsResponseCollection>> GetCollections(int? totalCollectionCount = null, int page = 1, List<BynderRetrieveCollectionsResponseCollection>? collections = null)
@@ -107,9 +107,9 @@ namespace ValsaTor.Bynder.Handlers
                     totalCollectionCount = responseObject.Count;
                 }
 
-                // If the service reports more than it returns, this keeps requesting later pages;
-                // an empty page does not stop it.
-                if (collections.Count < totalCollectionCount)
+                // If the service reports more than it returns, this keeps requesting later pages
+                // until an empty page comes back.
+                if (collections.Count < totalCollectionCount && responseObject.Collections.Any())
                 {
                     return await GetCollections(totalCollectionCount, page + 1, collections);
                 }
@@ -164,7 +164,7 @@ namespace ValsaTor.Bynder.Handlers
             var parameters = new List<SqlParameter>();
             parameters.Add(new SqlParameter("@bynderId", collection.ID.ToLower()));
             parameters.Add(new SqlParameter("@name", collection.Name));
-            parameters.Add(new SqlParameter("@description", collection.Description));
+            parameters.Add(new SqlParameter("@description", (object)collection.Description ?? DBNull.Value));
             // IsPublic comes in a form that Convert.ToBoolean accepts, and is stored as a bit.
             parameters.Add(new SqlParameter("@isPublic", Convert.ToBoolean(collection.IsPublic)));
             parameters.Add(new SqlParameter("@dateModified", collection.DateModified));

@@ -266,6 +266,7 @@ public class PricatMapper_obsolete
                 
                 packageMarks.PackageMarksGroup.Add(environment1Group);
                 packageMarks.PackageMarksGroup.Add(environment2Group);
+                line.PackageMarks = packageMarks;
 
                 // Both media entries share one MediaData. Only the second gets a Name, made as
                 // item number plus "_1.jpg", e.g. "A100_1.jpg".

@@ -72,7 +72,10 @@ namespace ValsaTor.Connections
 
                 #region "Execute Select and return DataTable"
                 DataTable resultTable = new DataTable();
-                resultTable.Load(cmd.ExecuteReader());
+                using (SqlDataReader reader = cmd.ExecuteReader())
+                {
+                    resultTable.Load(reader);
+                }
                 #endregion "Execute Select and return DataTable"
 
                 return resultTable;

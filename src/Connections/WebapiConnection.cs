@@ -48,8 +48,9 @@ namespace ValsaTor.Connections
                 return resultTable;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logging.GetInstance().LogError("Postgresql error (DO) :" + ex.Message, "");
                 conn.Close();
                 return null;
             }

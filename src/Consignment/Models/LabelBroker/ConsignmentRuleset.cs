@@ -113,6 +113,7 @@ namespace ValsaTor.Consignment.Models.LabelBroker
         {
             ID = rulesetCondition.ID;
             Comparator = rulesetCondition.Comparator;
+            Source = rulesetCondition.Source;
             SourceField = rulesetCondition.SourceField;
             ComparatorValue = rulesetCondition.ComparatorValue;
             SequenceNumber = rulesetCondition.SequenceNumber;

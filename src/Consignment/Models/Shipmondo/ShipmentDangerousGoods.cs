@@ -10,10 +10,10 @@ namespace ValsaTor.Consignment.Models.Shipmondo
         public ShipmentDangerousGoods() { }
 
         /// <summary>
-        /// This attribute belongs to System.Text.Json. Only that serializer uses "id" as the JSON
+        /// This attribute belongs to System.Text.Json. Only that serializer uses "class" as the JSON
         /// name; other serializers keep the property name.
         /// </summary>
-        [JsonPropertyName("id")]
+        [JsonPropertyName("class")]
         public string Class { get; set; }
         public string un_number { get; set; }
         /// <summary>

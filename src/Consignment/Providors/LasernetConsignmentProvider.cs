@@ -111,7 +111,7 @@ namespace ValsaTor.Consignment.Providors
                     // Subtype codes must match exactly, with the same case. Any unknown or null
                     // subtype falls to "CC", the same as a PICKUP shipment that has a sales entity
                     // order number.
-                    switch (WorkingWarehouseShipment.deliverySubType)
+                    switch (WorkingWarehouseShipment?.deliverySubType)
                     {
                         case "GALVODEXSHO":
                             LasernetConsignmentPickupDocument.CalculatedPickupType = "SI";

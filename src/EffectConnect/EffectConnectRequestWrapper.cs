@@ -123,9 +123,9 @@ namespace ValsaTor.EffectConnect
             var nextPageToken = "";
 
             var request = new EffectConnectProductSearchRequest();
-            // A null parent filter is left out of the JSON entirely, so the search is not narrowed
-            // by parent.
-            request.ProductParentApiIdentifiers = null;
+            // The search is narrowed to the given parent identifiers; a null filter is left out of
+            // the JSON entirely.
+            request.ProductParentApiIdentifiers = productIdentifiers;
             request.RetrieveAttributes = true;
 
             while (shouldContinue)

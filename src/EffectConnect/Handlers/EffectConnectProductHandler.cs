@@ -318,16 +318,19 @@ public class EffectConnectProductHandler
         }
 
         // The last item has no following item to trigger its flush, so it is added here; with no
-        // rows at all this adds an empty parent and product.
-        parentProduct.Products.Add(product);
-        newProducts.Add(parentProduct);
+        // rows at all nothing is added.
+        if (previousItemNumber != "")
+        {
+            parentProduct.Products.Add(product);
+            newProducts.Add(parentProduct);
+        }
         sw.Stop();
         Console.WriteLine($"Creating all products took: {sw.Elapsed}");
         sw.Reset();
         var parts = 5;
         // Products are sent in about five batches of ceiling(count / 5): 11 products give a size
-        // of 3 and batches of 3, 3, 3 and 2. An empty list would give a size of 0, but the
-        // trailing add above means there is always at least one product.
+        // of 3 and batches of 3, 3, 3 and 2. An empty list gives a size of 0 and no batches, so
+        // nothing is sent.
         var chunkSize = (int)Math.Ceiling((double)newProducts.Count / parts);
         var splittedProducts = newProducts.Select((value,index) => new { Value = value, Index = index })
                         .GroupBy(x => x.Index / chunkSize)

@@ -127,7 +127,7 @@ namespace ValsaTor.Handlers
                             }
                         }
 
-                        new DirectoryInfo(path).GetFileSystemInfos().OrderBy(fi => fi.CreationTime).Where(fx => fx.Extension.ToLower() == ".json").ToList().ForEach(f => { filesToProcess.Add(f.FullName); });
+                        new DirectoryInfo(path).GetFileSystemInfos().OrderBy(fi => fi.CreationTime).Where(fx => fx.Extension.ToLower() == ".json" && !fx.Name.Contains("collection")).ToList().ForEach(f => { filesToProcess.Add(f.FullName); });
                     }
                 }
                 else
@@ -425,14 +425,16 @@ namespace ValsaTor.Handlers
                             // the original
                             webhookmessage = JsonConvert.DeserializeObject<BcWebhookMessage>(originalMsg);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
-
+                            fileStream.Close();
+                            HelperFunctions.MoveFileToFolder(file, "error", ex.Message, ex.StackTrace);
+                            continue;
                         }
 
                         // When the file is a single webhook value rather than a wrapper with
-                        // "value", it is wrapped into a one-element list. A file that fails both
-                        // parses throws here and stops the whole batch.
+                        // "value", it is wrapped into a one-element list. A file that is not valid
+                        // json is moved to the error folder above.
                         if (webhookmessage.value == null)
                         {
                             webhookmessage = new ValsaTor.BC.Models.Responses.BcWebhookMessage
@@ -1434,12 +1436,11 @@ namespace ValsaTor.Handlers
                 var bcPimItem = itemFactory.LookupPimItemFromBCID(bcItem.id);
                 keyvalue = bcItem.number;
 
-                if (bcPimItem != null && string.IsNullOrEmpty(bcPimItem.pimId)) inRiverReady = false;
+                if (bcPimItem == null || string.IsNullOrEmpty(bcPimItem.pimId)) inRiverReady = false;
                 bool _ = (bcPimItem != null) ? bcPimItem.blocked : false;
 
-                // This line reads bcPimItem without a null check. A null lookup throws here, which
-                // the caller reports with status -15.
-                statustext = $"Item {bcPimItem.itemNo} found, pimid:{bcPimItem.pimId}, blocked " + bcPimItem.blocked;
+                // A null lookup leaves the item fields of the status text empty.
+                statustext = $"Item {bcPimItem?.itemNo} found, pimid:{bcPimItem?.pimId}, blocked " + bcPimItem?.blocked;
 
 
                 var entityType = message.changeType;
@@ -1472,7 +1473,7 @@ namespace ValsaTor.Handlers
 
                     if (entityType == "created")
                     {
-                        mdb.PatchItemsWithImage(bcPimItem.itemNo);
+                        mdb.PatchItemsWithImage(bcItem.number);
 
 
                         ValsaTor.Wms.Models.BC.BCApportItem apportItem = itemFactory.LookupApportItemFromBCID(bcItem.id);

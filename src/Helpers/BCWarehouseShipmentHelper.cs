@@ -190,7 +190,7 @@ namespace ValsaTor.Helpers
 				result.salesEntityDropshipOrder = dr.Field<bool>("SalesEntityDropshipOrder");
 				result.salesEntitySenderName = dr.Field<string>("SalesEntitySenderName");
 				result.salesEntitySenderAddress = dr.Field<string>("SalesEntitySenderAddress");
-				result.salesEntitySenderAddress = dr.Field<string>("SalesEntitySenderAddress2");
+				result.salesEntitySenderAddress2 = dr.Field<string>("SalesEntitySenderAddress2");
 				result.salesEntitySenderPostCode = dr.Field<string>("SalesEntitySenderPostCode");
 				result.salesEntitySenderCity = dr.Field<string>("SalesEntitySenderCity");
 				result.salesEntitySenderCountryCode = dr.Field<string>("SalesEntitySenderCountryCode");

@@ -114,7 +114,7 @@ namespace ValsaTor.Helpers
                     }
                 }
 
-                dataTable.Load(command.ExecuteReader(CommandBehavior.Default));
+                dataTable.Load(command.ExecuteReader(CommandBehavior.CloseConnection));
                 return dataTable;
             }
             catch (Exception ex)

@@ -33,12 +33,12 @@ namespace ValsaTor.Helpers
             String Filename = Path.GetFileName(file);
             String Filepath = Path.GetDirectoryName(file);
 
-            if (!Directory.Exists(destinationfolder))
-                Directory.CreateDirectory(destinationfolder);
+            if (!Directory.Exists(Path.Combine(Filepath, destinationfolder)))
+                Directory.CreateDirectory(Path.Combine(Filepath, destinationfolder));
 
             // Combine discards Filepath when destinationfolder is rooted, so the copy lands in
             // destinationfolder itself; a relative folder resolves under the source directory,
-            // while the existence check above runs against the working directory.
+            // as does the existence check above.
             string newfilename = Path.Combine(Filepath, destinationfolder, Filename);
 
             if (!string.IsNullOrEmpty(message))

@@ -834,6 +834,7 @@ namespace ValsaTor.Inventory
                       ,[diff]
                       ,[T5QtyConf]
                       ,[ProblemItems]
+                      ,[Location]
                       ,[Timestamp]
                   FROM [DatahubMaster].[masterdb].[BcInventoryAdjustmentLog]
                   WHERE Timestamp>getdate()-1
@@ -848,7 +849,8 @@ namespace ValsaTor.Inventory
             {
                 var itemnumber = rw["itemnumber"].ToString();
                 // The sign of the logged diff is flipped to undo it. For example, diff 5 posts -5
-                // at CWH.
+                // at the logged location.
+                var location = rw["Location"].ToString();
                 double diff = Convert.ToDouble(rw["diff"])*-1;
                 Console.WriteLine(itemnumber + " adjust:" + diff.ToString());
                 BCItemJournal journalInput = new BCItemJournal
@@ -856,9 +858,9 @@ namespace ValsaTor.Inventory
                     diffType = 1,
                     itemNo = itemnumber,
                     info = "Revert apport adjust",
-                    locationCode = "CWH",
-                    newLocationCode = "CWH",
-                    postingDate = "2024-09-30",
+                    locationCode = location,
+                    newLocationCode = location,
+                    postingDate = DateTime.Now.ToString("yyyy-MM-dd"),
                     quantity = Convert.ToDouble(diff, System.Globalization.CultureInfo.InvariantCulture)
                 };
                 Console.WriteLine(itemnumber + " adjusting:" + diff.ToString());

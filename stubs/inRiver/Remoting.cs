@@ -54,6 +54,14 @@ namespace inRiver.Remoting
             }
         }
 
+        public Entity GetEntity(int id, LoadLevel level)
+        {
+            lock (entities)
+            {
+                return entities.FirstOrDefault(e => e.Id == id);
+            }
+        }
+
         public Entity AddEntity(Entity entity)
         {
             lock (entities)
@@ -234,6 +242,7 @@ namespace inRiver.Remoting.Objects
         DataOnly,
         FieldValuesOnly,
         DataAndFieldValues,
+        DataAndLinks,
     }
 
     public class Entity

@@ -114,8 +114,7 @@ namespace ValsaTor.Masterdata.InRiver
             }
 
 
-            // If AddEntity throws, the unsaved local entity is returned and the caller cannot tell
-            // it was not stored.
+            // If AddEntity throws, the exception is passed on to the caller.
             try
             {
                 context.ExtensionManager.DataService.AddEntity(entity);
@@ -123,7 +122,7 @@ namespace ValsaTor.Masterdata.InRiver
             catch (Exception ex)
             {
 
-                return entity;
+                throw;
             }
 
 
@@ -153,6 +152,7 @@ namespace ValsaTor.Masterdata.InRiver
                 }
                 catch (Exception ex)
                 {
+                    throw;
 
 
                 }
@@ -342,7 +342,8 @@ namespace ValsaTor.Masterdata.InRiver
         /// </summary>
         public   void CheckProductItemRelation(Entity item, string itemnumber)
         {
-            if (item == null) item = context.ExtensionManager.DataService.GetEntityByUniqueValue("ItemNumber", itemnumber, LoadLevel.DataAndFieldValues);
+            if (item == null) item = context.ExtensionManager.DataService.GetEntityByUniqueValue("ItemNumber", itemnumber, LoadLevel.DataAndLinks);
+            else item = context.ExtensionManager.DataService.GetEntity(item.Id, LoadLevel.DataAndLinks);
             var productItemLink = context.ExtensionManager.ModelService.GetLinkType("ProductItem");
 
 

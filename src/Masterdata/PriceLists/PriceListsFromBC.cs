@@ -288,9 +288,9 @@ namespace ValsaTor.Masterdata.PriceLists
                 activeLists = priceLists.value.Where(x => x.status == "Active").ToList();
 
                 string modifiedSince;
-                // Example: deltaHours -6 at 14:30 local time gives "…T08:30:00.000Z"; the local
-                // time is labelled UTC.
-                DateTime since = DateTime.Now;
+                // Example: deltaHours -6 at 14:30 UTC gives "…T08:30:00.000Z"; the time is taken
+                // in UTC.
+                DateTime since = DateTime.UtcNow;
                 since = since.AddHours((double)deltaHours);
                 modifiedSince = since.ToString("yyyy-MM-ddTHH:mm:ss");
                 modifiedSince = modifiedSince.Replace(".", ":");
@@ -450,7 +450,7 @@ namespace ValsaTor.Masterdata.PriceLists
 
             // Sets, per list, the latest modified date of its lines, so this must run after the
             // lines have been cleaned into the master tables.
-            dbFacade.ExecuteNonQuery("update [DatahubMaster].[masterdb].[BcPriceLists] SET BCPriceListLinesModified= (SELECT top(1) max(bpll.Datahub_ModifiedDate) FROM datahubmaster.masterdb.BcPriceListLines bpll WHERE Source=bpll.Source AND code=bpll.priceListCode GROUP BY bpll.Source,bpll.priceListCode)", null, true);
+            dbFacade.ExecuteNonQuery("update [DatahubMaster].[masterdb].[BcPriceLists] SET BCPriceListLinesModified= (SELECT top(1) max(bpll.Datahub_ModifiedDate) FROM datahubmaster.masterdb.BcPriceListLines bpll WHERE [BcPriceLists].Source=bpll.Source AND [BcPriceLists].code=bpll.priceListCode GROUP BY bpll.Source,bpll.priceListCode)", null, true);
             // Channel prices are recalculated first and campaign prices after, both limited to
             // this client state.
             dbFacade.ExecuteNonQuery("EXEC\t[DatahubMaster].[dbo].[pCalculateAllPricesForChannels2] @clientstate = N'" + SqlText(currentClientState) + "'", null, true);

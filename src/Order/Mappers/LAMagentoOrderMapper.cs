@@ -91,6 +91,7 @@ namespace ValsaTor.Order.Mappers
             }
 
             string orderRemarks = "";
+            string cutMessage;
 
             BCCustomOrder bcOrder = new BCCustomOrder();
 
@@ -100,13 +101,15 @@ namespace ValsaTor.Order.Mappers
             bcOrder.useConfByRelease = "False";
             var billtoname = Convert.ToString(OrderHeader["billtoname"]);
             var billtocompany = Convert.ToString(OrderHeader["billtocompany"]);
-            bcOrder.customerName1 = CutToLengthAndOutputMessage(GetToName(billtoname, billtocompany), 100, "customername1", out orderRemarks);
+            bcOrder.customerName1 = CutToLengthAndOutputMessage(GetToName(billtoname, billtocompany), 100, "customername1", out cutMessage);
+            orderRemarks += cutMessage;
 
             bcOrder.sellToAddressLine1 = OrderHeader["billtoaddress"].ToString();
 
             bcOrder.sellToAddressLine2 = OrderHeader["billtoaddress2"].ToString();
             bcOrder.sellToPostCode = OrderHeader["billtopostcode"].ToString();
-            bcOrder.sellToCity = CutToLengthAndOutputMessage(OrderHeader["billtocity"].ToString(), 30, "sellToCity", out orderRemarks);
+            bcOrder.sellToCity = CutToLengthAndOutputMessage(OrderHeader["billtocity"].ToString(), 30, "sellToCity", out cutMessage);
+            orderRemarks += cutMessage;
             bcOrder.sellToCountry = OrderHeader["billtocountry"].ToString();
             bcOrder.sellToPhoneNumber = OrderHeader["billtophone"].ToString();
             bcOrder.vatRegistrationNo = OrderHeader["billtocvr"].ToString();
@@ -116,10 +119,12 @@ namespace ValsaTor.Order.Mappers
 
 
             // Debtor number
-            bcOrder.customerNumber = CutToLengthAndOutputMessage(OrderHeader["billtodebitorno"].ToString(), 20, "customerNumber", out orderRemarks);
+            bcOrder.customerNumber = CutToLengthAndOutputMessage(OrderHeader["billtodebitorno"].ToString(), 20, "customerNumber", out cutMessage);
+            orderRemarks += cutMessage;
 
             // FastReference
-            bcOrder.employeeId = CutToLengthAndOutputMessage(OrderHeader["fastreference"].ToString(), 20, "employeeId", out orderRemarks);
+            bcOrder.employeeId = CutToLengthAndOutputMessage(OrderHeader["fastreference"].ToString(), 20, "employeeId", out cutMessage);
+            orderRemarks += cutMessage;
 
             // ShipTo Contact (Attention)
             var shiptoname = Convert.ToString(OrderHeader["shiptoname"]);
@@ -130,7 +135,8 @@ namespace ValsaTor.Order.Mappers
 
             bcOrder.shipToContact = GetCustomerReference(shiptoname, shiptocompany, customerreference, bcOrder.customerName1, shippingParcelshop);
 
-            bcOrder.shipToContact = CutToLengthAndOutputMessage(bcOrder.shipToContact, 30, "shipToContact", out orderRemarks);
+            bcOrder.shipToContact = CutToLengthAndOutputMessage(bcOrder.shipToContact, 30, "shipToContact", out cutMessage);
+            orderRemarks += cutMessage;
 
             var shippingAgentCodeV2 = MapShippingAgentCodeV2(Convert.ToString(OrderHeader["shiptocountry"]), Convert.ToString(OrderHeader["shippingproduct"]), webcode, customerSegment);
             var shippingAgentServiceCodeV2 = MapShippingAgentServiceCodeV2(Convert.ToString(OrderHeader["shiptocountry"]), Convert.ToString(OrderHeader["shippingproduct"]), webcode, customerSegment);
@@ -151,11 +157,13 @@ namespace ValsaTor.Order.Mappers
             }
             else
             {
-                bcOrder.shipToName = CutToLengthAndOutputMessage(GetToName(shiptoname, shiptocompany), 100, "shipToName", out orderRemarks);
+                bcOrder.shipToName = CutToLengthAndOutputMessage(GetToName(shiptoname, shiptocompany), 100, "shipToName", out cutMessage);
+                orderRemarks += cutMessage;
                 bcOrder.shipToAddressLine1 = Convert.ToString(OrderHeader["shiptoaddress"]);
                 bcOrder.shipToAddressLine2 = Convert.ToString(OrderHeader["shiptoaddress2"]);
                 bcOrder.shipToPostCode = Convert.ToString(OrderHeader["shiptopostcode"]);
-                bcOrder.shipToCity = CutToLengthAndOutputMessage(Convert.ToString(OrderHeader["shiptocity"]), 30, "sellToCity", out orderRemarks);
+                bcOrder.shipToCity = CutToLengthAndOutputMessage(Convert.ToString(OrderHeader["shiptocity"]), 30, "sellToCity", out cutMessage);
+                orderRemarks += cutMessage;
 
                 bcOrder.shipToCountry = Convert.ToString(OrderHeader["shiptocountry"]);
                 bcOrder.shipToState = "";
@@ -196,7 +204,8 @@ namespace ValsaTor.Order.Mappers
                 bcOrder.shippingChargeAmount = Convert.ToDouble(OrderHeader["shippingamount"]);
             }
 
-            bcOrder.yourReference = CutToLengthAndOutputMessage(Convert.ToString(OrderHeader["customerreference"]), 35, "yourReference", out orderRemarks);
+            bcOrder.yourReference = CutToLengthAndOutputMessage(Convert.ToString(OrderHeader["customerreference"]), 35, "yourReference", out cutMessage);
+            orderRemarks += cutMessage;
 
             bcOrder.customerSegment = customerSegment;
 
@@ -322,7 +331,7 @@ namespace ValsaTor.Order.Mappers
                                     else
                                     {
                                         DateTime dataLatestPreOrderDate = Convert.ToDateTime(latestPreOrderDate);
-                                        if (dataPreOrderDate < dataLatestPreOrderDate)
+                                        if (dataPreOrderDate > dataLatestPreOrderDate)
                                         {
                                             // This is the latest date so it will be the deliverydate for the order
                                             latestPreOrderDate = dataPreOrderDate.ToString("yyyy-MM-dd");

@@ -54,6 +54,7 @@ namespace ValsaTor.Order.Mappers
 
             BCCustomOrder bcOrder = new BCCustomOrder();
             string message = "";
+            string orderRemarks = "";
             bcOrder.number = Convert.ToString(OrderHeader["customerOrderNumber"]);
 
             bcOrder.externalDocumentNumber = Convert.ToString(OrderHeader["customerOrderNumber"]);
@@ -64,22 +65,27 @@ namespace ValsaTor.Order.Mappers
             string name = Convert.ToString(OrderHeader["billtoname"]);
             string company = Convert.ToString(OrderHeader["billtocompany"]);
             bcOrder.customerName1 = CutToLengthAndOutputMessage(GetToName(name, company), 100, "customername1", out message);
+            orderRemarks += message;
             bcOrder.sellToAddressLine1 = OrderHeader["billtoaddress"].ToString();
             bcOrder.sellToAddressLine2 = OrderHeader["billtoaddress2"].ToString();
             bcOrder.sellToPostCode = OrderHeader["billtopostcode"].ToString();
             bcOrder.sellToCity = CutToLengthAndOutputMessage(OrderHeader["billtocity"].ToString(), 30, "sellToCity", out message);
+            orderRemarks += message;
             bcOrder.sellToCountry = OrderHeader["billtocountry"].ToString();
             bcOrder.sellToPhoneNumber = OrderHeader["billtophone"].ToString();
             bcOrder.vatRegistrationNo = OrderHeader["billtocvr"].ToString();
             bcOrder.sellToEmail = OrderHeader["billtoemail"].ToString();
             bcOrder.glnNo = Convert.ToString(OrderHeader["billtoean"]);
             bcOrder.customerNumber = CutToLengthAndOutputMessage(OrderHeader["billtodebitorno"].ToString(), 20, "customerNumber", out message);
+            orderRemarks += message;
             bcOrder.employeeId = CutToLengthAndOutputMessage(OrderHeader["fastreference"].ToString(), 20, "employeeId",out message);
+            orderRemarks += message;
 
             string shiptoname = Convert.ToString(OrderHeader["shiptoname"]);
             string shiptocompany = Convert.ToString(OrderHeader["shiptocompany"]);
             string customerreference = Convert.ToString(OrderHeader["customerreference"]);
             bcOrder.shipToName = CutToLengthAndOutputMessage(GetToName(shiptoname, shiptocompany), 100, "shipToName", out message);
+            orderRemarks += message;
             bcOrder.shipToAddressLine1 = Convert.ToString(OrderHeader["shiptoaddress"]);
             bcOrder.shipToAddressLine2 = Convert.ToString(OrderHeader["shiptoaddress2"]); ;
 
@@ -92,8 +98,10 @@ namespace ValsaTor.Order.Mappers
             // to 35.
             bcOrder.shipToContact = GetCustomerReference(shiptoname, shiptocompany, customerreference, bcOrder.customerName1, shippingParcelshop);
             bcOrder.shipToContact = CutToLengthAndOutputMessage(bcOrder.shipToContact, 30, "shipToContact", out message);
+            orderRemarks += message;
             bcOrder.shipToPostCode = Convert.ToString(OrderHeader["shiptopostcode"]);
             bcOrder.shipToCity = CutToLengthAndOutputMessage(Convert.ToString(OrderHeader["shiptocity"]), 30, "shipToCity", out message);
+            orderRemarks += message;
             bcOrder.shipToCountry = Convert.ToString(OrderHeader["shiptocountry"]);
             bcOrder.shipToState = "";
             bcOrder.shipToCode = "";
@@ -144,15 +152,15 @@ namespace ValsaTor.Order.Mappers
             // header. The Quataro store is never treated as B2G.
             if(!IsB2Gorder(custSegment, webcode)) bcOrder.shippingChargeAmount = Convert.ToDouble(OrderHeader["shippingamount"]);
             bcOrder.yourReference = CutToLengthAndOutputMessage(Convert.ToString(OrderHeader["customerreference"]), 35, "yourReference", out message);
+            orderRemarks += message;
 
             bcOrder.customerSegment = custSegment;
             bcOrder.customSalesOrderLines = new List<Customsalesorderline>();
 
-            // message holds only the result of the last cut call above, the yourReference one;
-            // notices from earlier cuts are lost.
-            if (!string.IsNullOrEmpty(message)) // bigger than normal length, append to remark
+            // orderRemarks holds the notices of every cut call above.
+            if (!string.IsNullOrEmpty(orderRemarks)) // bigger than normal length, append to remark
             {
-                bcOrder.orderRemark = bcOrder.orderRemark + " " + message;
+                bcOrder.orderRemark = bcOrder.orderRemark + " " + orderRemarks;
             }
             string magentoPaymenttype = Convert.ToString(OrderHeader["paymenttype"]);
             // The V1 payment code, provider and terms act only as defaults; a matching entry in
@@ -743,7 +751,7 @@ namespace ValsaTor.Order.Mappers
                 if (dt["linediscountcode"].ToString().ToLower().Contains("qdiscount"))
                 {
                     head_qlines.Add(idx);
-                    orderDiscount += Convert.ToDouble(dt["Linediscountamount"]);
+                    orderDiscount += Convert.ToDouble(dt["Linediscountamount"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
                 }
             }
 

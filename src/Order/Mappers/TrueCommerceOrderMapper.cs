@@ -157,12 +157,12 @@ namespace ValsaTor.Order.Mappers
 
             }
             bcOrder.customerName1 = InDocument.BuyerCustomerParty.Party.PartyName.Name;
-            bcOrder.sellToAddressLine1 = InDocument.BuyerCustomerParty.Party.PostalAddress.StreetName;
+            bcOrder.sellToAddressLine1 = InDocument.BuyerCustomerParty.Party.PostalAddress?.StreetName;
             bcOrder.sellToAddressLine2 = "";
-            bcOrder.sellToCity = InDocument.BuyerCustomerParty.Party.PostalAddress.CityName;
-            bcOrder.sellToCountry = InDocument.BuyerCustomerParty.Party.PostalAddress.Country.IdentificationCode;
+            bcOrder.sellToCity = InDocument.BuyerCustomerParty.Party.PostalAddress?.CityName;
+            bcOrder.sellToCountry = buyerCountry;
             bcOrder.sellToState = "";
-            bcOrder.sellToPostCode = InDocument.BuyerCustomerParty.Party.PostalAddress.PostalZone;
+            bcOrder.sellToPostCode = InDocument.BuyerCustomerParty.Party.PostalAddress?.PostalZone;
 
             // When there is no total, reservedPaymentAmount keeps its default value.
             if (InDocument.AnticipatedMonetaryTotal != null)
@@ -355,12 +355,12 @@ namespace ValsaTor.Order.Mappers
             }
 
             bcOrder.customerName1 = InDocumentNO.BuyerCustomerParty.Party.PartyName.Name;
-            bcOrder.sellToAddressLine1 = InDocumentNO.BuyerCustomerParty.Party.PostalAddress.StreetName;
+            bcOrder.sellToAddressLine1 = InDocumentNO.BuyerCustomerParty.Party.PostalAddress?.StreetName;
             bcOrder.sellToAddressLine2 = "";
-            bcOrder.sellToCity = InDocumentNO.BuyerCustomerParty.Party.PostalAddress.CityName;
-            bcOrder.sellToCountry = InDocumentNO.BuyerCustomerParty.Party.PostalAddress.Country.IdentificationCode;
+            bcOrder.sellToCity = InDocumentNO.BuyerCustomerParty.Party.PostalAddress?.CityName;
+            bcOrder.sellToCountry = buyerCountry;
             bcOrder.sellToState = "";
-            bcOrder.sellToPostCode = InDocumentNO.BuyerCustomerParty.Party.PostalAddress.PostalZone;
+            bcOrder.sellToPostCode = InDocumentNO.BuyerCustomerParty.Party.PostalAddress?.PostalZone;
 
             foreach (Order.Models.Inboound.BC.TrueCommerceNO.OrderLine line in InDocumentNO.OrderLine)
             {

@@ -168,7 +168,7 @@ namespace ValsaTor.Order.Mappers
         }
         /// <summary>
         /// Returns true only when the store maps to a known client state and a row matches the
-        /// account number. The lookup uses the fixed client-state value below, not the mapped one.
+        /// account number. The lookup uses the client state mapped from the store.
         /// Any database error counts as no customer, and only the first matching row is used.
         /// </summary>
         private bool TryGetDropshipmentCustomer(out DropshipmentCustomer dropshipmentCustomer)
@@ -189,7 +189,7 @@ namespace ValsaTor.Order.Mappers
             var parameters = new List<System.Data.SqlClient.SqlParameter>();
 
             parameters.Add(new System.Data.SqlClient.SqlParameter("@accountNumber", OrderHeader["billtocompany"]));
-            parameters.Add(new System.Data.SqlClient.SqlParameter("@clientState", "ProductionNorlaNia-RENVIRO"));
+            parameters.Add(new System.Data.SqlClient.SqlParameter("@clientState", clientState));
 
                                 
             try

@@ -96,9 +96,9 @@ public class BcCustomSalesOrder
     public string billToContactNo { get; set; } = null!;
     public string billToContactName { get; set; } = null!;
     /// <summary>
-    /// An int, so a JSON number with a fractional part makes Newtonsoft throw rather than round.
+    /// A decimal, so a JSON number with a fractional part such as cents binds without rounding.
     /// </summary>
-    public int shippingChargeAmount { get; set; }
+    public decimal shippingChargeAmount { get; set; }
     public string assignedUserID { get; set; } = null!;
     public string parcelshopName { get; set; } = null!;
     public string parcelshopAddress { get; set; } = null!;
@@ -141,21 +141,21 @@ public class Customsalesorderline
     public string description2 { get; set; } = null!;
     public string shipmentDate { get; set; } = null!;
     /// <summary>
-    /// Quantities and amounts are ints, so fractional quantities or prices such as 12.5 fail to
-    /// deserialize instead of being truncated.
+    /// Quantities, prices and amounts are decimals, so fractional values such as 12.5 bind
+    /// without rounding.
     /// </summary>
-    public int quantity { get; set; }
-    public int qtyToInvoice { get; set; }
-    public int qtyToShip { get; set; }
-    public int unitPrice { get; set; }
-    public int vat { get; set; }
+    public decimal quantity { get; set; }
+    public decimal qtyToInvoice { get; set; }
+    public decimal qtyToShip { get; set; }
+    public decimal unitPrice { get; set; }
+    public decimal vat { get; set; }
     public string lineDiscountCalculation { get; set; } = null!;
-    public int lineDiscountValue { get; set; }
-    public int amount { get; set; }
-    public int amountIncludingVAT { get; set; }
+    public decimal lineDiscountValue { get; set; }
+    public decimal amount { get; set; }
+    public decimal amountIncludingVAT { get; set; }
     public string currencyCode { get; set; } = null!;
-    public int invDiscountAmount { get; set; }
-    public int lineAmount { get; set; }
+    public decimal invDiscountAmount { get; set; }
+    public decimal lineAmount { get; set; }
     public string itemReferenceNo { get; set; } = null!;
     public string itemReferenceType { get; set; } = null!;
     public string itemReferenceTypeNo { get; set; } = null!;
@@ -164,7 +164,7 @@ public class Customsalesorderline
     public string shortcutDimension2Code { get; set; } = null!;
     public string transportMethod { get; set; } = null!;
     public string unitOfMeasureCode { get; set; } = null!;
-    public int vatBaseAmount { get; set; }
+    public decimal vatBaseAmount { get; set; }
     public string vatProdPostingGroup { get; set; } = null!;
     public string variantCode { get; set; } = null!;
 }

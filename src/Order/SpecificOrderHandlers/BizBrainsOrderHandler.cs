@@ -151,6 +151,13 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     catch (Exception ex)
                     {
                         // ignore if we can't save XML in db
+                        if (bizBrainsOrderMapper == null)
+                        {
+                            dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", "", dbStoreXml,
+                                System.IO.Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderNo, gln, -1, ex.Message, "", "", "", "", "", "");
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
+                            continue;
+                        }
                     }
 
                     var mappingError = "";

@@ -349,8 +349,8 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
 
             List<SqlParameter> lp = new List<SqlParameter>();
-            lp.Add(new SqlParameter("@clientState", clientstate));
-            lp.Add(new SqlParameter("@orderNumber", order.number));
+            lp.Add(new SqlParameter("@clientState", clientstate ?? ""));
+            lp.Add(new SqlParameter("@orderNumber", order.number ?? ""));
             // Web orders carry the customer reference in yourReference, and other orders carry it
             // in externalDocumentNumber.
             if (order.orderBroker == "Web")
@@ -457,17 +457,19 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                 List<int> counterList = new List<int>();
                 foreach (DataRow dr in dt.Rows)
                 {
+                    if (dr != dt.Rows[0] && dr["CalculatedCustomerNumber"].ToString() == calculatedCustomerNumber)
+                        continue;
                     counterList.Add(Convert.ToInt32(dr["counter"]));
                 }
 
-                // The ratio uses the two highest scores from all rows, which can include several
-                // rows for the same customer number.
+                // The ratio uses the two highest scores, where other rows for the best customer
+                // number are left out so it does not compete with itself.
                 counterList = counterList.OrderByDescending(p => p).ToList();
 
                 var mytop2 = counterList.Take(2).ToList();
 
                 double c1 = Convert.ToDouble(mytop2[0]);
-                double c2 = Convert.ToDouble(mytop2[1]);
+                double c2 = mytop2.Count > 1 ? Convert.ToDouble(mytop2[1]) : 0;
 
                 // Share of the top two scores held by the best one; 0.8 or more is needed to
                 // accept it. Example: counters 8 and 2 give 8 / (8 + 2) = 0.80, which passes,
@@ -524,9 +526,8 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
             if (result == null)
             {
-                // The address is passed as is and may be null here, which throws inside the
-                // lookup.
-                result = GetOrderAIScore("", order.shipToAddressLine1, order.shipToEmail, clientState, order.yourReference);
+                // The address may be null here and is then passed as an empty string.
+                result = GetOrderAIScore("", order.shipToAddressLine1 ?? "", order.shipToEmail, clientState, order.yourReference);
             }
 
             return result;

@@ -216,7 +216,7 @@ namespace ValsaTor.POS
                   WHERE CCItemnumber LIKE '%-R'";
 
             // This second query replaces the first one, so only the master item table is read, for
-            // company 'dk', for variants whose item number ends in "-R"; the aliases give the same
+            // the given company, for variants whose item number ends in "-R"; the aliases give the same
             // column names the row loop expects.
             sql = @"SELECT [groupId]
                       ,[styleId]
@@ -255,9 +255,9 @@ namespace ValsaTor.POS
 	                  ,'' AS Action
 	                  ,'' AS Note
                   FROM [DatahubMaster].[masterdb].[DddItems]
-                  WHERE CompanyCode='dk' AND variantParameter5 LIKE '%-R'";
+                  WHERE CompanyCode=@companyCode AND variantParameter5 LIKE '%-R'";
 
-            var dt = dbFacade.GetDataTable(sql);
+            var dt = dbFacade.GetDataTable(sql, new List<System.Data.SqlClient.SqlParameter> { new System.Data.SqlClient.SqlParameter("@companyCode", companyCode ?? "") });
 
             foreach (DataRow row in dt.Rows)
             {

@@ -88,7 +88,11 @@ namespace ValsaTor.POS
                         }
                 }
 
-                cList.Add(new DdDCustomer(Convert.ToInt32(row["number"]), companyName, row["reference"].ToString().Replace(",", "").Replace("\"", " "),
+                if (!int.TryParse(row["number"].ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out int customerNumber))
+                {
+                    continue;
+                }
+                cList.Add(new DdDCustomer(customerNumber, companyName, row["reference"].ToString().Replace(",", "").Replace("\"", " "),
                     row["addressLine1"].ToString().Replace(",", "").Replace("\"", " "), row["addressLine2"].ToString().Replace(",", "").Replace("\"", " "), $"{row["postCode"]} {row["city"]}".Replace(",", "").Replace("\"", " ")));
             }
             #endregion

@@ -133,14 +133,14 @@ namespace ValsaTor.POS
                             {
                                 // An update request takes styleId, variantId and itemGroupId from
                                 // the row, so those columns must not be NULL here or
-                                // Convert.ToInt32 throws. The supplier is always 359, whatever the
-                                // store.
+                                // Convert.ToInt32 throws. The supplier depends on the store in the
+                                // same way as for a create request.
                                 var article = new DdDUpdateArticle
                                 {
                                     command = reader["Command"].ToString(),
                                     datahubRowId = Convert.ToInt32(reader["SourceRowID"]),
                                     styleId = Convert.ToInt32(reader["styleId"]),
-                                    supplierId = 359,
+                                    supplierId = store == "dk" ? 359 : 2,
                                     itemGroup = Convert.ToInt32(reader["itemGroupId"]),
                                     matchOnEan = true,
                                     styleParameter1 = Convert.ToString(reader["styleParameter1"]),

@@ -2,6 +2,7 @@ using ValsaTor.Payment.Models;
 using ValsaTor.Payment.Models.AltaPay;
 using ValsaTor.Payment.PaymentServiceProviders;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml.Serialization;
 
@@ -63,8 +64,8 @@ namespace ValsaTor.Payment
                 if (pbStatus.BrokerStatusCode == 2)
                 {
                     // ReservedAmount comes back as text. The comma is normalised before parsing,
-                    // so this conversion depends on the current culture accepting a dot.
-                    double reservedAmount = Convert.ToDouble(pbStatus.ReservedAmount.Replace(",", "."));
+                    // and the dot is then read with the invariant culture.
+                    double reservedAmount = Convert.ToDouble(pbStatus.ReservedAmount.Replace(",", "."), CultureInfo.InvariantCulture);
                     double diff = value - reservedAmount;
                     double maxdiff = 0;
                     // Tolerance is in whole currency units per currency. Any currency not listed

@@ -362,6 +362,7 @@ namespace ValsaTor.Shipping.Mappers
             // replaces the lines on InDocument2, so calling this method a second time would
             // explode those lines again.
             this.InDocument2.salesInvoiceLines = ExplodeBomItemsonInvoiceLines(this.InDocument2.salesInvoiceLines);
+            var usedLineIds = new HashSet<string>();
             foreach (var l in this.InDocument2.salesInvoiceLines)
             {
                 // Account and comment lines do not produce invoice lines. The comparison is
@@ -371,6 +372,10 @@ namespace ValsaTor.Shipping.Mappers
                     var outline = new InvoiceLine();
 
                     outline.InvoiceLineId = outdoc.InvoiceId + "-" + l.sequence.ToString();
+                    for (var n = 2; !usedLineIds.Add(outline.InvoiceLineId); n++)
+                    {
+                        outline.InvoiceLineId = outdoc.InvoiceId + "-" + l.sequence.ToString() + "-" + n;
+                    }
                     outline.Colli = "0";
                     outline.SharedCost = "N"; //DEFAULT
                     if (l.lineObjectNumber == "25310")//FRAGT 202
@@ -510,6 +515,7 @@ namespace ValsaTor.Shipping.Mappers
                         // the components' totals can differ slightly from the parent's total.
                         invLine.unitPrice = Math.Round((line.unitPrice * line.quantity / bomCount) / invLine.quantity,2);
                         invLine.lineType = line.lineType;
+                        invLine.totalTaxAmount = line.totalTaxAmount / bomCount;
                         cleanedInvoicelines.Add(invLine);
                     }
                 }

@@ -738,7 +738,7 @@ namespace ValsaTor.Shipping
                 if (!items.Where(x => x.Material == parentItemno).Any())
                 {
                     decimal qty = Convert.ToDecimal(line.parentItemQtyReq);
-                    string parcelnumber = ApportTelegramLines.Where(x => x.Material == line.material).FirstOrDefault().ParcelNumber;
+                    string parcelnumber = ApportTelegramLines.Where(x => x.Material == line.material).FirstOrDefault()?.ParcelNumber;
                     ValsaTor.Wms.FromApport.T4.SalesOrderInformationDetail item = new ValsaTor.Wms.FromApport.T4.SalesOrderInformationDetail()
                     {                        
                         Material = parentItemno,

@@ -159,7 +159,9 @@ public static class BoxmarketingHandler
                 Description = itemTxt,
                 Qty = quantity,
                 Selection = selection,
-                SelectionType = selectionType
+                SelectionType = selectionType,
+                RuleId = ruleId,
+                CampaignId = campaignId
             });
         }
 

@@ -262,9 +262,10 @@ namespace ValsaTor.Wms
             }
             catch (Exception ex)
             {
-                // On a read error, only the entries parsed so far are returned, and the next write
-                // replaces the file with totals built from them.
+                // On a read error the flush is abandoned so the file is not replaced with partial
+                // totals; the buffered counts stay for the next flush.
                 Console.WriteLine($"Error reading existing WMS metrics: {ex.Message}");
+                throw;
             }
 
             return result;

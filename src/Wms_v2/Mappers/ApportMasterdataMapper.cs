@@ -105,9 +105,8 @@ public static class ApportMasterdataMapper
         string headerQry = "SELECT distinct Material as Itemnumber  FROM [DatahubSubscriber].[{0}].[vApport_ToApport_T1Header] where Material in ( SELECT EntityKey from DatahubSubscriber.Production.TransactionTable where EntityType='Item' and RoutingKey='telegram.masterdata.inbound' )";
         if (fullLoad)
         {
-             // A full load takes every header row, and without DISTINCT an item listed twice
-             // yields the same header object twice in the result.
-             headerQry = "SELECT Material as Itemnumber  FROM [DatahubSubscriber].[{0}].[vApport_ToApport_T1Header]";
+             // A full load takes every item in the header view, each item number once.
+             headerQry = "SELECT distinct Material as Itemnumber  FROM [DatahubSubscriber].[{0}].[vApport_ToApport_T1Header]";
 
         }
             var query = string.Format(headerQry, environment);

@@ -192,11 +192,13 @@ namespace ValsaTor.Tests
             string clientState = StaticVariables.CurrentFRSalesClientState, list = "PL-" + Unique();
             Seed(clientState, "sales", "priceListLines",
                 new { priceListCode = list, productNo = "ITEM-1", unitPrice = 12.5, status = "Active" },
-                new { priceListCode = list + "-X", productNo = "ITEM-3", unitPrice = 1, status = "Inactive" });
+                new { priceListCode = list + "-X", productNo = "ITEM-3", unitPrice = 1, status = "Inactive" },
+                new { priceListCode = list + "-C", productNo = "ITEM-4", unitPrice = 4, unitCost = 2.75, status = "Active" });
             var factory = new SalesPriceFactory(clientState);
             List<string> Changed(int hours) => factory.GetListOfDeltaSalesPriceLines(DateTime.UtcNow.AddHours(hours).ToString("yyyy-MM-ddTHH:mm:ss") + ".000Z", "").value.Select(l => l.priceListCode).ToList();
 
             Assert.Equal(new[] { ("ITEM-1", 12.5) }, factory.GetListOfSalesPriceLines(list, "", "").value.Select(l => (l.productNo, l.unitPrice)));
+            Assert.Equal(2.75, Assert.Single(factory.GetListOfSalesPriceLines(list + "-C", "", "").value).unitCost);
             Assert.Single(Changed(-1), list);
             Assert.DoesNotContain(list + "-X", Changed(-1));
             Assert.DoesNotContain(list, Changed(1));
@@ -345,11 +347,13 @@ namespace ValsaTor.Tests
             var factory = new ItemFactory(hq);
 
             Assert.True(factory.UpdatePimItemUnitOfMeasuresDimensions(n, "MASTER", "12.5", "height").IsSuccessStatusCode);
+            Assert.True(factory.UpdatePimItemUnitOfMeasuresDimensions(n, "STK", "0,5", "width").IsSuccessStatusCode);
             Assert.True(factory.UpdatePimItemUnitOfMeasuresText(n, "", "Brush").IsSuccessStatusCode);
 
             var units = TestEnvironment.Records("pimItemUnitOfMeasures").Where(r => (string)r["itemNo"] == n).ToDictionary(r => (string)r["code"]);
             Assert.Equal((12.5, null), ((double)units["MASTER"]["height"], (string)units["MASTER"]["displayName"]));
             Assert.Equal((1.0, "Brush"), ((double)units["STK"]["height"], (string)units["STK"]["displayName"]));
+            Assert.Equal(0.5, (double)units["STK"]["width"]);
         }
 
         /// <summary>

@@ -97,6 +97,10 @@ namespace ValsaTor.Tests
             var item = order.customSalesOrderLines[0];
             Assert.Equal(("1234", 2.0, 199.5, "EUR"), (item.lineObjectNumber, item.quantity, item.unitPrice, item.currencyCode));
             Assert.Equal(("25310", "Free freight"), (order.customSalesOrderLines[1].lineObjectNumber, order.customSalesOrderLines[1].description));
+
+            // A cut field's notice stays in the remark when later fields need no cut.
+            header.Rows[0]["billtocity"] = "Copenhagen Frederiksberg Municipality";
+            Assert.Contains("sellToCity is cut", mapper.DoMapping(new OrderBrokerConfig(), false).orderRemark);
         }
 
         /// <summary>ORD-2: a web shop customer row becomes a header-only "New Cust" request.</summary>

@@ -109,6 +109,9 @@ namespace ValsaTor.Tests
             Assert.Equal(new[] { "3.75", "15", "12.5" }, invoice.InvoiceLines.InvoiceLine.Select(l => l.Products.Product.ProductSalesPrice));
             Assert.Equal(("32131000", "DE", "1.25"), (variants[2].VariantCommodityCode, variants[2].CountryOfOrigin, variants[2].VariantGrossMass));
             Assert.Equal(("95030070", "CN"), (variants[0].VariantCommodityCode, variants[0].CountryOfOrigin));
+            // The kit's components share its tax and get line ids of their own.
+            Assert.Equal("18", invoice.VATAmount);
+            Assert.Equal(3, invoice.InvoiceLines.InvoiceLine.Select(l => l.InvoiceLineId).Distinct().Count());
         }
 
         /// <summary>

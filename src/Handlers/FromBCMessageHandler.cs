@@ -56,7 +56,7 @@ namespace ValsaTor.Handlers
         {
             filesToProcess = files;
             dBFacade = new DBFacade(false);
-            ValsaTor.Order.PaymentConfigFactory paymentConfigFactory = new Order.PaymentConfigFactory();  //NTCCC-376
+            ValsaTor.Order.PaymentConfigFactory paymentConfigFactory = new Order.PaymentConfigFactory();
             paymentConfigurations = paymentConfigFactory.GetPaymentConfigurations(); 
             rep = new Masterdata.InRiver.InRiverRepository();
         }
@@ -204,7 +204,6 @@ namespace ValsaTor.Handlers
                         if (jsonItem.resource.Contains("pimItemReferences"))
                         {
                             fileStream.Close();
-                            // NTEXE-343
                             if (File.Exists(file)) File.Delete(file);
 
                         }
@@ -380,7 +379,7 @@ namespace ValsaTor.Handlers
                     {
                         PaymentBroker pb = new PaymentBroker();
                        pb.CapturePayment("altapay", clientstate, invoiceAmount, transactionId, "BC",false, invoice.salesOrderNo, invoice.currencyCode, invoice.paymentProvider);
-                       facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, (double)invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));//NTCCC-776
+                       facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, (double)invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
                     }
                     else
                     {
@@ -394,7 +393,7 @@ namespace ValsaTor.Handlers
 
                         if (paymentSytemConfig.DoBCPosting)
                         {
-                            facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, (double)invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));//NTCCC-776
+                            facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, (double)invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
                         }
                     }
                 }
@@ -479,7 +478,6 @@ namespace ValsaTor.Handlers
                                 string resourceId = "";
                                 try
                                 {
-                                    // NTCCC - 1178
                                     
 
                                     bcApportRequests = af.LookupApportBcApportRequestFromResourceString(resourceUrl, out resourceId);
@@ -1141,7 +1139,7 @@ namespace ValsaTor.Handlers
                 {
                     receiver = "development_" + receiver;
                 }
-                eb.TriggerEvent(psiEvent, receiver, "invoice.posted.outbound"); //NTCCC-791
+                eb.TriggerEvent(psiEvent, receiver, "invoice.posted.outbound");
             }
         }
 
@@ -1265,7 +1263,7 @@ namespace ValsaTor.Handlers
                 // sales-order columns.
                 if (message.changeType == "created" || message.changeType == "collection")
                 {
-                    if (clientState.ToLower().Contains("cchq"))//NTCCC-2098
+                    if (clientState.ToLower().Contains("cchq"))
                     {
                         var orderFac = new ValsaTor.BC.OrderFactory(clientState);
                         var order = orderFac.GetOrderByResourceString(message.resource);
@@ -1421,7 +1419,7 @@ namespace ValsaTor.Handlers
 
             ValsaTor.BC.ItemFactory itemFactory = new ValsaTor.BC.ItemFactory(ValsaTor.Common.StaticVariables.CurrentHqClientState);
             ValsaTor.Masterdata.MasterdataBroker mdb = new Masterdata.MasterdataBroker(ValsaTor.Common.StaticVariables.CurrentHqClientState);
-            ItemMasterdataList bcItemsList = itemFactory.LookupListOfItemFromResourceString(message.resource); //NTCCC-513
+            ItemMasterdataList bcItemsList = itemFactory.LookupListOfItemFromResourceString(message.resource);
 
             bool update = true;
             // Above 300 files, an update to an item already in PIM still refreshes the datahub but
@@ -1453,7 +1451,7 @@ namespace ValsaTor.Handlers
                     // text exactly once yields the id in parentheses. Otherwise the id stays empty
                     // and the update below matches rows with an empty BcId.
                     string[] temparr = message.resource.Split(new[] { "items" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (temparr.Length == 2)// NTCCC-2012
+                    if (temparr.Length == 2)
                     {
                         bcidFromResource = temparr[1].Replace("(", "").Replace(")", "");
                     }
@@ -1490,13 +1488,13 @@ namespace ValsaTor.Handlers
                             if (CheckifItemIsInPIM(bcPimItem.itemNo, bcPimItem.pimId))
                             {
                                 // *************************************************
-                                dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");   //  NTCCC-264
+                                dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");
                                 rep.UpdateEntity(bcPimItem.itemNo);
                                 // *************************************************
                             }
                             else
                             {
-                                dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");   //  NTCCC-264
+                                dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");
                                 rep.CreateEntity(bcPimItem.itemNo);
                             }
                             rep.AddProductToItem(bcPimItem.itemNo, bcPimItem.pimId);
@@ -1524,7 +1522,7 @@ namespace ValsaTor.Handlers
                                 // *************************************************
                                 if (update)
                                 {
-                                    dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");   //  NTCCC-264
+                                    dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");
                                     rep.UpdateEntity(bcPimItem.itemNo);
                                 }
 
@@ -1533,7 +1531,7 @@ namespace ValsaTor.Handlers
                             }
                             else
                             {
-                                dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");   //  NTCCC-264
+                                dBFacade.ExecuteNonQuery("EXEC	[DatahubMaster].[delta].p_BC_CleanStaging_ItemMasterdata");
                                 var entity= rep.CreateEntity(bcPimItem.itemNo);
                                 rep.CheckProductItemRelation(entity, bcPimItem.itemNo);
                             }
@@ -1817,7 +1815,7 @@ namespace ValsaTor.Handlers
 
             }
 
-            // Sales return order T4    NTCCC-1178
+            // Sales return order T4
             if (bcApportRequest.requestType == "T4")
             {
                 // A sales return, or any T4 that finds no document, falls through to the
@@ -1947,9 +1945,9 @@ namespace ValsaTor.Handlers
                         try
                         {
                             dBFacade.InsertMessageToLocalStorage("BcWarehousShipment", bcApportRequest.sourceNo, firstDoc.id, salesordernumberSE, firstDoc.salesEntityOrderId, originalJson, currentClientState, firstDoc.salesEntityYourReference, firstDoc.salesEntityCustNo, firstDoc.pickNote);
-                            dBFacade.LogBCWarehouseShipment(firstDoc); //NTCCC-838
+                            dBFacade.LogBCWarehouseShipment(firstDoc);
                             dBFacade.LogAIDatabaseRelation(firstDoc); // CC1-155
-                            dBFacade.LogSalesCommentLines(firstDoc, salesordernumberSE);  //NTCCC-1631
+                            dBFacade.LogSalesCommentLines(firstDoc, salesordernumberSE);
                         }
                         catch (Exception)
                         {

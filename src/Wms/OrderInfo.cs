@@ -18,37 +18,37 @@ namespace ValsaTor.Wms
         /// <summary>
         ///   <para>Ordernumber des Shops.</para>
         /// </summary>
-        /// <value>Verwendet für: OrderRule: CSTEE-361</value>
+        /// <value>Verwendet für: OrderRule</value>
         public required string Ordernumber { get; set; }
         /// <summary>
         ///   <para>Newsletter Abo.</para>
         /// </summary>
-        /// <value>Verwendet für: OrderRule: CSTEE-239</value>
+        /// <value>Verwendet für: OrderRule</value>
         public bool NewsletterSubscriber { get; set; } = false;
         /// <summary>
         ///   <para>ClubCC Club.</para>
         /// </summary>
-        /// <value>Verwendet für: OrderRule: CSTEE-239</value>
+        /// <value>Verwendet für: OrderRule</value>
         public bool ClubCCMember { get; set; } = false;
         /// <summary>
         ///   <para>Freier Versand.</para>
         /// </summary>
-        /// <value>Verwendet für: OrderRule: CSTEE-270</value>
+        /// <value>Verwendet für: OrderRule</value>
         public bool FreeFreight { get; set; } = false;
         /// <summary>
         ///   <para>Bestellwert.</para>
         /// </summary>
-        /// <value>Verwendet für: OrderRule: CSTEE-16</value>
+        /// <value>Verwendet für: OrderRule</value>
         public required decimal OrderTotal { get; set; }
         /// <summary>
         ///   <para>Bestellwährung.</para>
         /// </summary>
-        /// <value>Verwendet für: OrderRule: CSTEE-16</value>
+        /// <value>Verwendet für: OrderRule</value>
         public required string Currency { get; set; }
         /// <summary>
         ///   <para>VIP-Kundennummer is suffernshopmember (NewFeature).</para>
         /// </summary>
-        /// <value>Verwendet für: OrderRule: CSTEE-361</value>
+        /// <value>Verwendet für: OrderRule</value>
         public string SalesEntityCustomernumber { get; set; } = null;
     }
 }

@@ -33,7 +33,7 @@ namespace ValsaTor.Helpers
 
         public DataTable GetDataTable(string sql, List<SqlParameter>? parameters = null)
         {
-            if (WhereAmI() == DorbeZo.WorkingOnPrem)
+            if (WhereAmI() == OperatingEnvironment.WorkingOnPrem)
             {
                 using SqlConnection connection = this.conn.GetDatahubConnection();
                 var dataTable = new DataTable();
@@ -60,7 +60,7 @@ namespace ValsaTor.Helpers
             }
             else
             {
-                if (WhereAmI() == DorbeZo.WalkingInClouds)
+                if (WhereAmI() == OperatingEnvironment.WalkingInClouds)
                 {
                     var npgsqlparameters = new List<NpgsqlParameter>();
                     if (parameters != null)
@@ -126,7 +126,7 @@ namespace ValsaTor.Helpers
 
         public int ExecuteNonQuery(string sql, List<SqlParameter>? parameters = null, bool logError = true)
         {
-            if (WhereAmI() == DorbeZo.WorkingOnPrem)
+            if (WhereAmI() == OperatingEnvironment.WorkingOnPrem)
             {
                 using SqlConnection connection = this.conn.GetDatahubConnection();
                 try
@@ -193,7 +193,7 @@ namespace ValsaTor.Helpers
 
         public object? ExecuteScalar(string sql, List<SqlParameter>? parameters = null, bool logError = true)
         {
-            if (WhereAmI() == DorbeZo.WorkingOnPrem)
+            if (WhereAmI() == OperatingEnvironment.WorkingOnPrem)
             {
                 using SqlConnection connection = this.conn.GetDatahubConnection();
                 try
@@ -261,7 +261,7 @@ namespace ValsaTor.Helpers
 
         public int ExecuteNonQueryReturnID(string sql, List<SqlParameter>? parameters = null, bool logError = true)
         {
-            if (WhereAmI() == DorbeZo.WorkingOnPrem)
+            if (WhereAmI() == OperatingEnvironment.WorkingOnPrem)
             {
                 using SqlConnection connection = this.conn.GetDatahubConnection();
                 try
@@ -303,7 +303,7 @@ namespace ValsaTor.Helpers
 
         public int DeleteDatahubEntryRecord(int DataRowId, string SourceTable)
         {
-            if (WhereAmI() == DorbeZo.WorkingOnPrem)
+            if (WhereAmI() == OperatingEnvironment.WorkingOnPrem)
             {
                 var sql = $"DELETE FROM [DatahubSubscriber_ShippingBroker].[dbo].[TransactionTable] WHERE SOURCETABLE = '{SourceTable?.Replace("'", "''")}' AND SourceRowId = {DataRowId}";
                 return this.ExecuteNonQuery(sql);
@@ -316,7 +316,7 @@ namespace ValsaTor.Helpers
 
         public int LogPaymentEntryRecord(PaymentBrokerStatus status, string fromSystem, string toSystem, string exceptionMessage, string exceptionStacktrace)
         {
-            if (WhereAmI() == DorbeZo.WorkingOnPrem)
+            if (WhereAmI() == OperatingEnvironment.WorkingOnPrem)
             {
                 var sql = @"INSERT INTO [DatahubSubscriber_PaymentBroker].[dbo].[TransactionLog]
                 (             [FromSystem]
@@ -1096,15 +1096,15 @@ namespace ValsaTor.Helpers
             return new SqlParameter(name, SqlDbType.NVarChar) { Value = value?.ToString() ?? string.Empty };
         }
 
-        public DorbeZo WhereAmI()
+        public OperatingEnvironment WhereAmI()
         {
             if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Windows))
             {
-                return DorbeZo.WorkingOnPrem;
+                return OperatingEnvironment.WorkingOnPrem;
             }
             else
             {
-                return DorbeZo.WalkingInClouds;
+                return OperatingEnvironment.WalkingInClouds;
             }
         }
     }

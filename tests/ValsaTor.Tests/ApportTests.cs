@@ -15,7 +15,8 @@ namespace ValsaTor.Tests
             new CancellationRequestHeader { Type = "42", Typename = "Ordreannullering", Created = DateTime.Now, Order = order, Picknote = picknote };
 
         /// <summary>
-        /// APP-2 sends a valid telegram to the Apport interface of the environment's base URL.
+        /// apport TrySendApportMessage sends a valid telegram to the Apport interface of the
+        /// environment's base URL.
         /// </summary>
         [Fact]
         public void TrySendApportMessage_PostsTheTelegramToTheEnvironmentsApport()
@@ -30,7 +31,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// APP-2 with a purchase order telegram (T3) of the order type the purchase mappers write.
+        /// apport TrySendApportMessage with a purchase order telegram (T3) of the order type the
+        /// purchase mappers write.
         /// </summary>
         [Fact]
         public void TrySendApportMessage_SendsAPurchaseOrderTelegram()
@@ -55,8 +57,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// APP-1 posts each line of a loss and gain telegram (T5) as an item journal line of the HQ
-        /// test company.
+        /// apport HandleMessage posts each line of a loss and gain telegram (T5) as an item journal
+        /// line of the HQ test company.
         /// </summary>
         [Fact]
         public void HandleMessage_PostsEveryLossGainLineToTheErp()

@@ -10,8 +10,8 @@ namespace ValsaTor.Tests
     public class AzureAITests
     {
         /// <summary>
-        /// AZ-1 (azureai ConnectAsync; also ORD-8): each order-mapping row read at start becomes
-        /// an entity of the ordermappinglog table, keyed by its ID in one partition.
+        /// azureai ConnectAsync (also order feedAIdatastorage): each order-mapping row read at
+        /// start becomes an entity of the ordermappinglog table, keyed by its ID in one partition.
         /// </summary>
         [Fact]
         public async Task ConnectAsync_AddsEachOrderMappingAsATableEntity()

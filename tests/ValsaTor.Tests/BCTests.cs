@@ -10,9 +10,9 @@ namespace ValsaTor.Tests
     public class BCTests
     {
         /// <summary>
-        /// BCS-1 keeps the ERP's webhook subscriptions in line with its table: it creates, renews
-        /// and deletes them through the HQ company's environment root (the table itself needs SQL
-        /// Server).
+        /// bcsubscriptions HandleSubscriptions keeps the ERP's webhook subscriptions in line with
+        /// its table: it creates, renews and deletes them through the HQ company's environment root
+        /// (the table itself needs SQL Server).
         /// </summary>
         [Fact]
         public void HandleSubscriptions_CreatesRenewsAndDeletesSubscriptionsOfTheHqCompany()

@@ -49,8 +49,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CAT-2 (catalogue SendPriCatalogues): the PRICAT mapping turns the price rows of one item
-        /// into one line with a price tier per row and the Rensato pack fields; the archived file is
+        /// catalogue SendPriCatalogues: the PRICAT mapping turns the price rows of one item into
+        /// one line with a price tier per row and the Rensato pack fields; the archived file is
         /// then delivered from the folder it was written to.
         /// </summary>
         [Fact]
@@ -92,7 +92,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CAT-1 (catalogue CreateInventoryCatalogue): every row of the customer's stock query is an
+        /// catalogue CreateInventoryCatalogue: every row of the customer's stock query is an
         /// item, so the inventory report has one line per row, the first included.
         /// </summary>
         [Fact]

@@ -39,8 +39,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CON-5: the program picks the provider named in the provider data; Lasernet writes the
-        /// pickup label XML for the CSV row's printer into the label folder.
+        /// consignment ProcessConsignment: the program picks the provider named in the provider
+        /// data; Lasernet writes the pickup label XML for the CSV row's printer into the label
+        /// folder.
         /// </summary>
         [Fact]
         public async Task ProcessConsignment_LasernetWritesThePickupLabelToTheLabelFolder()
@@ -65,9 +66,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CON-4: a Shipmondo shipment is built from the CSV row and booked (the stand-in keeps it)
-        /// before the shipment row is written to SQL Server, which is absent here. The CSV weight
-        /// is in kilograms and goes out in grams.
+        /// consignment ProcessConsignment: a Shipmondo shipment is built from the CSV row and
+        /// booked (the stand-in keeps it) before the shipment row is written to SQL Server, which
+        /// is absent here. The CSV weight is in kilograms and goes out in grams.
         /// </summary>
         [Fact]
         public void ProcessConsignment_ShipmondoBooksTheShipmentFromTheCsvRow()
@@ -93,8 +94,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CON-7 and CON-8: a booked shipment's label is reprinted on the named printer and
-        /// retrieved as a PDF.
+        /// consignment ReprintLabel and consignment RetrieveLabel: a booked shipment's label is
+        /// reprinted on the named printer and retrieved as a PDF.
         /// </summary>
         [Fact]
         public async Task ReprintAndRetrieveLabel_OfABookedShipment()
@@ -110,9 +111,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CON-6: the consolidated shipment is booked at Shipmondo as given; each returned parcel's
-        /// consolidation reference is then looked up in SQL Server (absent here), which ends the job
-        /// with that lookup's error document.
+        /// consignment CreateConsolidation: the consolidated shipment is booked at Shipmondo as
+        /// given; each returned parcel's consolidation reference is then looked up in SQL Server
+        /// (absent here), which ends the job with that lookup's error document.
         /// </summary>
         [Fact]
         public void CreateConsolidation_BooksTheShipmentBeforeLinkingItsParcels()
@@ -135,8 +136,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CON-2 reads Shipmondo's carrier setup report once it is completed (every country
-        /// combination is then written to SQL Server, absent here).
+        /// consignment TryImportCarrierSetup reads Shipmondo's carrier setup report once it is
+        /// completed (every country combination is then written to SQL Server, absent here).
         /// </summary>
         [Fact]
         public async Task TryGetCarrierSetupReport_ReadsTheCompletedReport()
@@ -165,8 +166,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// LN-1 reads the HQ company's translation sources (an empty client state) with their
-        /// targets expanded, before writing them to SQL Server (absent here).
+        /// lasernet RetrieveTranslations reads the HQ company's translation sources (an empty
+        /// client state) with their targets expanded, before writing them to SQL Server (absent
+        /// here).
         /// </summary>
         [Fact]
         public void RetrieveTranslations_ReadsTheSourcesWithTheirTargets()
@@ -185,9 +187,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CON-3's rules (the rulesets themselves come from PostgreSQL and the shipment from SQL
-        /// Server): conditions on the CSV row and the ERP shipment gate the actions, which set,
-        /// or remap a CSV field.
+        /// The rules of consignment TryProcessCsvData (the rulesets themselves come from PostgreSQL
+        /// and the shipment from SQL Server): conditions on the CSV row and the ERP shipment gate
+        /// the actions, which set, or remap a CSV field.
         /// </summary>
         [Fact]
         public void Ruleset_ActionsRunOnlyWhenEveryConditionHolds()

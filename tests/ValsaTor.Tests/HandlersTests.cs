@@ -23,8 +23,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FA-2 moves the XML telegrams of the error subfolder whose names hold the pattern back to
-        /// the inbound folder; other files stay.
+        /// fromapport CheckForErrorT4Telegrams moves the XML telegrams of the error subfolder whose
+        /// names hold the pattern back to the inbound folder; other files stay.
         /// </summary>
         [Fact]
         public void CheckForErrorT4Telegrams_MovesMatchingTelegramsBackToTheInboundFolder()
@@ -43,8 +43,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FA-4 finds the HQ warehouse shipment by its document number (pick note) and sets it to
-        /// cancelled.
+        /// fromapport ManualCancelWhsdoc finds the HQ warehouse shipment by its document number
+        /// (pick note) and sets it to cancelled.
         /// </summary>
         [Fact]
         public void ManualCancelWhsdoc_CancelsTheWarehouseShipmentOfTheDocument()
@@ -60,7 +60,10 @@ namespace ValsaTor.Tests
             Assert.Contains(actions, a => a["action"].ToString() == "Microsoft.NAV.setStatusToCancelled" && a["recordId"]?.ToString() == id);
         }
 
-        /// <summary>FBC-8 gives the number of the company's custom sales orders as the ERP counts them.</summary>
+        /// <summary>
+        /// frombc CountCustomOrders gives the number of the company's custom sales orders as the
+        /// ERP counts them.
+        /// </summary>
         [Fact]
         public void CountCustomOrders_GivesTheCompanysCustomSalesOrderCount()
         {
@@ -72,9 +75,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FBC-3 maps an ERP assembly order to a production order telegram (T7) and writes it as an
-        /// XML file into the Apport listener's folder; the log row it then writes needs the
-        /// database and is skipped without it.
+        /// frombc InitiateBcApportRequestHandler maps an ERP assembly order to a production order
+        /// telegram (T7) and writes it as an XML file into the Apport listener's folder; the log
+        /// row it then writes needs the database and is skipped without it.
         /// </summary>
         [Fact]
         public void SerializeFile_WritesTheAssemblyOrderTelegramToTheApportListenerFolder()
@@ -98,8 +101,8 @@ namespace ValsaTor.Tests
 
 
         /// <summary>
-        /// FBC-1 hands each value of a webhook file to the handler its resource names: posted
-        /// sales invoices, sales orders and items.
+        /// frombc InitiateMessageHandler hands each value of a webhook file to the handler its
+        /// resource names: posted sales invoices, sales orders and items.
         /// </summary>
         [Fact]
         public void WebhookValues_GoToTheHandlerTheirResourceNames()
@@ -114,7 +117,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FBC-2 flags a changed item in the Datahub by the ERP id that its webhook resource carries.
+        /// frombc HandleItemMasterdataMessagesFromBC flags a changed item in the Datahub by the ERP
+        /// id that its webhook resource carries.
         /// </summary>
         [Fact]
         public void ItemWebhook_GivesTheErpIdOfTheChangedItem()
@@ -124,8 +128,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FBC-4 captures no payment for invoices paid by a method without a card transaction:
-        /// their transaction id becomes empty; a card transaction id stays.
+        /// frombc InitiatePullPostedSalesInvoiceRequestHandler captures no payment for invoices
+        /// paid by a method without a card transaction: their transaction id becomes empty; a card
+        /// transaction id stays.
         /// </summary>
         [Fact]
         public void PostedInvoicePayment_HasNoTransactionToCaptureForNonCardMethods()
@@ -138,7 +143,8 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FB2-1 sends the mapped telegram to the Apport interface; here an order cancellation (T42).
+        /// frombc2 InitiateBcApportRequestHandlerV2 sends the mapped telegram to the Apport
+        /// interface; here an order cancellation (T42).
         /// </summary>
         [Fact]
         public async Task SendToApportV2_PostsTheCancellationTelegramToApport()
@@ -157,17 +163,17 @@ namespace ValsaTor.Tests
 
         public static TheoryData<string, Action> JobsThatStartAtTheDatabase => new TheoryData<string, Action>
         {
-            { "FA-3", () => new FromApportMessageHandler("").UpdateMagento() },
-            { "FBC-5", () => new FromBCMessageHandler().UpdateDeltaItemsToDatahub() },
-            { "FBC-6", () => new FromBCMessageHandler("Production-HQ", "bcApportRequests").FindMissingWhsdocs() },
-            { "FBC-7", () => new FromBCMessageHandler().AdhocPostPayments() },
-            { "DH-1", () => new FromDatahubMessageHandler().DoForecastSync().GetAwaiter().GetResult() },
+            { "fromapport UpdateMagento", () => new FromApportMessageHandler("").UpdateMagento() },
+            { "frombc UpdateDeltaItemsToDatahub", () => new FromBCMessageHandler().UpdateDeltaItemsToDatahub() },
+            { "frombc FindMissingWhsdocs", () => new FromBCMessageHandler("Production-HQ", "bcApportRequests").FindMissingWhsdocs() },
+            { "frombc AdhocPostPayments", () => new FromBCMessageHandler().AdhocPostPayments() },
+            { "datahub DoForecastSync", () => new FromDatahubMessageHandler().DoForecastSync().GetAwaiter().GetResult() },
         };
 
         /// <summary>
-        /// These jobs read their work (or, FBC-6, their priority rules) from the Datahub before
-        /// anything else, so without SQL Server they end at its connection (and the forecast job
-        /// now lets its caller see that).
+        /// These jobs read their work (or, for frombc FindMissingWhsdocs, their priority rules)
+        /// from the Datahub before anything else, so without SQL Server they end at its connection
+        /// (and the forecast job now lets its caller see that).
         /// </summary>
         [Theory]
         [MemberData(nameof(JobsThatStartAtTheDatabase))]
@@ -177,9 +183,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FA-1 posts a completed production order (T17) to the ERP and files the telegram under
-        /// Processed (before the mend, every posted T17 landed in Error); the status row it then
-        /// writes needs the database.
+        /// fromapport StartMessageProcessing posts a completed production order (T17) to the ERP
+        /// and files the telegram under Processed (before the mend, every posted T17 landed in
+        /// Error); the status row it then writes needs the database.
         /// </summary>
         [Fact]
         public async Task StartMessageProcessing_PostsTheCompletedAssemblyOrderAndFilesItAsProcessed()
@@ -197,8 +203,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// FB2-2 writes each pending HQ request for the warehouse as a "created" webhook file for
-        /// the request handlers, and deletes item requests in the ERP instead.
+        /// frombc2 InitiatePullBcApportRequestHandler writes each pending HQ request for the
+        /// warehouse as a "created" webhook file for the request handlers, and deletes item
+        /// requests in the ERP instead.
         /// </summary>
         [Fact]
         public async Task InitiatePullBcApportRequestHandler_WritesWebhookFilesAndDeletesItemRequests()

@@ -15,7 +15,7 @@ namespace ValsaTor.Tests
     public class InventoryTests
     {
         /// <summary>
-        /// INV-1 (inventory DoAvailabilitySync): each changed SKU is published once, trimmed and in a
+        /// inventory DoAvailabilitySync: each changed SKU is published once, trimmed and in a
         /// stable order, to the fanout exchange of the availability event, correlated by the run.
         /// </summary>
         [Fact]
@@ -46,7 +46,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// INV-2 (inventory DoAvialableToPromiseSync): an item's available-to-promise date is asked
+        /// inventory DoAvialableToPromiseSync: an item's available-to-promise date is asked
         /// for one unit at the CWH location of the HQ company.
         /// </summary>
         [Fact]
@@ -62,7 +62,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// INV-3 (inventory DoCapableToPromiseSync): the capable-to-promise dates are read per item
+        /// inventory DoCapableToPromiseSync: the capable-to-promise dates are read per item
         /// from the HQ company.
         /// </summary>
         [Fact]
@@ -77,7 +77,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// INV-5 (inventory DoSyncFromWmsView): an adjustment journal is posted to the HQ company's
+        /// inventory DoSyncFromWmsView: an adjustment journal is posted to the HQ company's
         /// item journal lines as given, and kept on the answer for the log.
         /// </summary>
         [Fact]
@@ -95,7 +95,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// INV-8 (inventory SyncBCInventoryToDatahub): the inventory of each location is read by its
+        /// inventory SyncBCInventoryToDatahub: the inventory of each location is read by its
         /// location code, so CWH and the broken stock stay apart, and every page of it is read
         /// (the stand-in pages by two; the HQ company's next links must lead back to its environment).
         /// </summary>

@@ -32,7 +32,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// PL-4 (pricelists GetEduCatalogues): the job reads the company's price catalogues from the
+        /// pricelists GetEduCatalogues: the job reads the company's price catalogues from the
         /// ERP and ends without error; the catalogue lines it reads are the seeded ones.
         /// </summary>
         [Fact]
@@ -48,7 +48,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-16 (masterdata SyncBomItems): the BOM lines are read from the HQ company over every
+        /// masterdata SyncBomItems: the BOM lines are read from the HQ company over every
         /// page the ERP returns.
         /// </summary>
         [Fact]
@@ -65,7 +65,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-2 (masterdata GetInspiration): an inspiration becomes the shop JSON with its fields as
+        /// masterdata GetInspiration: an inspiration becomes the shop JSON with its fields as
         /// attributes (translated ones per language), its date, picture and steps and its linked
         /// items.
         /// </summary>
@@ -99,7 +99,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-17 (masterdata AddBomitemsToPIM): a BOM link is added to the PIM item once, however
+        /// masterdata AddBomitemsToPIM: a BOM link is added to the PIM item once, however
         /// often it is offered, and removed again when the BOM no longer holds it.
         /// </summary>
         [Fact]
@@ -132,7 +132,7 @@ namespace ValsaTor.Tests
                 .Invoke(new ApportMasterdataController(), new object[] { item });
 
         /// <summary>
-        /// MD-1 (masterdata StartApportMasterdataFullSync): before an item goes to the warehouse, an
+        /// masterdata StartApportMasterdataFullSync: before an item goes to the warehouse, an
         /// inner or master unit that repeats a barcode of the single unit is dropped.
         /// </summary>
         [Fact]
@@ -147,7 +147,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// AMD-1 (apportmasterdata UpdateApportFromDatahub): the item file drops the inner and master
+        /// apportmasterdata UpdateApportFromDatahub: the item file drops the inner and master
         /// units together when they hold base quantities 2 and 3.
         /// </summary>
         [Fact]
@@ -161,7 +161,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-12 (masterdata CheckAndCreateItemInPIM): an item that is already in the PIM is kept as
+        /// masterdata CheckAndCreateItemInPIM: an item that is already in the PIM is kept as
         /// it is, not created a second time.
         /// </summary>
         [Fact]
@@ -183,7 +183,7 @@ namespace ValsaTor.Tests
         private static string Unique() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
         /// <summary>
-        /// PL-1 (pricelists SyncronizePricelistsFromBC): a full load reads all lines of a list by
+        /// pricelists SyncronizePricelistsFromBC: a full load reads all lines of a list by
         /// its code; a delta reads the list codes of active lines changed since the window start.
         /// </summary>
         [Fact]
@@ -205,7 +205,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// PL-2 (pricelists GetCustomerPricelistLines): a customer's calculated prices are read for
+        /// pricelists GetCustomerPricelistLines: a customer's calculated prices are read for
         /// today, and the quantity prices by the extra minQuantityFilter clause.
         /// </summary>
         [Fact]
@@ -223,7 +223,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// CUS-1 (customers SyncAllCustomers): the customers of one user type are read with the
+        /// customers SyncAllCustomers: the customers of one user type are read with the
         /// dimensions that the staging row takes its B2B class from.
         /// </summary>
         [Fact]
@@ -241,7 +241,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-3 (masterdata PatchItemsWithImage <itemNumber>): the item is read with its picture
+        /// masterdata PatchItemsWithImage <itemNumber>: the item is read with its picture
         /// width and category, which decide whether it gets a picture.
         /// </summary>
         [Fact]
@@ -256,7 +256,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-4 (masterdata GetAllBCItems): the PIM items are read with their comments, blocked flag
+        /// masterdata GetAllBCItems: the PIM items are read with their comments, blocked flag
         /// and life cycle, the fields the staging row takes.
         /// </summary>
         [Fact]
@@ -272,7 +272,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-5 (masterdata GetAllBCItemData): the warehouse items are read with their units and
+        /// masterdata GetAllBCItemData: the warehouse items are read with their units and
         /// unit details, and the HQ units of measure of each item.
         /// </summary>
         [Fact]
@@ -289,7 +289,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-6 (masterdata GetAllRetailItems): only the SHOP item references are read for the shop
+        /// masterdata GetAllRetailItems: only the SHOP item references are read for the shop
         /// barcode.
         /// </summary>
         [Fact]
@@ -304,7 +304,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-7 (masterdata InitiateAttributeHandler): a queued attribute becomes an item attribute
+        /// masterdata InitiateAttributeHandler: a queued attribute becomes an item attribute
         /// mapping of the row's company, with the attribute id and value.
         /// </summary>
         [Fact]
@@ -320,7 +320,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-8 (masterdata InitiateMessageHandler): a queued field is patched onto the PIM item that
+        /// masterdata InitiateMessageHandler: a queued field is patched onto the PIM item that
         /// has the id of the item with that number.
         /// </summary>
         [Fact]
@@ -336,7 +336,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-9 (masterdata InitiateMessageHandlerPimUnits): a dimension goes to the named unit as a
+        /// masterdata InitiateMessageHandlerPimUnits: a dimension goes to the named unit as a
         /// number; a text without unit goes to the base unit, not INNER or MASTER.
         /// </summary>
         [Fact]
@@ -357,7 +357,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-10 (masterdata InitiateMessageTranslationHandler): a translation of a language the PIM
+        /// masterdata InitiateMessageTranslationHandler: a translation of a language the PIM
         /// item has is changed by its id; one it lacks is created for the item.
         /// </summary>
         [Fact]
@@ -377,7 +377,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-15 (masterdata GetMagentoImage): the shop's images are asked for by the item's SKU
+        /// masterdata GetMagentoImage: the shop's images are asked for by the item's SKU
         /// before they are staged (SQL Server, absent here; the job swallows the failure).
         /// </summary>
         [Fact]
@@ -391,7 +391,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// MD-18 (masterdata DoItemSubstitutionSync): a missing substitution is added at item level,
+        /// masterdata DoItemSubstitutionSync: a missing substitution is added at item level,
         /// read back with its id, and deleted by that id.
         /// </summary>
         [Fact]

@@ -13,8 +13,8 @@ using Xunit;
 namespace ValsaTor.Tests
 {
     /// <summary>
-    /// The order imports (ORD-1…8) need SQL Server for their configuration, so their mappers are
-    /// tested on input built here; the order factory clean-ups (OF-1…3) run against the stand-in.
+    /// The order imports need SQL Server for their configuration, so their mappers are tested on
+    /// input built here; the order factory clean-ups run against the stand-in.
     /// </summary>
     public class OrderTests
     {
@@ -49,7 +49,7 @@ namespace ValsaTor.Tests
             return file;
         }
 
-        /// <summary>ORD-1: a web shop order row and its lines become a "Web" custom sales order.</summary>
+        /// <summary>order magento: a web shop order row and its lines become a "Web" custom sales order.</summary>
         [Fact]
         public void MagentoOrder_MapsCustomerShippingPaymentAndLines()
         {
@@ -103,7 +103,7 @@ namespace ValsaTor.Tests
             Assert.Contains("sellToCity is cut", mapper.DoMapping(new OrderBrokerConfig(), false).orderRemark);
         }
 
-        /// <summary>ORD-2: a web shop customer row becomes a header-only "New Cust" request.</summary>
+        /// <summary>order magentocustomer: a web shop customer row becomes a header-only "New Cust" request.</summary>
         [Fact]
         public void MagentoCustomer_MapsCompanyContactAndAddress()
         {
@@ -121,7 +121,7 @@ namespace ValsaTor.Tests
             Assert.Empty(request.customSalesOrderLines);
         }
 
-        /// <summary>ORD-3: a UBL order file gives the order, its buyer GLN and country, and its lines.</summary>
+        /// <summary>order truecommerce: a UBL order file gives the order, its buyer GLN and country, and its lines.</summary>
         [Fact]
         public void TrueCommerceOrder_MapsUblOrderAndReturnsOrderGlnAndCountry()
         {
@@ -156,7 +156,7 @@ namespace ValsaTor.Tests
             Assert.Equal(("100", 2.5, "Paper", 1), (line.lineObjectNumber, line.quantity, line.description, line.lineNumber));
         }
 
-        /// <summary>ORD-4: an EDI order of a buyer GLN in the customer mapping is mapped to that customer.</summary>
+        /// <summary>order bizbrains: an EDI order of a buyer GLN in the customer mapping is mapped to that customer.</summary>
         [Fact]
         public void BizBrainsOrder_MapsTheMappedCustomerAndItsLines()
         {
@@ -191,7 +191,7 @@ namespace ValsaTor.Tests
             Assert.Equal(("200300", "K-1", 3.0, 10, 10), (line.lineObjectNumber, line.itemReferenceNo, line.quantity, line.lineNumber, line.custOrderLineNo));
         }
 
-        /// <summary>ORD-5: the hub's customer list turns the buyer GLN into a dataset, and the dataset picks the company.</summary>
+        /// <summary>order hubbroker: the hub's customer list turns the buyer GLN into a dataset, and the dataset picks the company.</summary>
         [Fact]
         public void HubBrokerOrder_GlnPicksTheCompanyOfItsDataset()
         {
@@ -212,7 +212,7 @@ namespace ValsaTor.Tests
             Assert.Throws<Exception>(() => hubCustomers.GetMapping("5790000000999"));
         }
 
-        /// <summary>ORD-6: a web API order row is mapped with the shipping codes of its dataset's company.</summary>
+        /// <summary>order webapi: a web API order row is mapped with the shipping codes of its dataset's company.</summary>
         [Fact]
         public void WebapiOrder_MapsShipToAndShippingCodesOfTheStoreCompany()
         {
@@ -236,7 +236,7 @@ namespace ValsaTor.Tests
             Assert.Equal(("300400", 1.5, 0.0), (line.lineObjectNumber, line.quantity, line.unitPrice));
         }
 
-        /// <summary>ORD-7: a marketplace order is priced through its channel's factor and gets a shipping line.</summary>
+        /// <summary>order shoppingfeed: a marketplace order is priced through its channel's factor and gets a shipping line.</summary>
         [Fact]
         public void ShoppingFeedOrder_ConvertsPricesByChannelAndAddsShipping()
         {
@@ -267,7 +267,7 @@ namespace ValsaTor.Tests
             }
         }
 
-        /// <summary>OF-1: every custom sales order of the company is deleted.</summary>
+        /// <summary>orderfactory DoCleanup: every custom sales order of the company is deleted.</summary>
         [Fact]
         public void DoCleanup_DeletesEveryCustomSalesOrderOfTheCompany()
         {
@@ -280,7 +280,10 @@ namespace ValsaTor.Tests
             Assert.Empty(TestEnvironment.Records(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders")));
         }
 
-        /// <summary>OF-2: the company's web orders are deleted and re-imported one by one; the re-import needs the database.</summary>
+        /// <summary>
+        /// orderfactory DoCleanupAndReinsert: the company's web orders are deleted and re-imported
+        /// one by one; the re-import needs the database.
+        /// </summary>
         [Fact]
         public void DoCleanupAndReinsert_DeletesTheWebOrderThenStopsAtTheOrderDatabase()
         {
@@ -292,7 +295,7 @@ namespace ValsaTor.Tests
             Assert.Equal(new[] { "SE-2" }, TestEnvironment.Records(TestEnvironment.ErpPath(clientState, "sales", "customSalesOrders")).Select(r => (string)r["number"]));
         }
 
-        /// <summary>OF-3: every custom sales order of the company gets the test e-mail address.</summary>
+        /// <summary>orderfactory DoCleanup2: every custom sales order of the company gets the test e-mail address.</summary>
         [Fact]
         public void DoCleanup2_SetsTheTestEmailOnEveryCustomSalesOrder()
         {

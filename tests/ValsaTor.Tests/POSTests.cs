@@ -22,7 +22,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// POS-4 (pos SendTransactionsToBC): the queued item and payment rows of one receipt become
+        /// pos SendTransactionsToBC: the queued item and payment rows of one receipt become
         /// one ERP POS transaction whose lines carry their queue rows, so they can be removed once
         /// posted; another receipt becomes its own transaction, and so does each gift certificate
         /// (type 650, carrying its own queue row).
@@ -55,7 +55,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// POS-1 (pos GetProducts): the articles are read page by page up to the page count the
+        /// pos GetProducts: the articles are read page by page up to the page count the
         /// first page gives, and only then loaded into staging (SQL Server, absent here).
         /// </summary>
         [Fact]
@@ -69,7 +69,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// POS-2 (pos GetItemGroups): the item groups are read from the POS service before they
+        /// pos GetItemGroups: the item groups are read from the POS service before they
         /// are loaded into staging (SQL Server, absent here).
         /// </summary>
         [Fact]
@@ -83,7 +83,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// POS-3 (pos Gettransactions): a shop's transactions are read for the given dates before
+        /// pos Gettransactions: a shop's transactions are read for the given dates before
         /// staging; a staging failure skips the gift certificate reads after it.
         /// </summary>
         [Fact]
@@ -99,7 +99,7 @@ namespace ValsaTor.Tests
         private static JObject Body(LocalApi api, string method, string path) => JObject.Parse(api.Requests.Single(r => r.Method == method && r.Path == path).Body);
 
         /// <summary>
-        /// POS-5 (pos UpdateArticlesDdD): a changed variant is sent to the POS service addressed by
+        /// pos UpdateArticlesDdD: a changed variant is sent to the POS service addressed by
         /// its variant id, with its barcode and prices.
         /// </summary>
         [Fact]
@@ -114,7 +114,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// POS-6 (pos UpdateBarcode): after its variant, the changed article's style is sent to the
+        /// pos UpdateBarcode: after its variant, the changed article's style is sent to the
         /// POS service with its style id.
         /// </summary>
         [Fact]
@@ -129,7 +129,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// POS-8 (pos CreateUpdateItems, action CREATE): a new item becomes a one-variant article
+        /// pos CreateUpdateItems, action CREATE: a new item becomes a one-variant article
         /// with rounded prices; a barcode that is not 13 long is kept only as a parameter.
         /// </summary>
         [Fact]
@@ -146,7 +146,7 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// POS-9 (pos RepairOldRnumberIssue): a variant is re-keyed to the item number, with the POS
+        /// pos RepairOldRnumberIssue: a variant is re-keyed to the item number, with the POS
         /// barcode as EAN, the ERP barcode as parameter and rounded prices.
         /// </summary>
         [Fact]

@@ -9,8 +9,8 @@ namespace ValsaTor.Tests
 {
     /// <summary>
     /// The payment jobs against the stand-in's AltaPay and PayPal NVP APIs. Capture and refund
-    /// (PAY-3, PAY-5) log to SQL Server afterwards, so their provider calls and status handling
-    /// are tested without the log.
+    /// (payment CapturePayment, payment RefundPayment) log to SQL Server afterwards, so their
+    /// provider calls and status handling are tested without the log.
     /// </summary>
     public class PaymentTests
     {
@@ -24,7 +24,7 @@ namespace ValsaTor.Tests
 
         static JArray Calls() => (JArray)JObject.Parse(TestEnvironment.StandIn.GetStringAsync("/_standin/payments").Result)["calls"];
 
-        /// <summary>PAY-1: the batch has no entries, so no provider is called.</summary>
+        /// <summary>payment ProcessPaymentCaptureBatch: the batch has no entries, so no provider is called.</summary>
         [Fact]
         public void ProcessPaymentCaptureBatch_CallsNoProvider()
         {
@@ -35,7 +35,7 @@ namespace ValsaTor.Tests
             Assert.Equal(before, Calls().Count);
         }
 
-        /// <summary>PAY-2: a payment request in test mode goes to the test gateway and returns its payment link.</summary>
+        /// <summary>payment CreatePayment: a payment request in test mode goes to the test gateway and returns its payment link.</summary>
         [Fact]
         public void CreatePayment_ReturnsThePaymentLinkOfTheTestGateway()
         {
@@ -46,7 +46,10 @@ namespace ValsaTor.Tests
             Assert.Equal("createPaymentRequest_terminal=Shop DKK_shop_orderid=SO-3001_amount=249.5_currency=DKK", status.InDoc);
         }
 
-        /// <summary>PAY-2 and PAY-5 through PayPal: the checkout sends its return addresses and links to the token; an unregistered refund fails.</summary>
+        /// <summary>
+        /// payment CreatePayment and payment RefundPayment through PayPal: the checkout sends its
+        /// return addresses and links to the token; an unregistered refund fails.
+        /// </summary>
         [Fact]
         public void CreatePayment_PayPalLinksToTheTokenAndRefundsRegisteredPaymentsOnly()
         {
@@ -67,7 +70,7 @@ namespace ValsaTor.Tests
             Assert.Equal(("-1", "Payment provider 'valitor' is not supported."), (status.PSPErrorCode, status.PSPErrorMessage));
         }
 
-        /// <summary>PAY-3: a capture of the reserved amount succeeds; one above it is refused with the reserved amount that the broker's retry reads.</summary>
+        /// <summary>payment CapturePayment: a capture of the reserved amount succeeds; one above it is refused with the reserved amount that the broker's retry reads.</summary>
         [Fact]
         public void CaptureReservation_CapturesTheReservationAndRefusesMoreThanReserved()
         {
@@ -83,7 +86,7 @@ namespace ValsaTor.Tests
             Assert.Equal((0, "captured", "100.00"), (captured.BrokerStatusCode, captured.BrokerStatusReason, captured.CapturedAmount));
         }
 
-        /// <summary>PAY-3 through PayPal: the authorization is captured and its id and amount kept.</summary>
+        /// <summary>payment CapturePayment through PayPal: the authorization is captured and its id and amount kept.</summary>
         [Fact]
         public void CaptureReservation_PayPalCapturesTheAuthorization()
         {
@@ -96,7 +99,10 @@ namespace ValsaTor.Tests
             Assert.Equal((0, "Success", transactionId, "80.00"), (status.BrokerStatusCode, status.BrokerStatusText, status.TransactionID, status.CapturedAmount));
         }
 
-        /// <summary>PAY-4: a known transaction is found, an order without payments is not.</summary>
+        /// <summary>
+        /// payment GetTransactionInfo and payment GetPaymentInfo: a known transaction is found, an
+        /// order without payments is not.
+        /// </summary>
         [Fact]
         public void GetTransactionAndPaymentInfo_FindKnownPaymentsOnly()
         {
@@ -110,7 +116,7 @@ namespace ValsaTor.Tests
             Assert.Equal((42, "Transaction info not found!", "GetPaymentInfo"), (unknown.BrokerStatusCode, unknown.BrokerStatusReason, unknown.EndpointName));
         }
 
-        /// <summary>PAY-4 through PayPal: the lookup sends the dataset's credentials and reads the payment status from the reply.</summary>
+        /// <summary>payment GetTransactionInfo through PayPal: the lookup sends the dataset's credentials and reads the payment status from the reply.</summary>
         [Fact]
         public void GetTransactionInfo_PayPalReadsThePaymentStatus()
         {
@@ -123,7 +129,7 @@ namespace ValsaTor.Tests
             Assert.Equal("local", (string)call["parameters"]["USER"]);
         }
 
-        /// <summary>PAY-5: part of a captured amount is refunded; a refund above what is captured is refused.</summary>
+        /// <summary>payment RefundPayment: part of a captured amount is refunded; a refund above what is captured is refused.</summary>
         [Fact]
         public void RefundCaptureReservation_RefundsOnlyWhatIsCaptured()
         {

@@ -36,9 +36,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// SHP-7: the SelbeVel invoice file of the listed order becomes one LTS invoice XML in the
-        /// customs report folder; the freight item only sets the freight amount, and an item the
-        /// warehouse does not know gets the fallback weight.
+        /// shipping la-lts-orders: the SelbeVel invoice file of the listed order becomes one LTS
+        /// invoice XML in the customs report folder; the freight item only sets the freight amount,
+        /// and an item the warehouse does not know gets the fallback weight.
         /// </summary>
         [Fact]
         public void LaLtsOrders_WritesTheLtsInvoiceOfTheOrdersInvoiceFile()
@@ -57,9 +57,10 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// SHP-4 to SHP-6 write the invoices as one Excel sheet instead (their waybill lookup
-        /// needs SQL Server; the SelbeVel invoice files are reached here by order list), one row
-        /// per invoice line, with the colli on the invoice's first line.
+        /// shipping ccuk-excel-waybill, ccno-excel-waybill and la-excel-waybill write the invoices
+        /// as one Excel sheet instead (their waybill lookup needs SQL Server; the SelbeVel invoice
+        /// files are reached here by order list), one row per invoice line, with the colli on the
+        /// invoice's first line.
         /// </summary>
         [Fact]
         public void ExcelCustomsReport_WritesOneSheetRowPerInvoiceLine()
@@ -77,10 +78,10 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// SHP-8 to SHP-10 with invoice option "ic" (the ERP's intercompany sales invoice; BOMs
-        /// come from SQL Server): a BOM line becomes its components with the parent's amount shared
-        /// out, tariff and origin come from the product master, freight and comment lines give no
-        /// line.
+        /// shipping ccno-lts-orders, ccuk-lts-orders and ccdk-lts-orders with invoice option "ic"
+        /// (the ERP's intercompany sales invoice; BOMs come from SQL Server): a BOM line becomes
+        /// its components with the parent's amount shared out, tariff and origin come from the
+        /// product master, freight and comment lines give no line.
         /// </summary>
         [Fact]
         public void LtsInvoiceFromSalesInvoice_ExplodesBomsAndTakesTariffsFromTheProductMaster()
@@ -139,8 +140,9 @@ namespace ValsaTor.Tests
         }
 
         /// <summary>
-        /// SHP-11 reads the warehouse's type 4 telegrams (SQL Server) and parses each with
-        /// DeserializeXml before building the track-and-trace mail; a DOCTYPE is refused.
+        /// shipping CheckForReadyOutDocuments reads the warehouse's type 4 telegrams (SQL Server)
+        /// and parses each with DeserializeXml before building the track-and-trace mail; a DOCTYPE
+        /// is refused.
         /// </summary>
         [Fact]
         public void DeserializeXml_ReadsTheType4TelegramAndRefusesADoctype()

@@ -139,8 +139,7 @@ namespace ValsaTor.Connections
                 cmd.Parameters.Add("@dataset", SqlDbType.NVarChar).Value = dataset ?? string.Empty;
                 // The cast requires the procedure to return an int in the first cell. Any other
                 // type, or an empty result, throws.
-                int rownumber = (int)cmd.ExecuteScalar();
-                return rownumber;
+                return (int)cmd.ExecuteScalar();
             }
             catch (Exception ex)
             {

@@ -63,12 +63,12 @@ namespace ValsaTor.Inventory
             foreach (var item in items.value) {
                 int assemblyBomFlag = 0;
 
-                double qtyOnPurchOrder = Convert.ToDouble(item.qtyOnPurchOrder);
-                double qtyOnSalesOrder = Convert.ToDouble(item.qtyOnSalesOrder);
-                double qtyInTransit = Convert.ToDouble(item.qtyInTransit);
-                double qtyOnAsmComponent = Convert.ToDouble(item.qtyOnAsmComponent);
-                double qtyOnAssemblyOrder = Convert.ToDouble(item.qtyOnAssemblyOrder);
-                double qtyOnBlanketSalesOrder = Convert.ToDouble(item.qtyOnBlanketSalesOrder);
+                double qtyOnPurchOrder = item.qtyOnPurchOrder;
+                double qtyOnSalesOrder = item.qtyOnSalesOrder;
+                double qtyInTransit = item.qtyInTransit;
+                double qtyOnAsmComponent = item.qtyOnAsmComponent;
+                double qtyOnAssemblyOrder = item.qtyOnAssemblyOrder;
+                double qtyOnBlanketSalesOrder = item.qtyOnBlanketSalesOrder;
 
                 double availability = 0.0;
                 // An item with no availability row keeps availability 0 and assemblyBom 0.
@@ -419,7 +419,7 @@ namespace ValsaTor.Inventory
                         locationCode = Location,
                         newLocationCode = Location,
                         postingDate = DateTime.Now.ToString("yyyy-MM-dd"),
-                        quantity = Convert.ToDouble(diff, System.Globalization.CultureInfo.InvariantCulture)
+                        quantity = diff
                     };
                     // The response is not checked here. The rows come from the view again on the
                     // next run, so whether a row repeats depends on that view.
@@ -450,7 +450,7 @@ namespace ValsaTor.Inventory
                         locationCode = "Quarantine",
                         newLocationCode = "Quarantine",
                         postingDate = DateTime.Now.ToString("yyyy-MM-dd"),
-                        quantity = Convert.ToDouble(diff, System.Globalization.CultureInfo.InvariantCulture)
+                        quantity = diff
                     };
                     itemFac.UpdateItemJournal(journalInput);
                 }
@@ -513,7 +513,7 @@ namespace ValsaTor.Inventory
                         locationCode = "CWH",
                         newLocationCode = "CWH",
                         postingDate = DateTime.Now.ToString("yyyy-MM-dd"),
-                        quantity = Convert.ToDouble(qty, System.Globalization.CultureInfo.InvariantCulture)
+                        quantity = qty
                     };
                     var response = itemFac.UpdateItemJournal(journalInput);                
                     // The HTTP status is written into the marker text so the result can be seen on
@@ -861,7 +861,7 @@ namespace ValsaTor.Inventory
                     locationCode = location,
                     newLocationCode = location,
                     postingDate = DateTime.Now.ToString("yyyy-MM-dd"),
-                    quantity = Convert.ToDouble(diff, System.Globalization.CultureInfo.InvariantCulture)
+                    quantity = diff
                 };
                 Console.WriteLine(itemnumber + " adjusting:" + diff.ToString());
                 itemFac.UpdateItemJournal(journalInput);

@@ -303,29 +303,27 @@ public static class BoxmarketingHandler
             var languageCode = campaignRule["LanguageCode"].ToString()!;
             if (!languageCode.Equals("all", StringComparison.OrdinalIgnoreCase))
             {
-                var lc = languageCode;
-
                 if (warehouseDocument.salesEntityCustomerSegment.Equals("B2C", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (!lc.Equals(warehouseDocument.languageCode, StringComparison.OrdinalIgnoreCase))
+                    if (!languageCode.Equals(warehouseDocument.languageCode, StringComparison.OrdinalIgnoreCase))
                     {
-                        debugMessage += $" Wrong language cr:{lc} != order:{warehouseDocument.languageCode} ";
+                        debugMessage += $" Wrong language cr:{languageCode} != order:{warehouseDocument.languageCode} ";
                         LogToCampaignDebug(campaignId, ruleId, selectionType, selection, clientState, customerNumber, ordernumber, itemnumber, debugMessage);
                         continue;
                     }
-                    debugMessage += $" Language cr:{lc} matches order:{warehouseDocument.languageCode} ";
+                    debugMessage += $" Language cr:{languageCode} matches order:{warehouseDocument.languageCode} ";
                 }
                 else
                 {
                     // customer is non-null here. On the non-B2C path a missing customer has
                     // already returned, and customer is only assigned there.
-                    if (!lc.Equals(customer!.languageCode, StringComparison.OrdinalIgnoreCase))
+                    if (!languageCode.Equals(customer!.languageCode, StringComparison.OrdinalIgnoreCase))
                     {
-                        debugMessage += $" Wrong language cr:{lc} != bcc:{customer.languageCode} ";
+                        debugMessage += $" Wrong language cr:{languageCode} != bcc:{customer.languageCode} ";
                         LogToCampaignDebug(campaignId, ruleId, selectionType, selection, clientState, customerNumber, ordernumber, itemnumber, debugMessage);
                         continue;
                     }
-                    debugMessage += $" Language cr:{lc} matches bcc:{customer.languageCode} ";
+                    debugMessage += $" Language cr:{languageCode} matches bcc:{customer.languageCode} ";
                 }
             }
             else

@@ -61,8 +61,7 @@ namespace ValsaTor.Wms_v2
             try
             {
                 var messageHandler = new FromApportMessageHandler_V2();
-                var bcResponse = messageHandler.InitiatePurchaseOrderreceiptBroker_V2(transferReceiptLines);
-                return bcResponse;
+                return messageHandler.InitiatePurchaseOrderreceiptBroker_V2(transferReceiptLines);
             }
             catch (Exception)
             {

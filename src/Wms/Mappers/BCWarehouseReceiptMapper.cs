@@ -59,7 +59,7 @@ namespace ValsaTor.Wms.Mappers
 
                 // Same comma-to-dot conversion as the transfer receipt, parsed with the invariant
                 // culture; a null Qtyconf throws.
-                line.qtyConf = Convert.ToDouble(rec.Qtyconf.ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                line.qtyConf = Convert.ToDouble(rec.Qtyconf.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 
                 bcWarehouseReceipt.receiptLines[i] = line;
                 i++;

@@ -20,7 +20,7 @@ namespace ValsaTor.Wms_v2.Mappers
 
             var apportProductionOrderHeader = new ValsaTor.Wms.ToApport.T7.ProductionOrderInformationHeader();
             apportProductionOrderHeader.Type = $"{DocumentType}";
-            apportProductionOrderHeader.Typename = $"{DocumentTypename}";
+            apportProductionOrderHeader.Typename = DocumentTypename;
             apportProductionOrderHeader.Productiontype = "5";
 
 

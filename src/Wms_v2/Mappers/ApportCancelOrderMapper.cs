@@ -17,7 +17,7 @@ namespace ValsaTor.Wms_v2.Mappers
 
             var apportCancelOrder = new ValsaTor.Wms.ToApport.T42.CancellationRequestHeader();
             apportCancelOrder.Type = $"{DocumentType}";
-            apportCancelOrder.Typename = $"{DocumentTypename}";
+            apportCancelOrder.Typename = DocumentTypename;
             // Created is set in UTC.
             apportCancelOrder.Created = DateTime.UtcNow;
             apportCancelOrder.Order = ordernumber;

@@ -16,7 +16,7 @@ namespace ValsaTor.Wms_v2.Mappers
 
             var apportCancelOrder = new ValsaTor.Wms.ToApport.T32.PurchaseOrderCompletionHeader();
             apportCancelOrder.Type = $"{DocumentType}";
-            apportCancelOrder.Typename = $"{DocumentTypename}";
+            apportCancelOrder.Typename = DocumentTypename;
             // Created is set in UTC, unlike the item requirements header.
             apportCancelOrder.Created = DateTime.UtcNow;
             apportCancelOrder.Order = ordernumber;

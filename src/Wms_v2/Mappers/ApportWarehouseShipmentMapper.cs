@@ -30,7 +30,7 @@ namespace ValsaTor.Wms_v2.Mappers
     public static class ApportWarehouseShipmentMapper
     {
         private const int DefaultType = 4;
-        private const string DefaultOrderType = "Ordrestamdata";
+        private const string DefaultTypename = "Ordrestamdata";
 
         public static SalesOrderInformationHeader ToApport(
             BCWarehouseShipment warehouseShipment,
@@ -64,7 +64,7 @@ namespace ValsaTor.Wms_v2.Mappers
             var to = new SalesOrderInformationHeader
             {
                 Type = DefaultType.ToString(CultureInfo.InvariantCulture),
-                Typename = DefaultOrderType,
+                Typename = DefaultTypename,
                 Created = DateTime.UtcNow,
 
                 MaterialsubstSpecified = true,
@@ -518,7 +518,7 @@ namespace ValsaTor.Wms_v2.Mappers
             {
                 // The prefix matches the ErpRecId given to promotional lines in ToApport. If that
                 // prefix changes, it must change in both places.
-                if(!detail.Recid.ToString().ToUpper().StartsWith("BOXMITEM"))
+                if(!detail.Recid.ToUpper().StartsWith("BOXMITEM"))
                 {
                     newDetailList.Add(detail);
                 }

@@ -77,9 +77,9 @@ namespace ValsaTor.Connections
                     conn.Open();
                 }
 
-                var dt = cmd.ExecuteScalar();
+                var result = cmd.ExecuteScalar();
                 conn.Close();
-                return dt;
+                return result;
             }
             catch (Exception ex)
             {
@@ -112,10 +112,10 @@ namespace ValsaTor.Connections
                     conn.Open();
                 }
 
-                int dt = cmd.ExecuteNonQuery();
+                int rowsAffected = cmd.ExecuteNonQuery();
                 conn.Close();
 
-                return dt;
+                return rowsAffected;
 
             }
             catch (Exception ex)

@@ -553,11 +553,11 @@ namespace ValsaTor.Inventory
                 using (FileStream requestStream = new FileStream(outfileFullPath, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None))
                     using (StreamWriter sw = new StreamWriter(requestStream, Encoding.UTF8))
                 {
-                    var serializerResponse = apporttelegram.GetType();
+                    var telegramType = apporttelegram.GetType();
                     // Serialize object to file
-                    if (serializerResponse != null)
+                    if (telegramType != null)
                     {
-                        System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(serializerResponse);
+                        System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(telegramType);
                         serializer.Serialize(sw, apporttelegram);
                         sw.Flush();
                     }

@@ -198,7 +198,7 @@ public static class BoxmarketingHandler
         {
             // For non-B2C orders the clientState argument is replaced by the value mapped from the
             // intercompany customer number. All later queries and log rows use the mapped value.
-            clientState = MapCompanyNameToClientstate(icCustomernumber);
+            clientState = MapIcCustomerNumberToClientstate(icCustomernumber);
             customer = FindCustomer(customerNumber, clientState);
             // A customer found with no match rows falls through to the empty-campaigns exit. A
             // missing customer stops here with campaign 0.
@@ -756,7 +756,7 @@ public static class BoxmarketingHandler
         return dt.Rows.Count == 1;
     }
 
-    private static string MapCompanyNameToClientstate(string icCustomernumber)
+    private static string MapIcCustomerNumberToClientstate(string icCustomernumber)
     {
         // An intercompany number with no entry gives an empty client state. The later customer
         // lookup then runs with that empty value.

@@ -100,13 +100,13 @@ namespace ValsaTor.Wms
 
         }
 
-        private object DoMapping(string file, Type type)
+        private object DoMapping(string fileContent, Type type)
         {
             object response = new object();
             if(type == typeof(FromApport.T4.SalesOrderInformationHeader))
             {
-                var minOmsMapper = new ApportPurchaseOrderReceivedMapper(file);
-                 response = minOmsMapper.DoMapping();
+                var mapper = new ApportPurchaseOrderReceivedMapper(fileContent);
+                 response = mapper.DoMapping();
             }
 
             return response;

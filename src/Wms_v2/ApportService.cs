@@ -82,16 +82,16 @@ namespace ValsaTor.Wms_v2
 
             _logger?.LogInformation("Sending message of type {MessageType} to Apport WMS.", typeof(T).Name);
 
-            string messageToJson = "";
+            string messageXml = "";
             // The body is serialized as XML even though the content type says JSON.
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             using (StringWriter textWriter = new StringWriter())
             {
                 serializer.Serialize(textWriter, message);
-                messageToJson = textWriter.ToString();
+                messageXml = textWriter.ToString();
             }
 
-            using var content = new StringContent(messageToJson, Encoding.UTF8, "application/json");
+            using var content = new StringContent(messageXml, Encoding.UTF8, "application/json");
 
             var httpRequestResult = _httpClient?.PostAsync(ApportBaseUrl + "/ApportInterfaceIn", content);
 

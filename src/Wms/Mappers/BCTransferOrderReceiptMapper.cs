@@ -32,7 +32,7 @@ namespace ValsaTor.Wms.Mappers
             bcWarehouseReceipt.order = apportReciept.Order;
 
             bcWarehouseReceipt.warehouseEmployee = apportReciept.Employee;
-            var providedQuantity = apportReciept.Detail.Count();
+            var lineCount = apportReciept.Detail.Count();
             bcWarehouseReceipt.warehouseReceiptLinesTra = new List<WarehouseReceiptLinesTra>();
 
             var i = 0;

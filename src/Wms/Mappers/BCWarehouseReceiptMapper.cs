@@ -31,11 +31,11 @@ namespace ValsaTor.Wms.Mappers
             bcWarehouseReceipt.deliveryNote = "";
             bcWarehouseReceipt.state = 0;
 
-            var providedQuantity = apportReciept.Detail.Count();
+            var lineCount = apportReciept.Detail.Count();
 
             // The array is sized to the number of detail lines, and the loop fills one slot per
             // detail in order.
-            bcWarehouseReceipt.receiptLines = new Receiptline[providedQuantity];
+            bcWarehouseReceipt.receiptLines = new Receiptline[lineCount];
 
             int i = 0;
             foreach (var rec in this.apportReciept.Detail)

@@ -171,13 +171,13 @@ namespace ValsaTor.Consignment
                         // Stacks come from a second API call. It is made only when the products
                         // response was not null, and its tasks join the same list, so the WhenAll
                         // below waits on both kinds.
-                        var carriersResponse = await requestWrapper.GetStacks(row.Field<int>("ActorID"));
+                        var stacksResponse = await requestWrapper.GetStacks(row.Field<int>("ActorID"));
 
-                        if (carriersResponse != null)
+                        if (stacksResponse != null)
                         {
                             // Carriers, Subcarriers and Stacks are walked without null checks
                             // here, unlike the product tree above.
-                            foreach (ConsignorAPIStacksCarrier carrier in carriersResponse?.Carriers)
+                            foreach (ConsignorAPIStacksCarrier carrier in stacksResponse?.Carriers)
                             {
                                 foreach (ConsignorAPIStacksCarrierSubCarrier subCarrier in carrier.Subcarriers)
                                 {

@@ -367,10 +367,10 @@ namespace ValsaTor.Consignment
                 return "";
             }
 
-            string buid = "CC";
+            string companyCode = "CC";
             if (WorkingDocument.OrderNumber.StartsWith("L"))
             {
-                buid = "LA";
+                companyCode = "LA";
             }
 
             string bookingNumberQuery = @"SELECT TOP (1) [CompositeBookingNumber]
@@ -382,7 +382,7 @@ namespace ValsaTor.Consignment
             List<SqlParameter> parameters = new List<SqlParameter>()
             {
                 new SqlParameter("@countryCode", WorkingDocument.CountryCode),
-                new SqlParameter("@companyCode", buid)
+                new SqlParameter("@companyCode", companyCode)
             };
 
             // Rows[0] throws when no open booking matches, and that fails the whole ruleset run.

@@ -96,9 +96,9 @@ namespace ValsaTor.Shipping
                     // RETURNING id makes the scalar the order header id, not a row count. It is
                     // reused as orderheader_id for the line updates. When no header matches, the
                     // result converts to 0 and the line updates are skipped.
-                    var affectedRows = Convert.ToInt32(dBFacade.ExecuteScalarNpgSql(q, paramsA));
+                    var orderHeaderId = Convert.ToInt32(dBFacade.ExecuteScalarNpgSql(q, paramsA));
 
-                    if (affectedRows != 0)
+                    if (orderHeaderId != 0)
                     {
                         foreach (var item in orderUpdate.OrderLines)
                         {
@@ -112,7 +112,7 @@ namespace ValsaTor.Shipping
                             paramsC.Add(new NpgsqlParameter("@itemnumber", item.ItemNumber));
                             // The header id returned above ties each line update to the header
                             // that was just matched.
-                            paramsC.Add(new NpgsqlParameter("@orderheader_id", affectedRows));
+                            paramsC.Add(new NpgsqlParameter("@orderheader_id", orderHeaderId));
 
                             dBFacade.ExecuteNonQueryNpgSql(q, paramsC);
 

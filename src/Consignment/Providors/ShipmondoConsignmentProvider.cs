@@ -491,10 +491,10 @@ namespace ValsaTor.Consignment.Providors
             {
                 // The cache key is carrier_product_DK_receiver, for example "C_P_DK_SE" for
                 // carrier C, product P and receiver SE.
-                string fullString = $"{shipmondoCarrierCode}_{shipmondoProductCode}_DK_{receiverCountryCode}";
+                string cacheKey = $"{shipmondoCarrierCode}_{shipmondoProductCode}_DK_{receiverCountryCode}";
                 if (CachingEnabled)
                 {
-                    if (CacheService.TryGetValue(fullString, out object cacheHit))
+                    if (CacheService.TryGetValue(cacheKey, out object cacheHit))
                     {
                         // The caller gets a new settings object built from the cached entry, not
                         // the cached instance itself.
@@ -587,7 +587,7 @@ namespace ValsaTor.Consignment.Providors
                         // A separate instance is cached, so the settings returned to this caller
                         // are a different object from the one held in the cache. The entry is kept
                         // for 1800 units of the cache service.
-                        CacheService.InsertValue(fullString, new ShipmondoShipmentSettings(settings), 1800);
+                        CacheService.InsertValue(cacheKey, new ShipmondoShipmentSettings(settings), 1800);
                     }
 
                     return settings;

@@ -84,7 +84,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             var client = new HttpClient();
             client.BaseAddress = new Uri(apiURL);
 
-            var captureParams = new[]
+            var requestParams = new[]
             {
                 new KeyValuePair<string, string>("METHOD", "GetTransactionDetails"),
                 new KeyValuePair<string, string>("VERSION", "78.0"),
@@ -94,7 +94,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
                 new KeyValuePair<string, string>("TRANSACTIONID", transactionId)
             };
 
-            var content = new FormUrlEncodedContent(captureParams);
+            var content = new FormUrlEncodedContent(requestParams);
             var response = client.PostAsync("", content).GetAwaiter().GetResult();
             var r = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
             Console.WriteLine(r);
@@ -123,7 +123,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             {
                 status.BrokerStatusCode = 0;
                 status.BrokerStatusText = "Success";
-                status.BrokerStatusReason = res.TryGetValue("L_LONGMESSAGE0", out var shortMessage) ? shortMessage : "";
+                status.BrokerStatusReason = res.TryGetValue("L_LONGMESSAGE0", out var longMessage) ? longMessage : "";
                 status.TransactionID = res.TryGetValue("TRANSACTIONID", out var id) ? id : "";
                 status.CapturedAmount = res.TryGetValue("AMT", out var amount) ? amount : "0";
                 status.FeeAmount = res.TryGetValue("FEEAMT", out var fee) ? fee : "0";
@@ -134,7 +134,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             {
                 status.BrokerStatusCode = 1;
                 status.BrokerStatusText = "Failure";
-                status.BrokerStatusReason = res.TryGetValue("L_LONGMESSAGE0", out var shortMessage) ? shortMessage : "";
+                status.BrokerStatusReason = res.TryGetValue("L_LONGMESSAGE0", out var longMessage) ? longMessage : "";
             }
 
             return status;

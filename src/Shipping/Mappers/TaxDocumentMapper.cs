@@ -543,7 +543,7 @@ namespace ValsaTor.Shipping.Mappers
 
             // Header values come from the first row, which throws when the table has no rows.
             // Every row, including the first, then becomes a line.
-            var InDocument = this.invoiceDatatable.Rows[0];
+            var headerRow = this.invoiceDatatable.Rows[0];
 
             Invoice outdoc = new Invoice();
 
@@ -551,13 +551,13 @@ namespace ValsaTor.Shipping.Mappers
             outdoc.MakeExport = "N";
             outdoc.AutoSendExport = "N";
             outdoc.AutoSendAtd = "N";
-            outdoc.InvoiceId = Convert.ToString(InDocument["REFERENCENUMBER"]);
-            outdoc.InvoiceNumber = Convert.ToString(InDocument["REFERENCENUMBER"]);
-            outdoc.InvoiceDate = Convert.ToDateTime(InDocument["DOCUMENTDATE"]).ToString("yyyy-MM-dd");
-            outdoc.PaymentDate = Convert.ToDateTime(InDocument["DOCUMENTDATE"]).ToString("yyyy-MM-dd");
-            outdoc.InvoiceAmount = Convert.ToDouble(InDocument["INVOICEAMOUNT"]).ToString("0.##").Replace(",", ".");
-            outdoc.VATAmount = Convert.ToDouble(InDocument["VATAMOUNT"]).ToString("0.##").Replace(",",".");
-            outdoc.InvoiceCurrency = Convert.ToString(InDocument["CURRENCY"]);
+            outdoc.InvoiceId = Convert.ToString(headerRow["REFERENCENUMBER"]);
+            outdoc.InvoiceNumber = Convert.ToString(headerRow["REFERENCENUMBER"]);
+            outdoc.InvoiceDate = Convert.ToDateTime(headerRow["DOCUMENTDATE"]).ToString("yyyy-MM-dd");
+            outdoc.PaymentDate = Convert.ToDateTime(headerRow["DOCUMENTDATE"]).ToString("yyyy-MM-dd");
+            outdoc.InvoiceAmount = Convert.ToDouble(headerRow["INVOICEAMOUNT"]).ToString("0.##").Replace(",", ".");
+            outdoc.VATAmount = Convert.ToDouble(headerRow["VATAMOUNT"]).ToString("0.##").Replace(",",".");
+            outdoc.InvoiceCurrency = Convert.ToString(headerRow["CURRENCY"]);
 
             outdoc.DeliveryTerm = "EXW";
             outdoc.FreightAmount = "0";

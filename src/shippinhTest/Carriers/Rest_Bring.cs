@@ -97,9 +97,9 @@ namespace shippinhTest.Carriers
         //=======================================================
         private string Get(string endpoint, List<string[]> headers, string mediaType, List<string[]> param)
         {
-            HttpClient auth = new HttpClient() { BaseAddress = new Uri(url) };
+            HttpClient client = new HttpClient() { BaseAddress = new Uri(url) };
 
-            var doc = ValsaTor.Helpers.Restful.RestGET(auth, endpoint, headers, mediaType, param);
+            var doc = ValsaTor.Helpers.Restful.RestGET(client, endpoint, headers, mediaType, param);
 
             var s = Convert.ToString(doc);
             return s;
@@ -186,9 +186,9 @@ namespace shippinhTest.Carriers
         //=======================================================
         private string Get(string endpoint, List<string[]> headers, string mediaType, List<string[]> param)
         {
-            HttpClient auth = new HttpClient() { BaseAddress = new Uri(url) };
+            HttpClient client = new HttpClient() { BaseAddress = new Uri(url) };
 
-            var doc = ValsaTor.Helpers.Restful.RestGET(auth, endpoint, headers, mediaType, param);
+            var doc = ValsaTor.Helpers.Restful.RestGET(client, endpoint, headers, mediaType, param);
 
             var s = Convert.ToString(doc);
             return s;
@@ -293,9 +293,9 @@ namespace shippinhTest.Carriers
         //=======================================================
         private string Get(string endpoint, List<string[]> headers, string mediaType, List<string[]> param)
         {
-            HttpClient auth = new HttpClient() { BaseAddress = new Uri(url) };
+            HttpClient client = new HttpClient() { BaseAddress = new Uri(url) };
 
-            var doc = ValsaTor.Helpers.Restful.RestGET(auth, endpoint, headers, mediaType, param);
+            var doc = ValsaTor.Helpers.Restful.RestGET(client, endpoint, headers, mediaType, param);
 
             var s = Convert.ToString(doc);
             return s;

@@ -268,7 +268,6 @@ namespace ValsaTor.Payment
                     status.PSPErrorMessage = altaPayResponse.Header.ErrorMessage.ToString();
                     status.TransactionTimestamp = altaPayResponse.Header.Date;
                     status.OrderNumber = ERPordernumber;
-                    status.RequestedAmount = status.RequestedAmount;
 
                     if (altaPayResponse.Body != null)
                     {

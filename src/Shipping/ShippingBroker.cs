@@ -528,7 +528,7 @@ namespace ValsaTor.Shipping
             shippingEmail.HeaderElement23 = translatedValues.Where(x => x.Key == "HeaderElement23").FirstOrDefault().Value;
             shippingEmail.HeaderElement24 = translatedValues.Where(x => x.Key == "HeaderElement24").FirstOrDefault().Value;
 
-            shippingEmail.LinkActivationDelay = lastmileAddDays.ToString();
+            shippingEmail.LinkActivationDelay = lastmileAddDays;
 
             if (!string.IsNullOrEmpty(shippingEmail.HeaderElement24))
             {

@@ -435,7 +435,6 @@ namespace ValsaTor.Payment.PaymentServiceProviders
 
             status.OrderNumber = ERPordernumber;
 
-            status.RequestedAmount = status.RequestedAmount;
 
             if (res.Body != null) {
                 status.PaymentLinkUrl = res.Body.Url != null ? res.Body.Url : string.Empty;
@@ -486,7 +485,6 @@ namespace ValsaTor.Payment.PaymentServiceProviders
 
             status.OrderNumber = ERPordernumber;
 
-            status.RequestedAmount = status.RequestedAmount;
             status.SubPaymentProvider = subPaymentProvider;
 
             if (res.Body != null && res.Body.Transactions != null)
@@ -620,7 +618,6 @@ namespace ValsaTor.Payment.PaymentServiceProviders
 
             status.OrderNumber = ERPordernumber;
 
-            status.RequestedAmount = status.RequestedAmount;
 
             if (res.Body != null && res.Body.Transactions != null)
             {
@@ -684,7 +681,6 @@ namespace ValsaTor.Payment.PaymentServiceProviders
 
             using (StreamWriter sw = new StreamWriter(outfile))
             {
-                res.GetType();
                 var ser = new XmlSerializer(res.GetType());
                 var xmlns = new XmlSerializerNamespaces();
                 // Empty prefix and namespace stop the serializer from adding the default xsi and

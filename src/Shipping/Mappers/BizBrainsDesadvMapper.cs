@@ -26,9 +26,7 @@ namespace ValsaTor.Shipping.Mappers
             DesAdv.Header = Heading;
 
             Heading.DocumentNumber = this.InDocument.Order;
-            // Convert.ToDateTime parses with the current culture, and a null Created gives
-            // DateTime.MinValue, written as "0001-01-01".
-            Heading.DeliveryDate = Convert.ToDateTime(this.InDocument.Created).ToString("yyyy-MM-dd");
+            Heading.DeliveryDate = this.InDocument.Created.ToString("yyyy-MM-dd");
             // The order number fills both DocumentNumber and SupplierOrderNumber, while
             // BuyerOrderNumber stays empty.
             Models.References References = new() { BuyerOrderNumber = "", SupplierOrderNumber = this.InDocument.Order };

@@ -207,7 +207,7 @@ namespace ValsaTor.Shipping.Mappers
                     if (pv.VariantQty > 0 && !string.IsNullOrEmpty(pv.VariantSKU))
                     {
                         outdoc.InvoiceLines.InvoiceLine.Add(outline);
-                        double a1 = Convert.ToDouble(p.ProductSalesPrice.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                        double a1 = Convert.ToDouble(p.ProductSalesPrice.Replace(",", "."), CultureInfo.InvariantCulture);
                         double a2 = Convert.ToDouble(l.TaxTotal.TaxSubtotal.TaxAmount.Value.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
                         var lineamount = pv.VariantQty * a1;
                         totalamountexcl += lineamount;
@@ -444,7 +444,7 @@ namespace ValsaTor.Shipping.Mappers
                         if (pv.VariantQty > 0 && !string.IsNullOrEmpty(pv.VariantSKU))
                         {
                             outdoc.InvoiceLines.InvoiceLine.Add(outline);
-                            double a1 = Convert.ToDouble(p.ProductSalesPrice.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                            double a1 = Convert.ToDouble(p.ProductSalesPrice.Replace(",", "."), CultureInfo.InvariantCulture);
                             double a2 = Convert.ToDouble(l.totalTaxAmount.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
                             var lineamount = pv.VariantQty * a1;
                             totalamountexcl += lineamount;
@@ -683,7 +683,7 @@ namespace ValsaTor.Shipping.Mappers
                 if (pv.VariantQty > 0 && !string.IsNullOrEmpty(pv.VariantSKU))
                 {
                     outdoc.InvoiceLines.InvoiceLine.Add(outline);
-                    double a1 = Convert.ToDouble(p.ProductSalesPrice.ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                    double a1 = Convert.ToDouble(p.ProductSalesPrice.Replace(",", "."), CultureInfo.InvariantCulture);
                     // AMOUNT is summed into the tax total as it stands.
                     double a2 = Convert.ToDouble(l["AMOUNT"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
                     var lineamount = pv.VariantQty * a1;
@@ -726,7 +726,7 @@ namespace ValsaTor.Shipping.Mappers
                 {
                     // Replacing the comma makes a decimal comma from the current culture come out
                     // as a dot.
-                    if (attribute == "ApportWeight") { output = item.ApportWeight.ToString().Replace(",", "."); }
+                    if (attribute == "ApportWeight") { output = item.ApportWeight.Replace(",", "."); }
                 }
                 catch (Exception ex)
                 {

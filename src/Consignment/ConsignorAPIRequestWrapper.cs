@@ -86,9 +86,7 @@ namespace ValsaTor.Consignment
             RestRequest restRequest = new RestRequest(subUrl, Method.Post);
             restRequest.AddBody(json);
             
-            var test = await RequestWrapper.ExecuteRequest(restRequest);
-            
-            return test;
+            return await RequestWrapper.ExecuteRequest(restRequest);
         }
 
         /// <summary>
@@ -102,8 +100,7 @@ namespace ValsaTor.Consignment
             RestRequest restRequest = new RestRequest(subUrl, Method.Post);
             restRequest.AddBody(json);
 
-            var test = await RequestWrapper.ExecuteRequest(restRequest);
-            return test;
+            return await RequestWrapper.ExecuteRequest(restRequest);
         }
 
         /// <summary>
@@ -118,8 +115,7 @@ namespace ValsaTor.Consignment
             RestRequest restRequest = new RestRequest(subUrl, Method.Post);
             restRequest.AddBody(json);
 
-            var test = await RequestWrapper.ExecuteRequest(restRequest);
-            return test;
+            return await RequestWrapper.ExecuteRequest(restRequest);
         }
 
         /// <summary>

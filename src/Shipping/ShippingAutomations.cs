@@ -193,7 +193,7 @@ namespace ValsaTor.Shipping
                 // becomes "10110942".
                 paramsA.Add(new NpgsqlParameter("@customerordernumber", row["ORDERGUID"].ToString().Replace(";" + row["SELLTODEBNO"]?.ToString(), "")));
 
-                var affectedRows = dBFacade.ExecuteScalarNpgSql(q, paramsA);
+                dBFacade.ExecuteScalarNpgSql(q, paramsA);
 
 
                 // Each status row is removed once written, whether or not a header matched.
@@ -218,7 +218,7 @@ namespace ValsaTor.Shipping
             paramsA.Add(new NpgsqlParameter("@billtocompany", customernumber));
             paramsA.Add(new NpgsqlParameter("@customerordernumber", ordernumber));
 
-            var affectedRows = dBFacade.ExecuteScalarNpgSql(q, paramsA);
+            dBFacade.ExecuteScalarNpgSql(q, paramsA);
         }
 
 

@@ -29,7 +29,6 @@ public class FromApportMessageHandler_V2 {
     }
 
     public List<RestfulResponse> InitiatePurchaseOrderreceiptBroker_V2(BCWarehouseTOReceipt InDocument) {
-        List<RestfulResponse> responses = new();
         if (InDocument == null) {
             throw new System.Exception("Empty in document");
         }
@@ -41,9 +40,9 @@ public class FromApportMessageHandler_V2 {
         string ordernumberwithoutregion = toMapper.ReverseFormatOrderNumber(ordercombo!);
         InDocument.order = ordernumberwithoutregion;
         string keyValue = "";
-        var xxx = FinishTransferOrderReceipt_V2(InDocument, out keyValue);
+        var responses = FinishTransferOrderReceipt_V2(InDocument, out keyValue);
         Logging.GetInstance().LogInformation("Finish transfer order: " + keyValue, keyValue);
-        return xxx;
+        return responses;
     }
 
     private List<RestfulResponse> FinishTransferOrderReceipt_V2(BCWarehouseTOReceipt mappedDocument, out string keyValue) {
@@ -57,10 +56,10 @@ public class FromApportMessageHandler_V2 {
 
                 // Looks up by order number first and falls back to purchase order number. The
                 // fallback only runs when the first lookup returns an empty list.
-                var xxxx = transferOrderFactory.LookupWarehouseTOReceiptFromOrderno(mappedDocument.order);
-                if(xxxx.value!.Count == 0) {
-                    xxxx = transferOrderFactory.LookupWarehouseTOReceiptFromPurchaseOrderno(mappedDocument.order);
-                    if (xxxx.value != null && xxxx.value.Count == 0) {
+                var warehouseReceipts = transferOrderFactory.LookupWarehouseTOReceiptFromOrderno(mappedDocument.order);
+                if(warehouseReceipts.value!.Count == 0) {
+                    warehouseReceipts = transferOrderFactory.LookupWarehouseTOReceiptFromPurchaseOrderno(mappedDocument.order);
+                    if (warehouseReceipts.value != null && warehouseReceipts.value.Count == 0) {
                         throw new System.Exception("No warehouse receipt/transfer found for this ordernumber: " + mappedDocument.order);
                     }
                 }
@@ -76,7 +75,7 @@ public class FromApportMessageHandler_V2 {
                     var postTransferOrder = new BCPostPurchaseOrderAction(currentClientState!);
                     // Posts the first receipt found, so with several matches only the first is
                     // posted.
-                    var response3 = postTransferOrder.PostTransferOrder(xxxx.value.First().id);
+                    var response3 = postTransferOrder.PostTransferOrder(warehouseReceipts.value.First().id);
                     results.Add(response3);
 
                 }
@@ -97,8 +96,6 @@ public class FromApportMessageHandler_V2 {
         // succeeded.
         ItemFactory itemFactory = new ItemFactory(currentClientState);
         
-
-        var x = item.quantity;
 
         var response = itemFactory.UpdateItemJournal(item);
         responses.Add(response);

@@ -363,7 +363,7 @@ namespace ValsaTor.Handlers
 
                 // payment
                 string transactionId = CleanTransactionId(invoice?.paymentTransactionId);
-                double invoiceAmount = (double)invoice.invoiceAmount;
+                double invoiceAmount = invoice.invoiceAmount;
 
                 if (!string.IsNullOrEmpty(transactionId))
                 {
@@ -379,7 +379,7 @@ namespace ValsaTor.Handlers
                     {
                         PaymentBroker pb = new PaymentBroker();
                        pb.CapturePayment("altapay", clientstate, invoiceAmount, transactionId, "BC",false, invoice.salesOrderNo, invoice.currencyCode, invoice.paymentProvider);
-                       facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, (double)invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
+                       facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
                     }
                     else
                     {
@@ -393,7 +393,7 @@ namespace ValsaTor.Handlers
 
                         if (paymentSytemConfig.DoBCPosting)
                         {
-                            facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, (double)invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
+                            facBc.PostCapturedInvoiceAmount(invoice.salesInvoiceNo, invoice.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
                         }
                     }
                 }
@@ -990,7 +990,7 @@ namespace ValsaTor.Handlers
 
                     // payment
                     string transactionId = CleanTransactionId(response?.paymentTransactionId);
-                    double invoiceAmount = (double)response.invoiceAmount;
+                    double invoiceAmount = response.invoiceAmount;
 
                     // Get payment config
                     var paymentSytemConfig = GetPaymentSytemConfigs().Where(x => x.Clientstate == clientState && x.SubPaymentSystem == response.paymentProvider).FirstOrDefault();
@@ -1002,7 +1002,7 @@ namespace ValsaTor.Handlers
                         PaymentBroker pb = new PaymentBroker();
                         var doCapture = pb.CapturePayment("altapay", clientState, invoiceAmount, transactionId, "BC", false, response.salesOrderNo, response.currencyCode, response.paymentProvider);
 
-                        facBc.PostCapturedInvoiceAmount(response.salesInvoiceNo, (double)response.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
+                        facBc.PostCapturedInvoiceAmount(response.salesInvoiceNo, response.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
                     }
                     else if (paymentSytemConfig != null || !string.IsNullOrEmpty(transactionId))
                     {
@@ -1015,7 +1015,7 @@ namespace ValsaTor.Handlers
 
                         if (paymentSytemConfig.DoBCPosting)
                         {
-                            facBc.PostCapturedInvoiceAmount(response.salesInvoiceNo, (double)response.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
+                            facBc.PostCapturedInvoiceAmount(response.salesInvoiceNo, response.invoiceAmount, DateTime.Now.ToString("yyyy-MM-dd"));
                         }
                     }
 
@@ -1146,15 +1146,14 @@ namespace ValsaTor.Handlers
 
         private bool LogPostedInvoiceLineToDb(int invoiceHeaderId, BcPostedSalesInvoiceLine invoiceLine)
         {
-            // A zero quantity is skipped, which also avoids the division by zero below. The
-            // decimal quantity is truncated to an int before dividing, so 2.5 units become 2.
+            // A zero quantity is skipped, which also avoids the division by zero below.
             if (invoiceLine.quantity == 0)
             {
                 return false;
             }
 
-            int quantity = Convert.ToInt32(invoiceLine.quantity);
-            decimal invoiceLineTotal = Convert.ToDecimal(invoiceLine.lineTotal);
+            int quantity = invoiceLine.quantity;
+            decimal invoiceLineTotal = invoiceLine.lineTotal;
             decimal pricePerUnit = invoiceLineTotal / quantity;
 
             decimal invoiceLineTotalInclVat = invoiceLine.lineTotalInclVat;
@@ -1435,7 +1434,6 @@ namespace ValsaTor.Handlers
                 keyvalue = bcItem.number;
 
                 if (bcPimItem == null || string.IsNullOrEmpty(bcPimItem.pimId)) inRiverReady = false;
-                bool _ = (bcPimItem != null) ? bcPimItem.blocked : false;
 
                 // A null lookup leaves the item fields of the status text empty.
                 statustext = $"Item {bcPimItem?.itemNo} found, pimid:{bcPimItem?.pimId}, blocked " + bcPimItem?.blocked;
@@ -1753,10 +1751,10 @@ namespace ValsaTor.Handlers
                 keyValue2 = "T1";
                 string itemid = bcApportRequest.sourceId;
                 var itemFactory = new ValsaTor.BC.ItemFactory(clientState);
-                ValsaTor.Wms.Mappers.ApportMasterdataMapper2 item = new ValsaTor.Wms.Mappers.ApportMasterdataMapper2(itemFactory.LookupApportItemFromBCID(itemid));
+                ValsaTor.Wms.Mappers.ApportMasterdataMapper2 mapper = new ValsaTor.Wms.Mappers.ApportMasterdataMapper2(itemFactory.LookupApportItemFromBCID(itemid));
                 try
                 {
-                    var ApportItem = item.DoMapping("", "");
+                    var ApportItem = mapper.DoMapping("", "");
                     keyValue = ApportItem.Material;
                     return ApportItem;
 
@@ -1776,10 +1774,10 @@ namespace ValsaTor.Handlers
                     var transferOrderFactory = new ValsaTor.BC.FactoryClasses.TransferOrderFactory(clientState);
                     var warehouseTOReceipt = transferOrderFactory.LookupWarehouseTOReceiptFromID(whsdocid);
 
-                    ValsaTor.Wms.Mappers.ApportWarehouseTOReceiptMapper item = new ApportWarehouseTOReceiptMapper(warehouseTOReceipt);
+                    ValsaTor.Wms.Mappers.ApportWarehouseTOReceiptMapper mapper = new ApportWarehouseTOReceiptMapper(warehouseTOReceipt);
                     try
                     {
-                        var apportTOWhsdoc = item.DoMapping();
+                        var apportTOWhsdoc = mapper.DoMapping();
                         keyValue = apportTOWhsdoc.Order;
 
                         string originalJson = JsonConvert.SerializeObject(warehouseTOReceipt);
@@ -1798,10 +1796,10 @@ namespace ValsaTor.Handlers
                     keyValue2 = "T3";
                     string whsdocid = bcApportRequest.sourceSubId;
                     var orderFactory = new ValsaTor.BC.OrderFactory(clientState);
-                    ValsaTor.Wms.Mappers.ApportWarehouseReceiptMapper item = new ApportWarehouseReceiptMapper(orderFactory.GetWarehouseRecieptByID(whsdocid));
+                    ValsaTor.Wms.Mappers.ApportWarehouseReceiptMapper mapper = new ApportWarehouseReceiptMapper(orderFactory.GetWarehouseRecieptByID(whsdocid));
                     try
                     {
-                        var apportwhsdoc = item.DoMapping();
+                        var apportwhsdoc = mapper.DoMapping();
                         keyValue = apportwhsdoc.Order;
 
                         return apportwhsdoc;
@@ -1824,7 +1822,6 @@ namespace ValsaTor.Handlers
                 if (bcApportRequest.sourceDocumentType == "Sales Return Order" || bcApportRequest.sourceDocumentType == "Sales_x0020_Return_x0020_Order")
                 {
                     keyValue2 = "T4return";
-                    _ = bcApportRequest.sourceSubId;
                     var returnFactory = new ValsaTor.BC.FactoryClasses.SalesOrderReturnFactory(clientState);
                     BCWarehouseReceiptSalesReturns returnOrders = returnFactory.LookupReturnOrderFromOrderno(bcApportRequest.sourceNo);
 
@@ -1852,7 +1849,7 @@ namespace ValsaTor.Handlers
 
 
                         var salesordernumberSE = MapOrdernumberToSalesEntity(firstDoc.order, firstDoc.salesEntityOrderNo, "", firstDoc.customerName, clientState, clientState2, false, "", "");
-                        ValsaTor.Wms.Mappers.ApportWarehouseReturnShipmentMapper item = new ApportWarehouseReturnShipmentMapper(firstDoc);
+                        ValsaTor.Wms.Mappers.ApportWarehouseReturnShipmentMapper mapper = new ApportWarehouseReturnShipmentMapper(firstDoc);
 
 
 
@@ -1869,7 +1866,7 @@ namespace ValsaTor.Handlers
 
                         try
                         {
-                            var apportwhsdoc = item.DoMapping(salesordernumberSE);
+                            var apportwhsdoc = mapper.DoMapping(salesordernumberSE);
                             keyValue = apportwhsdoc.Order;
 
                             return apportwhsdoc;
@@ -1936,7 +1933,7 @@ namespace ValsaTor.Handlers
 
 
                         Logging.GetInstance().LogInformation("Order: " + salesordernumberSE);
-                        ValsaTor.Wms.Mappers.ApportWarehouseShipmentMapper item = new ApportWarehouseShipmentMapper(firstDoc, PrioRuleSets, MaxWeightRuleSets, clientState, clientState2);
+                        ValsaTor.Wms.Mappers.ApportWarehouseShipmentMapper mapper = new ApportWarehouseShipmentMapper(firstDoc, PrioRuleSets, MaxWeightRuleSets, clientState, clientState2);
 
 
 
@@ -1946,7 +1943,7 @@ namespace ValsaTor.Handlers
                         {
                             dBFacade.InsertMessageToLocalStorage("BcWarehousShipment", bcApportRequest.sourceNo, firstDoc.id, salesordernumberSE, firstDoc.salesEntityOrderId, originalJson, currentClientState, firstDoc.salesEntityYourReference, firstDoc.salesEntityCustNo, firstDoc.pickNote);
                             dBFacade.LogBCWarehouseShipment(firstDoc);
-                            dBFacade.LogAIDatabaseRelation(firstDoc); // CC1-155
+                            dBFacade.LogAIDatabaseRelation(firstDoc);
                             dBFacade.LogSalesCommentLines(firstDoc, salesordernumberSE);
                         }
                         catch (Exception)
@@ -1958,7 +1955,7 @@ namespace ValsaTor.Handlers
 
                         try
                         {
-                            apportSalesorderWhsdoc = item.DoMapping(salesordernumberSE);
+                            apportSalesorderWhsdoc = mapper.DoMapping(salesordernumberSE);
                             apportprio = apportSalesorderWhsdoc.Priority;
 
                         }
@@ -2009,8 +2006,8 @@ namespace ValsaTor.Handlers
                     MapOrdernumberToSalesEntity(bcApportRequest.sourceNo, salesordernumberseOrg, bcApportRequest.sourceSubNo, "", clientState, clientState2, false, "", "");
                     try
                     {
-                        ValsaTor.Wms.Mappers.ApportCancelOrderMapper itemAdm = new ApportCancelOrderMapper(null);
-                        Header apportCancelOrderHeader = itemAdm.DoMapping(salesordernumberseOrg, apportrequestNo);
+                        ValsaTor.Wms.Mappers.ApportCancelOrderMapper cancelOrderMapper = new ApportCancelOrderMapper(null);
+                        Header apportCancelOrderHeader = cancelOrderMapper.DoMapping(salesordernumberseOrg, apportrequestNo);
                         // This overrides the type the mapper set, so a receipt-side cancellation
                         // is distinguished from a shipment cancellation.
                         apportCancelOrderHeader.Type = "32";
@@ -2069,8 +2066,8 @@ namespace ValsaTor.Handlers
                     }
                     try
                     {
-                        ValsaTor.Wms.Mappers.ApportCancelOrderMapper itemAdm = new ApportCancelOrderMapper(null);
-                        Header apportCancelOrderHeader = itemAdm.DoMapping(salesordernumberSE, apportrequestNo);
+                        ValsaTor.Wms.Mappers.ApportCancelOrderMapper cancelOrderMapper = new ApportCancelOrderMapper(null);
+                        Header apportCancelOrderHeader = cancelOrderMapper.DoMapping(salesordernumberSE, apportrequestNo);
                         keyValue = apportCancelOrderHeader.Order;
 
                         return apportCancelOrderHeader;
@@ -2093,12 +2090,12 @@ namespace ValsaTor.Handlers
                 var warehouseReceipt = facBc.LookupWarehouseReceiptFromID(whsdocid);
                 try
                 {
-                    ValsaTor.Wms.Mappers.ApportCancelPurchaseOrderMapper m = new ApportCancelPurchaseOrderMapper();
-                    ValsaTor.Wms.Models.Apport.ApportCancelOrder.Header mm = m.DoMapping(warehouseReceipt.order);
+                    ValsaTor.Wms.Mappers.ApportCancelPurchaseOrderMapper cancelPurchaseOrderMapper = new ApportCancelPurchaseOrderMapper();
+                    ValsaTor.Wms.Models.Apport.ApportCancelOrder.Header cancelHeader = cancelPurchaseOrderMapper.DoMapping(warehouseReceipt.order);
 
-                    keyValue = mm.Order;
+                    keyValue = cancelHeader.Order;
 
-                    return mm;
+                    return cancelHeader;
                 }
                 catch (Exception)
                 {
@@ -2115,7 +2112,7 @@ namespace ValsaTor.Handlers
                 var assemblyOrder = facBc.GetAssemblyOrderByID(whsdocid);
 
 
-                BCAssemblyOrderMapper mm = new BCAssemblyOrderMapper(assemblyOrder);
+                BCAssemblyOrderMapper assemblyOrderMapper = new BCAssemblyOrderMapper(assemblyOrder);
 
                 string originalJson = JsonConvert.SerializeObject(assemblyOrder);
                 try
@@ -2131,11 +2128,11 @@ namespace ValsaTor.Handlers
 
                 try
                 {
-                    ValsaTor.Wms.Models.Apport.ApportAssemblyOrderHeader mmm = mm.DoMapping();
+                    ValsaTor.Wms.Models.Apport.ApportAssemblyOrderHeader assemblyOrderHeader = assemblyOrderMapper.DoMapping();
 
-                    keyValue = mmm.Order;
+                    keyValue = assemblyOrderHeader.Order;
 
-                    return mmm;
+                    return assemblyOrderHeader;
                 }
                 catch (Exception)
                 {

@@ -68,22 +68,22 @@ namespace ValsaTor.Handlers
                     // scanned.
                     if (Path.GetDirectoryName(sourceSub) != "bcApportRequests")
                     {
-                        var both = new DirectoryInfo(sourceSub)
+                        var collectionFiles = new DirectoryInfo(sourceSub)
                             .GetFileSystemInfos()
                             .OrderBy(fi => fi.CreationTime)
                             .Where(fx => fx.Extension.ToLower() == ".json"
                                         && fx.Name.Contains("collection")
                                         ).ToList();
 
-                        for (int i = 0; i < both.Count; i++)
+                        for (int i = 0; i < collectionFiles.Count; i++)
                         {
                             // Only the oldest "collection" file in each subfolder is kept. Newer
                             // ones go to "obsolete", so at most one collection file is processed
                             // per subfolder per run.
                             if (i == 0)
-                                filesToProcess.Add(both[i].FullName);
+                                filesToProcess.Add(collectionFiles[i].FullName);
                             else
-                                HelperFunctions.MoveFileToFolder(both[i].FullName, "obsolete");
+                                HelperFunctions.MoveFileToFolder(collectionFiles[i].FullName, "obsolete");
 
                         }
 
@@ -469,13 +469,13 @@ namespace ValsaTor.Handlers
 
 
 
-                    string environment = "";
+                    string salesEntityClientState = "";
                     // If no client state has this customer's IC number, the default pair has a
-                    // null Value and environment stays empty.
+                    // null Value and salesEntityClientState stays empty.
                     var currentClientstate = StaticVariables.Clientstates.Where(x => x.Value.IcCustomerNumber == warehouseShipment.customer).FirstOrDefault();
                     if (currentClientstate.Value != null)
                     {
-                        environment = currentClientstate.Value.Clientstate;
+                        salesEntityClientState = currentClientstate.Value.Clientstate;
                     }
                     // Sales orders get a two-digit counter suffix (addpostfix is true), so the
                     // Apport order number is unique per warehouse shipment.
@@ -484,12 +484,12 @@ namespace ValsaTor.Handlers
                                                                         warehouseShipment.pickNote,
                                                                         warehouseShipment.customerName,
                                                                         clientState,
-                                                                        environment, true, warehouseShipment.salesEntityYourReference,
+                                                                        salesEntityClientState, true, warehouseShipment.salesEntityYourReference,
                                                                         warehouseShipment.salesEntityCustNo);
                     keyvalue2 = se_ordernumber;
                     try
                     {
-                        dBFacade.UpdateB2CBoxmarketingLog(warehouseShipment.salesEntityOrderNo, warehouseShipment.salesEntityCustNo, environment);
+                        dBFacade.UpdateB2CBoxmarketingLog(warehouseShipment.salesEntityOrderNo, warehouseShipment.salesEntityCustNo, salesEntityClientState);
 
                         Wms.ToApport.T4.SalesOrderInformationHeader s = Wms_v2.Mappers.ApportWarehouseShipmentMapper.ToApport(warehouseShipment,
                                                                             se_ordernumber,
@@ -497,7 +497,7 @@ namespace ValsaTor.Handlers
                                                                             MaxWeightRuleSets,
                                                                             OrderTypeRuleSets,
                                                                             clientState,
-                                                                            environment);
+                                                                            salesEntityClientState);
 
                         var testxml = JsonConvert.SerializeObject(s);
 
@@ -569,11 +569,11 @@ namespace ValsaTor.Handlers
                         if (returnOrders.value.Count == 1)
                         {
                             BCWarehouseReceiptSalesReturn firstDoc = returnOrders.value.First();
-                            string environment = "";
+                            string salesEntityClientState = "";
                             var currentClientstate = StaticVariables.Clientstates.Where(x => x.Value.IcCustomerNumber == firstDoc.customer).FirstOrDefault();
                             if (currentClientstate.Value != null)
                             {
-                                environment = currentClientstate.Value.Clientstate;
+                                salesEntityClientState = currentClientstate.Value.Clientstate;
                             }
                             string salesEntityOrderno = firstDoc.salesEntityOrderNo;
                             // When the sales entity order number is empty, the external document
@@ -588,7 +588,7 @@ namespace ValsaTor.Handlers
                                                         "",
                                                         firstDoc.customerName,
                                                         clientState,
-                                                        environment, false, "", "");
+                                                        salesEntityClientState, false, "", "");
                             Wms.ToApport.T3.GoodsReceptionInformationHeader d = Wms_v2.Mappers.ApportWarehouseReturnShipmentMapper.ToApport(firstDoc,
                                                                                                                                       salesEntityOrderno);
                             keyvalue2 = d.Order;
@@ -637,18 +637,18 @@ namespace ValsaTor.Handlers
                     string se_ordernumber = returnOrders.value.First().salesEntityOrderNo;
                     string customer = returnOrders.value.First().customer;
 
-                    string environment = "";
+                    string salesEntityClientState = "";
                     var currentClientstate = StaticVariables.Clientstates.Where(x => x.Value.IcCustomerNumber == customer).FirstOrDefault();
                     if (currentClientstate.Value != null)
                     {
-                        environment = currentClientstate.Value.Clientstate;
+                        salesEntityClientState = currentClientstate.Value.Clientstate;
                     }
                     MapOrdernumberToSalesEntity(bcApportRequest.sourceNo,//I cloud orderno
                                                 se_ordernumber,
                                                 bcApportRequest.sourceSubNo,
                                                 "",
                                                 clientState,
-                                                environment, false, "", "");
+                                                salesEntityClientState, false, "", "");
 
                     var d = Wms_v2.Mappers.ApportCancelOrderMapper.ToApport(se_ordernumber, cancelrequestnumber);
                     keyvalue2 = d.Order;
@@ -675,11 +675,11 @@ namespace ValsaTor.Handlers
                     {
                         BCWarehouseShipment firstDoc = warehouseShipments.value.First();
 
-                        string environment = "";
+                        string salesEntityClientState = "";
                         var currentClientstate = StaticVariables.Clientstates.Where(x => x.Value.IcCustomerNumber == firstDoc.customer).FirstOrDefault();
                         if (currentClientstate.Value != null)
                         {
-                            environment = currentClientstate.Value.Clientstate;
+                            salesEntityClientState = currentClientstate.Value.Clientstate;
                         }
 
 
@@ -691,7 +691,7 @@ namespace ValsaTor.Handlers
                                                                        firstDoc.pickNote,
                                                                        firstDoc.customerName,
                                                                        clientState,
-                                                                       environment, true, "", "");
+                                                                       salesEntityClientState, true, "", "");
 
                         Wms.ToApport.T42.CancellationRequestHeader d;
                         try

@@ -784,10 +784,10 @@ namespace ValsaTor.Masterdata
                             dBFacade.ExecuteNonQuery(cmdText2);
                         }
 
-                        string ppibc = "0";
+                        string primaryBarcodeFlag = "0";
                         if (itemref.primaryBarcode)
                         {
-                            ppibc = "1";
+                            primaryBarcodeFlag = "1";
                         }
 
                         string cmdbc = $@"
@@ -811,7 +811,7 @@ namespace ValsaTor.Masterdata
                                     , '{HelperFunctions.SafeSqlString(itemref.description)}'
                                     , '{HelperFunctions.SafeSqlString(itemref.startingDate)}'
                                     , '{HelperFunctions.SafeSqlString(itemref.endingDate)}'
-                                    , {HelperFunctions.SafeSqlString(ppibc)});
+                                    , {HelperFunctions.SafeSqlString(primaryBarcodeFlag)});
                     ";
                         dBFacade.ExecuteNonQuery(cmdbc);
 
@@ -973,19 +973,19 @@ namespace ValsaTor.Masterdata
             string sql2 = "SELECT * FROM [DatahubSubscriber_Webapi].[dbo].[vMagentoImageCheck]";
             DataTable result = dbFacade.GetDataTable(sql2);
 
-            var frombasedir = System.Configuration.ConfigurationManager.AppSettings["ImageSftpStagingFolder"];
+            var stagingFolder = System.Configuration.ConfigurationManager.AppSettings["ImageSftpStagingFolder"];
 
-            var fromdir = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["ProductImageFolder"], "standard");
+            var sourceFolder = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["ProductImageFolder"], "standard");
 
             foreach (var item in result.Rows)
             {
 
                 string filename = ((DataRow)item)["clear_filename"].ToString();
-                var ftosstand = Path.Combine(fromdir, filename);
-                var tfright = Path.Combine(frombasedir, filename);
-                if (File.Exists(ftosstand) && !File.Exists(tfright))
+                var sourceFile = Path.Combine(sourceFolder, filename);
+                var targetFile = Path.Combine(stagingFolder, filename);
+                if (File.Exists(sourceFile) && !File.Exists(targetFile))
                 {
-                    File.Copy(ftosstand, tfright);
+                    File.Copy(sourceFile, targetFile);
                 }
             }
         }
@@ -1098,7 +1098,7 @@ namespace ValsaTor.Masterdata
                 foreach (var img in images)
                 {
 
-                    string insertmagehscrapeddata = $@"  INSERT into [DatahubStaging].[web_stg].[ProductImages]
+                    string insertProductImageSql = $@"  INSERT into [DatahubStaging].[web_stg].[ProductImages]
                           ([Itemnumber]
                               ,[filename]
                               ,[url]
@@ -1122,7 +1122,7 @@ namespace ValsaTor.Masterdata
                               ,'{SqlText(img.media_type)}'
 	                          )";
 
-                    dbFacade.ExecuteNonQuery(insertmagehscrapeddata);
+                    dbFacade.ExecuteNonQuery(insertProductImageSql);
                 }
 
             }
@@ -1220,7 +1220,7 @@ namespace ValsaTor.Masterdata
                 if (pimItem != null)
                 {
 
-                    List<Link> ar = pimItem.Links.Where(x => x.LinkType.Id == bomlink.Id && x.Source.Id == pimItem.Id).ToList();
+                    List<Link> bomLinks = pimItem.Links.Where(x => x.LinkType.Id == bomlink.Id && x.Source.Id == pimItem.Id).ToList();
 
                     string consSql = $@"
                 SELECT bc.*,e.*
@@ -1235,7 +1235,7 @@ namespace ValsaTor.Masterdata
 
 
                     DataTable consumptions = dbFacade.GetDataTable(consSql);
-                    Logging.GetInstance().LogInformation($"Working on {bcItemNumber} BC subitems:{consumptions.Rows.Count} PIM subitems: {ar.Count}");
+                    Logging.GetInstance().LogInformation($"Working on {bcItemNumber} BC subitems:{consumptions.Rows.Count} PIM subitems: {bomLinks.Count}");
 
 
                     foreach (DataRow itemrow in consumptions.Rows)
@@ -1246,7 +1246,7 @@ namespace ValsaTor.Masterdata
                         foundconsumptions.Add(inriverid);
 
 
-                        if (!ar.Where(x => x.Target.Id == inriverid).Any())
+                        if (!bomLinks.Where(x => x.Target.Id == inriverid).Any())
                         {
                             Entity consSubItem = repository.GetEntity(itemnumber, InRiverEntity.Item, LoadLevel.Shallow);
 
@@ -1264,9 +1264,9 @@ namespace ValsaTor.Masterdata
 
                     }
 
-                    if (ar.Count != foundconsumptions.Count)
+                    if (bomLinks.Count != foundconsumptions.Count)
                     {
-                        foreach (Link link in ar)
+                        foreach (Link link in bomLinks)
                         {
                             if (!foundconsumptions.Contains(link.Target.Id))
                             {

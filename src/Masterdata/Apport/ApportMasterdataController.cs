@@ -360,11 +360,11 @@ namespace ValsaTor.Masterdata.Apport
         /// </summary>
         private bool SerializeFile(object apporttelegram, string BcEnvironment, string inFilename, out string outfilename, string keyValue1 = "", string keyValue2 = "")
         {
-            string StorageRootMagna = System.Configuration.ConfigurationManager.AppSettings["ApportListenerFolder"];
+            string apportListenerFolder = System.Configuration.ConfigurationManager.AppSettings["ApportListenerFolder"];
             string targetfile = "";
             // The name is the current UTC time in 100-nanosecond ticks. Two writes within the same
             // tick would use the same name.
-            targetfile = Path.Combine(StorageRootMagna, DateTime.Now.ToFileTimeUtc().ToString()) + ".xml";
+            targetfile = Path.Combine(apportListenerFolder, DateTime.Now.ToFileTimeUtc().ToString()) + ".xml";
             outfilename = Path.GetFileName(targetfile);
 
             bool res = false;

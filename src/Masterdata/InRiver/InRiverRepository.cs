@@ -307,20 +307,20 @@ namespace ValsaTor.Masterdata.InRiver
             CVL cvl = context.ExtensionManager.ModelService.GetCVL(cvlId);
             var test = context.ExtensionManager.ModelService.GetCVLValueByKey(cvlKey, cvlId);
             List<CVLValue> cvllist = context.ExtensionManager.ModelService.GetCVLValuesForCVL(cvl.Id.ToString(), false);
-            CVLValue cnf1 = cvllist.Where(z => z.Key.ToLower() == cvlKey.ToLower()).FirstOrDefault();
+            CVLValue cvlValue = cvllist.Where(z => z.Key.ToLower() == cvlKey.ToLower()).FirstOrDefault();
             CVLValue value = null;
-            if (cnf1 == null)
+            if (cvlValue == null)
             {
-                CVLValue c1 = new CVLValue
+                CVLValue newCvlValue = new CVLValue
                 {
                     CVLId =cvlId,
                     Key = cvlKey,
 
                 };
-                c1.Value = cvlKey;
-                cnf1 = context.ExtensionManager.ModelService.AddCVLValue(c1);
-                cvllist.Add(cnf1);
-                value=cnf1;
+                newCvlValue.Value = cvlKey;
+                cvlValue = context.ExtensionManager.ModelService.AddCVLValue(newCvlValue);
+                cvllist.Add(cvlValue);
+                value=cvlValue;
 
             }
 
@@ -449,19 +449,19 @@ namespace ValsaTor.Masterdata.InRiver
             
 
             List<CVLValue> cvllist = context.ExtensionManager.ModelService.GetCVLValuesForCVL(cvlId, false);
-            CVLValue cnf1 = cvllist.Where(z => z.Key.ToLower() == cvlKey.ToLower()).FirstOrDefault();
+            CVLValue cvlValue = cvllist.Where(z => z.Key.ToLower() == cvlKey.ToLower()).FirstOrDefault();
 
-            if (cnf1==null)
+            if (cvlValue==null)
             {
-                CVLValue c1 = new CVLValue
+                CVLValue newCvlValue = new CVLValue
                 {
                     CVLId = cvlId,
                     Key = cvlKey,
 
                 };
-                c1.Value = cvlKey;
-                cnf1 = context.ExtensionManager.ModelService.AddCVLValue(c1);
-                cvllist.Add(cnf1);
+                newCvlValue.Value = cvlKey;
+                cvlValue = context.ExtensionManager.ModelService.AddCVLValue(newCvlValue);
+                cvllist.Add(cvlValue);
                 
             }
             return cvllist;

@@ -256,7 +256,6 @@ namespace ValsaTor.Catalogues.Mappers
             var random = new Random();
             var x = random.Next(0, 1000);
             outMessage = "";
-            message.GetType();
             Type sourceType = message.GetType();
             // A missing document id also overwrites currentDocid, so the object keeps the
             // substitute afterwards.
@@ -269,25 +268,25 @@ namespace ValsaTor.Catalogues.Mappers
             // Slashes are replaced so they cannot act as path separators.
             string filename = $"BC_Pricat-inventory_out_{docid.Replace("/", "_")}_{x}.xml";
             string outPath = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["InventoryCatalogueArchiveFolder"], "Test");
-            string outFileSpecial = System.Configuration.ConfigurationManager.AppSettings["InventoryCatalogueDeliveryFolder"];
+            string deliveryFolder = System.Configuration.ConfigurationManager.AppSettings["InventoryCatalogueDeliveryFolder"];
             // The subfolder is the client state's ShortName, so currentClientState must be a key
             // in Clientstates.
             string file = Path.Combine(outPath, StaticVariables.Clientstates[currentClientState].ShortName, filename);
-            string fileSpecial = Path.Combine(outFileSpecial, filename);
+            string deliveryFile = Path.Combine(deliveryFolder, filename);
             try
             {
                 // The files are written in order. If the first write throws, the second file is
                 // never written.
                 using (StreamWriter wr = new StreamWriter(file))
                 {
-                    XmlSerializer x2 = new XmlSerializer(sourceType);
-                    x2.Serialize(wr, message);
+                    XmlSerializer serializer = new XmlSerializer(sourceType);
+                    serializer.Serialize(wr, message);
                     wr.Flush();
                 }
-                using (StreamWriter wr = new StreamWriter(fileSpecial))
+                using (StreamWriter wr = new StreamWriter(deliveryFile))
                 {
-                    XmlSerializer x2 = new XmlSerializer(sourceType);
-                    x2.Serialize(wr, message);
+                    XmlSerializer serializer = new XmlSerializer(sourceType);
+                    serializer.Serialize(wr, message);
                     wr.Flush();
                 }
                 return file;

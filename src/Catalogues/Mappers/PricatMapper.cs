@@ -400,7 +400,7 @@ namespace ValsaTor.Catalogues.Mappers
 
                     var retailprice = Convert.ToDouble(firstItem["Line retail price"]);
                     if (retailprice > 0)
-                        line.RetailPrice = Convert.ToDouble(retailprice);
+                        line.RetailPrice = retailprice;
                     else
                         line.RetailPrice = 0;
 
@@ -515,12 +515,12 @@ namespace ValsaTor.Catalogues.Mappers
 
                     // A non-empty value becomes one attribute pair whose type is the value itself
                     // and whose text is "true".
-                    var asd = firstItem["ADDPRODUCTATTRIBUTEPROP"].ToString();
+                    var productAttributeProp = firstItem["ADDPRODUCTATTRIBUTEPROP"].ToString();
 
-                    if (!String.IsNullOrEmpty(asd))
+                    if (!String.IsNullOrEmpty(productAttributeProp))
                     {
                         var pav = new ProductAttributeValuePairs();
-                        pav.Type = asd;
+                        pav.Type = productAttributeProp;
                         pav.Text = "true";
 
                         line.ProductAttributeValuePairs = new List<ProductAttributeValuePairs>();
@@ -534,19 +534,19 @@ namespace ValsaTor.Catalogues.Mappers
                     // When the second package mark is non-empty, it replaces any list set just
                     // above, so the contract-item attribute is lost for that line. Each
                     // '|'-separated part becomes one pair, for example "A|B" gives two pairs.
-                    var ja = firstItem["PackageMarks2_Packaging mark environment"].ToString();
+                    var packagingMarks = firstItem["PackageMarks2_Packaging mark environment"].ToString();
 
-                    if (!String.IsNullOrEmpty(ja))
+                    if (!String.IsNullOrEmpty(packagingMarks))
                     {
-                        var mk = ja.Split('|');
+                        var marks = packagingMarks.Split('|');
 
                         line.ProductAttributeValuePairs = new List<ProductAttributeValuePairs>();
 
-                        foreach (var m in mk)
+                        foreach (var mark in marks)
                         {
                             var pav = new ProductAttributeValuePairs();
                             pav.Type = "Mærkning";
-                            pav.Text = m;
+                            pav.Text = mark;
 
                             line.ProductAttributeValuePairs.Add(pav);
                         }
@@ -595,7 +595,7 @@ namespace ValsaTor.Catalogues.Mappers
                     }
 
                     line.Rensato_PRICE_COMPARE_UOM = firstItem["SalesQtyUnit"].ToString();
-                    line.Rensato_PRICE_CONTRACT_ITEM = asd;
+                    line.Rensato_PRICE_CONTRACT_ITEM = productAttributeProp;
 
                     List<Models.ItemPriceByMOQ> itemDeals = new();
 

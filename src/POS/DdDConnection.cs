@@ -424,7 +424,7 @@ namespace ValsaTor.POS
             {
                 // Null JSON values are ignored, so the matching properties keep their defaults. A
                 // voucher not yet redeemed therefore keeps redeemedDate at DateTime.MinValue.
-                List<GiftCertificate> certi = JsonConvert.DeserializeObject<List<GiftCertificate>>(response.Content, new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
+                List<GiftCertificate> certificates = JsonConvert.DeserializeObject<List<GiftCertificate>>(response.Content, new JsonSerializerSettings {NullValueHandling = NullValueHandling.Ignore});
 
                 using (var sqlConn = new SqlConnection(SecretsConnector.GetSecretValue("Datahub-Master-ConnectionString")))
                 {
@@ -432,7 +432,7 @@ namespace ValsaTor.POS
 
                     Console.WriteLine("Inserting 'Gift certificates' data into database...");
 
-                    foreach (var certificate in certi)
+                    foreach (var certificate in certificates)
                     {
                         using (var command = sqlConn.CreateCommand())
                         {
@@ -624,9 +624,9 @@ namespace ValsaTor.POS
                 var responseNew = client.Get(requestNew);
                 
                 var articleNew = JsonConvert.DeserializeObject<DdDArticles>(responseNew.Content);
-                foreach(var image in articleNew.results)
+                foreach(var article in articleNew.results)
                 {
-                    retArticles.Add(image);
+                    retArticles.Add(article);
                 }
             }
 

@@ -17,7 +17,7 @@ namespace ValsaTor.POS
         // db connection
         DBFacade dbFacade;
         DdDConnection dddCon = new DdDConnection();
-        POSProductHandeler dddArticle = new POSProductHandeler();
+        POSProductHandeler productHandler = new POSProductHandeler();
         public POSBroker()
         {
             this.dbFacade = new DBFacade(false);
@@ -64,7 +64,7 @@ namespace ValsaTor.POS
         /// </summary>
         public void UpdateArticlesDdD(string store)
         {
-            var prod = dddArticle.AllChangedArticles(store);
+            var prod = productHandler.AllChangedArticles(store);
 
             // Only the first variant of each changed article is logged and sent, so an article
             // with an empty variant list throws here.
@@ -74,12 +74,12 @@ namespace ValsaTor.POS
                 Logging.GetInstance().LogInformation(item.variantInformation[0].variantParameter3);
                 Logging.GetInstance().LogInformation(item.styleId.ToString());
                 dddCon.UpdateVariant(store.ToString(), item.variantInformation[0]);
-                dddArticle.ArticleCangeCleanup(item, store.ToString());
+                productHandler.ArticleCangeCleanup(item, store.ToString());
             }
             foreach (var item in prod.Item1)
             {
                 dddCon.CreateUpdateArticle(store.ToString(), item);
-                dddArticle.ArticleCreateCleanup(item, store.ToString());
+                productHandler.ArticleCreateCleanup(item, store.ToString());
             }
 
         }
@@ -91,7 +91,7 @@ namespace ValsaTor.POS
         /// </summary>
         public void UpdateBarcode(string store)
         {
-            var prod = dddArticle.ReplaceBarcode(store);
+            var prod = productHandler.ReplaceBarcode(store);
 
             foreach (var item in prod.Item1)
             {
@@ -102,7 +102,7 @@ namespace ValsaTor.POS
             {
                 dddCon.UpdateVariant(store.ToString(), item.variantInformation[0]);
                 dddCon.UpdateStyle(store.ToString(), item);
-                dddArticle.BarcodeChangeCleanup(item);
+                productHandler.BarcodeChangeCleanup(item);
             }
         }
 

@@ -193,7 +193,7 @@ namespace ValsaTor.POS
 
                 // The CompanyCode filter sits in the JOIN's ON clause rather than in a WHERE. For
                 // an inner join this still restricts the rows to the given store.
-                using (SqlCommand periodmetrics = new SqlCommand(@"  SELECT
+                using (SqlCommand barcodeChangesCommand = new SqlCommand(@"  SELECT
                                                 b.[SourceTable],
                                                 b.[SourceRowID],
                                                 b.[CCItemnumber],
@@ -212,8 +212,8 @@ namespace ValsaTor.POS
                     // The first reader has to be fully drained and disposed before the per-change
                     // queries below run. Without multiple active result sets, a second command on
                     // the same connection cannot execute while a reader is still open.
-                    periodmetrics.Parameters.AddWithValue("@val1", store);
-                    using (var reader = periodmetrics.ExecuteReader())
+                    barcodeChangesCommand.Parameters.AddWithValue("@val1", store);
+                    using (var reader = barcodeChangesCommand.ExecuteReader())
                     {
                         while (reader.Read())
                         {
@@ -275,11 +275,11 @@ namespace ValsaTor.POS
                 // length and their entries pair by index.
                 foreach (var barChange in barChanges)
                 {
-                    using (SqlCommand periodmetrics = new SqlCommand(readDddItemTable, connection))
+                    using (SqlCommand itemCommand = new SqlCommand(readDddItemTable, connection))
                     {
-                        periodmetrics.Parameters.AddWithValue("@val1", barChange.variantId);
-                        periodmetrics.Parameters.AddWithValue("@val2", store);
-                        using (var reader = periodmetrics.ExecuteReader())
+                        itemCommand.Parameters.AddWithValue("@val1", barChange.variantId);
+                        itemCommand.Parameters.AddWithValue("@val2", store);
+                        using (var reader = itemCommand.ExecuteReader())
                         {
                             while (reader.Read())
                             {
@@ -377,13 +377,13 @@ namespace ValsaTor.POS
             {
                 var sql = @"DELETE FROM [DatahubSubscriber_DdD].[dbo].[TransactionTable]
                                WHERE [SourceTable] = @SourceTable AND [SourceRowID] = @SourceRowID";
-                using (SqlCommand cleanJKB = new SqlCommand(sql, connection))
+                using (SqlCommand deleteCommand = new SqlCommand(sql, connection))
                 {
-                    cleanJKB.Parameters.AddWithValue("@SourceTable", "BarcodeChange");
-                    cleanJKB.Parameters.AddWithValue("@SourceRowID", article.datahubRowId);
+                    deleteCommand.Parameters.AddWithValue("@SourceTable", "BarcodeChange");
+                    deleteCommand.Parameters.AddWithValue("@SourceRowID", article.datahubRowId);
 
                     connection.Open();
-                    int result = cleanJKB.ExecuteNonQuery();
+                    int result = deleteCommand.ExecuteNonQuery();
 
                     connection.Close();
 
@@ -414,13 +414,13 @@ namespace ValsaTor.POS
             {
                 var sql = @"DELETE FROM [DatahubSubscriber_DdD].[dbo].[TransactionTable]
                                WHERE [SourceTable] = @SourceTable AND [SourceRowID] = @SourceRowID";
-                using (SqlCommand cleanJKB = new SqlCommand(sql, connection))
+                using (SqlCommand deleteCommand = new SqlCommand(sql, connection))
                 {
-                    cleanJKB.Parameters.AddWithValue("@SourceTable", $"ItemMasterData{store}");
-                    cleanJKB.Parameters.AddWithValue("@SourceRowID", article.datahubRowId);
+                    deleteCommand.Parameters.AddWithValue("@SourceTable", $"ItemMasterData{store}");
+                    deleteCommand.Parameters.AddWithValue("@SourceRowID", article.datahubRowId);
 
                     connection.Open();
-                    int result = cleanJKB.ExecuteNonQuery();
+                    int result = deleteCommand.ExecuteNonQuery();
 
                     connection.Close();
 
@@ -449,13 +449,13 @@ namespace ValsaTor.POS
             {
                 var sql = @"DELETE FROM [DatahubSubscriber_DdD].[dbo].[TransactionTable]
                                WHERE [SourceTable] = @SourceTable AND [SourceRowID] = @SourceRowID";
-                using (SqlCommand cleanJKB = new SqlCommand(sql, connection))
+                using (SqlCommand deleteCommand = new SqlCommand(sql, connection))
                 {
-                    cleanJKB.Parameters.AddWithValue("@SourceTable", $"ItemMasterData{store}");
-                    cleanJKB.Parameters.AddWithValue("@SourceRowID", article.datahubRowId);
+                    deleteCommand.Parameters.AddWithValue("@SourceTable", $"ItemMasterData{store}");
+                    deleteCommand.Parameters.AddWithValue("@SourceRowID", article.datahubRowId);
 
                     connection.Open();
-                    int result = cleanJKB.ExecuteNonQuery();
+                    int result = deleteCommand.ExecuteNonQuery();
 
                     connection.Close();
 

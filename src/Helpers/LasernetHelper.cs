@@ -67,7 +67,7 @@ namespace ValsaTor.Helpers
                     // Every public property of the model becomes one child element named after the
                     // property; a null value throws here and the method returns false.
                     foreach (PropertyInfo prop in model.GetType().GetProperties())
-                        writer.WriteElementString(prop.Name.ToString(), prop.GetValue(model).ToString());
+                        writer.WriteElementString(prop.Name, prop.GetValue(model).ToString());
 
                     writer.WriteEndElement();
 

@@ -14,13 +14,13 @@ namespace ValsaTor.Helpers
             if (string.IsNullOrWhiteSpace(str))
                 return LogEventLevel.Debug;
 
-            string test = str.ToLower().Trim();
-            if ("verbose".Equals(test)) return LogEventLevel.Verbose;
-            if ("debug".Equals(test)) return LogEventLevel.Debug;
-            if ("information".Equals(test)) return LogEventLevel.Information;
-            if ("warning".Equals(test)) return LogEventLevel.Warning;
-            if ("error".Equals(test)) return LogEventLevel.Error;
-            if ("fatal".Equals(test)) return LogEventLevel.Fatal;
+            string level = str.ToLower().Trim();
+            if ("verbose".Equals(level)) return LogEventLevel.Verbose;
+            if ("debug".Equals(level)) return LogEventLevel.Debug;
+            if ("information".Equals(level)) return LogEventLevel.Information;
+            if ("warning".Equals(level)) return LogEventLevel.Warning;
+            if ("error".Equals(level)) return LogEventLevel.Error;
+            if ("fatal".Equals(level)) return LogEventLevel.Fatal;
             return LogEventLevel.Information;
         }
     }

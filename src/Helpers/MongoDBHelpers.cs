@@ -111,19 +111,19 @@ namespace ValsaTor.Helpers
             // string.
             var update = Builders<BsonDocument>.Update.Set(keyToUpdate, newValue);
 
-            string boldStr = "";
+            string status = "";
 
             try
             {
                 col.UpdateOne(filter, update);
-                boldStr = "OK";
+                status = "OK";
             }
             catch (Exception e)
             {
                 return "FAILED: \n" + e.ToString();
             }
 
-            return boldStr;
+            return status;
         }
 
     }

@@ -9,14 +9,14 @@ namespace ValsaTor.Helpers
         {
             SubShopOrder order = new SubShopOrder();
 
-            using (StreamReader fillingFile = new StreamReader(file))
+            using (StreamReader reader = new StreamReader(file))
             {
                 var orderfile = new List<string[]>();
-                while (!fillingFile.EndOfStream)
+                while (!reader.EndOfStream)
                 {
                     // Every line is both a header source and an order line; the header comes only
                     // from the first line.
-                    string[] rows = fillingFile.ReadLine().Split(';');
+                    string[] rows = reader.ReadLine().Split(';');
                     orderfile.Add(rows);
                 }
 

@@ -162,9 +162,9 @@ namespace ValsaTor.Bynder.Handlers
         /// The second argument is a meta property option id taken from PropertyOptions, not a meta
         /// property id.
         /// </summary>
-        async Task InsertAssetPropertyValueIntoStagingDatabase(string assetId, string metaPropertyId)
+        async Task InsertAssetPropertyValueIntoStagingDatabase(string assetId, string metaPropertyValueId)
         {
-            metaPropertyId = metaPropertyId.ToLower();
+            metaPropertyValueId = metaPropertyValueId.ToLower();
             assetId = assetId.ToLower();
             var sql = @"INSERT INTO [DatahubStaging].[bynder_stg].[AssetMetaPropertyValues]
                            ([Assets_BynderID]
@@ -175,7 +175,7 @@ namespace ValsaTor.Bynder.Handlers
             
             var parameters = new List<SqlParameter>();
             parameters.Add(new SqlParameter("@assetsBynderId", assetId));
-            parameters.Add(new SqlParameter("@metaPropertyValuesBynderId", metaPropertyId.ToLower()));
+            parameters.Add(new SqlParameter("@metaPropertyValuesBynderId", metaPropertyValueId));
             
             SqlHelper.ExecuteNonQueryMsSql(sql, ConnectionManager.GetDatahubConnection(), parameters);
         }

@@ -61,9 +61,9 @@ public class EffectConnectProductHandler
                 foreach (var valu in attribute.Values)
                 {
                     var destvalname = valu.Identifier;
-                    foreach (var name2 in valu.Value)
+                    foreach (var localizedValue in valu.Value)
                     {
-                        products.Add(new DbProductInsertEntry(dest, name2.Value, name2.Key,
+                        products.Add(new DbProductInsertEntry(dest, localizedValue.Value, localizedValue.Key,
                                                               destvalname));
                     }
                 }
@@ -337,9 +337,9 @@ public class EffectConnectProductHandler
                         .Select(group => group.Select(x => x.Value).ToList())
                         .ToList();;
         // Batches are sent one after another, and each is awaited before the next is sent.
-        foreach (var mowProducts in splittedProducts)
+        foreach (var productBatch in splittedProducts)
         {
-            await this.RequestWrapper.CreateUpdateProducts(mowProducts);
+            await this.RequestWrapper.CreateUpdateProducts(productBatch);
         }
         
     }

@@ -155,24 +155,24 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                         {
                             dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", "", dbStoreXml,
                                 System.IO.Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderNo, gln, -1, ex.Message, "", "", "", "", "", "");
-                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, Error));
                             continue;
                         }
                     }
 
-                    var mappingError = "";
-                    bool useGlnMapping = false;
+                    var companyName = "";
+                    bool containsItemRefs = false;
                     BCCustomOrder bizErpOrder = null;
 
                     // If exact customer mapping throws, the order falls back to manual matching;
                     // an exception from that fallback is not caught here.
                     try
                     {
-                        bizErpOrder = bizBrainsOrderMapper.DoMappingToExactCustomer(Config, out mappingError, out useGlnMapping);
+                        bizErpOrder = bizBrainsOrderMapper.DoMappingToExactCustomer(Config, out companyName, out containsItemRefs);
                     }
                     catch (Exception ex)
                     {
-                        bizErpOrder = bizBrainsOrderMapper.DoMappingToManualMatch(Config, out mappingError, out useGlnMapping);
+                        bizErpOrder = bizBrainsOrderMapper.DoMappingToManualMatch(Config, out companyName, out containsItemRefs);
                     }
 
                     // A null order is logged here, but processing continues so the company config
@@ -182,7 +182,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     {
                         dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", "OrderBroker", dbStoreXml,
                            System.IO.Path.GetFileName(file.FullName), "Mapping errors", "ERROR", orderNo, gln, -3, "",
-                           mappingError, "", "", "", "", "");
+                           companyName, "", "", "", "", "");
                     }
 
                     // For these customers any existing order with the same external document
@@ -190,22 +190,22 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     // of duplicating it.
                     if (bizErpOrder != null && bizErpOrder.customerName1.ToLower().Contains("cultura"))
                     {
-                        ValsaTor.BC.OrderFactory o = new BC.OrderFactory(ValsaTor.Common.StaticVariables.CurrentDKSalesClientState);
-                        var dummy = o.LookupCustomOrderAndDelete(bizErpOrder.externalDocumentNumber);
+                        ValsaTor.BC.OrderFactory orderFactory = new BC.OrderFactory(ValsaTor.Common.StaticVariables.CurrentDKSalesClientState);
+                        orderFactory.LookupCustomOrderAndDelete(bizErpOrder.externalDocumentNumber);
                     }
 
                     MigrationConfig migrationConfig = null;
 
                     try
                     {
-                        // The mapping error text is passed in to pick the company-specific target
+                        // The company name from the mapping picks the company-specific target
                         // settings.
-                        migrationConfig = Config.GetCompanySpecificMigrationConfig(mappingError);
+                        migrationConfig = Config.GetCompanySpecificMigrationConfig(companyName);
                     }
                     catch (Exception ex)
                     {
                         dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", "", dbStoreXml,
-                            System.IO.Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderNo, gln, -1, ex.Message, mappingError, "", "", "", "", "");
+                            System.IO.Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderNo, gln, -1, ex.Message, companyName, "", "", "", "", "");
 
                         // A default config is used when the lookup fails; the send flags on it
                         // then decide whether anything is sent.
@@ -227,13 +227,10 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                             // The SKI check runs only on the test send; the live send skips it.
                             bizErpOrder = HandleSKIComment(bizErpOrder, bizBrainsOrderMapper.InDocument.Header.ContractNumber);
 
-                            var cvrPNumber = GetB2Gcomment(bizErpOrder.customerNumber, migrationConfig.PreprodClientState);
-                            bizErpOrder.orderRemark += cvrPNumber;
+                            var b2gComment = GetB2Gcomment(bizErpOrder.customerNumber, migrationConfig.PreprodClientState);
+                            bizErpOrder.orderRemark += b2gComment;
 
-                            var sa1 = Newtonsoft.Json.JsonConvert.SerializeObject(bizBrainsOrderMapper.InDocument);
-                            var sa2 = Newtonsoft.Json.JsonConvert.SerializeObject(bizErpOrder);
-
-                            if (useGlnMapping)
+                            if (containsItemRefs)
                             {
                                 // Call the function if the flag is true
                                 HandleCustomerItemRefs(bizErpOrder, migrationConfig.PreprodClientState);
@@ -258,24 +255,24 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", migrationConfig.PreprodClientState, dbStoreXml,
                             System.IO.Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderNo, gln,
-                                (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, mappingError, "", "", "", "", "");
+                                (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, companyName, "", "", "", "", "");
 
                             LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "OK", orderNo, bizErpOrder.customerNumber);
 
                             // The file moves after the test send, so when the live send is also on
                             // it may no longer be at file.FullName.
-                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Processed"));
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, Processed));
                         }
                         catch (Exception ex)
                         {
                             dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", migrationConfig.PreprodClientState, dbStoreXml,
                              System.IO.Path.GetFileName(file.FullName), "Read but not forwarded", "ERROR", orderNo, gln,
-                                (int)response.HttpStatusCode, response.Content, mappingError,
+                                (int)response.HttpStatusCode, response.Content, companyName,
                                 "", "", "", "", "");
 
                             LogToOrderTracker(orderNo, migrationConfig.PreprodClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
-                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, Error));
                         }
                     }
 
@@ -292,18 +289,18 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                             bizErpOrder = HandleAIorderMatch(bizErpOrder, migrationConfig.ProdClientState);
                             bizErpOrder = HandleB2GCustomerSpecificChanges(bizBrainsOrderMapper.InDocument, bizErpOrder, migrationConfig.ProdClientState);
                             bizErpOrder = FindEdiComment(bizErpOrder);
-                            var cvrPNumber = GetB2Gcomment(bizErpOrder.customerNumber, migrationConfig.ProdClientState);
-                            bizErpOrder.orderRemark += cvrPNumber;
+                            var b2gComment = GetB2Gcomment(bizErpOrder.customerNumber, migrationConfig.ProdClientState);
+                            bizErpOrder.orderRemark += b2gComment;
 
                             // store the original order and the mapped one:
-                            var sa1 = Newtonsoft.Json.JsonConvert.SerializeObject(bizBrainsOrderMapper.InDocument);
-                            var sa2 = Newtonsoft.Json.JsonConvert.SerializeObject(bizErpOrder);
+                            var inJson = Newtonsoft.Json.JsonConvert.SerializeObject(bizBrainsOrderMapper.InDocument);
+                            var outJson = Newtonsoft.Json.JsonConvert.SerializeObject(bizErpOrder);
 
                             // Stores the inbound document and the mapped order before sending, so
                             // the pair is kept even if the send fails.
-                            LogOrderToDatabase(sa1, sa2, orderNo, gln, bizErpOrder.customerName1);
+                            LogOrderToDatabase(inJson, outJson, orderNo, gln, bizErpOrder.customerName1);
 
-                            if (useGlnMapping)
+                            if (containsItemRefs)
                             {
                                 // Call the function if the flag is true
                                 HandleCustomerItemRefs(bizErpOrder, migrationConfig.ProdClientState);
@@ -326,23 +323,23 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                             dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", migrationConfig.ProdClientState, dbStoreXml,
                                 System.IO.Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderNo, gln,
-                                (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, mappingError, "", "", "", "", "");
+                                (int)response.HttpStatusCode, response.ReasonPhrase + " " + response.HttpStatusMessage, companyName, "", "", "", "", "");
 
                             LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "OK", orderNo, bizErpOrder.customerNumber);
 
                             // Live and test sends can each log and move the file independently, so
                             // one file may get both an OK and an ERROR message.
-                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Processed"));
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, Processed));
                         }
                         catch (Exception ex)
                         {
                             dbFacade.InsertOrderBrokerMessage("BizBrains-inbound-order", "BizBrains", "BC", migrationConfig.ProdClientState, dbStoreXml,
                                 System.IO.Path.GetFileName(file.FullName), "Read but not forwarded", "ERROR", orderNo, gln,
-                                (int)response.HttpStatusCode, response.Content, mappingError, "", "", "", "", "");
+                                (int)response.HttpStatusCode, response.Content, companyName, "", "", "", "", "");
 
                             LogToOrderTracker(orderNo, migrationConfig.ProdClientState, "ERROR", orderNo, bizErpOrder.customerNumber);
 
-                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, "Error"));
+                            HelperFunctions.MoveFileToFolder(file.FullName, Path.Combine(C5ProxyDirectory, Error));
                         }
                     }
                 }

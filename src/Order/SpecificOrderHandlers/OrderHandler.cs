@@ -288,13 +288,13 @@ namespace ValsaTor.Order.SpecificOrderHandlers
             // The order is always logged to the mapping log, together with any guess, even when it
             // already has a customer number. The guess is applied only when that number is
             // missing.
-            var aiComment = LogOrderToAIDatabase(order, clientstate);
+            var guessedCustomerNumber = LogOrderToAIDatabase(order, clientstate);
             if (!string.IsNullOrEmpty(order.customerNumber))
                 return order;
 
-            if (!string.IsNullOrEmpty(aiComment))
+            if (!string.IsNullOrEmpty(guessedCustomerNumber))
             {
-                order.customerNumber = aiComment;
+                order.customerNumber = guessedCustomerNumber;
             }
 
             return order;

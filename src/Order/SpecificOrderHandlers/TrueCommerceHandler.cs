@@ -76,8 +76,8 @@ namespace ValsaTor.Order.SpecificOrderHandlers
 
                 string orderData = File.ReadAllText(file.FullName);
                 string orderId = string.Empty;
-                string marketPlaceOrderNumber = string.Empty;
-                string customerOrderNumber = string.Empty;
+                string buyerCountry = string.Empty;
+                string buyerGln = string.Empty;
                 ValsaTor.BC.Models.Requests.BCCustomOrder bcOrder = null;
 
                 // The folder name selects the mapping variant: SE and NO have their own, every
@@ -86,38 +86,38 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                 {
                     try
                     {
-                        bcOrder = mapper.DoMappingSE(folder, out orderId, out customerOrderNumber, out marketPlaceOrderNumber);
+                        bcOrder = mapper.DoMappingSE(folder, out orderId, out buyerGln, out buyerCountry);
                     }
                     catch (Exception ex)
                     {
                         // On a mapping failure bcOrder stays null, so neither send block below
                         // runs and the file stays in the folder to be read again next run.
                         Logging.GetInstance().LogError(ex.Message, orderId);
-                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "OrderBroker-mapping engine", "OrderBroker", orderData, Path.GetFileName(file.FullName), "Mapping errors", "ERROR", orderId, customerOrderNumber, -1, ex.Message, folderNameOnly, "", "", "", "");
+                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "OrderBroker-mapping engine", "OrderBroker", orderData, Path.GetFileName(file.FullName), "Mapping errors", "ERROR", orderId, buyerGln, -1, ex.Message, folderNameOnly, "", "", "", "");
                     }
                 }
                 else if (folderNameOnly == "NO")
                 {
                     try
                     {
-                        bcOrder = mapper.DoMappingNO(folder, out orderId, out customerOrderNumber, out marketPlaceOrderNumber);
+                        bcOrder = mapper.DoMappingNO(folder, out orderId, out buyerGln, out buyerCountry);
                     }
                     catch (Exception ex)
                     {
                         Logging.GetInstance().LogError(ex.Message, orderId);
-                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "OrderBroker-mapping engine", "OrderBroker", orderData, Path.GetFileName(file.FullName), "Mapping errors", "ERROR", orderId, customerOrderNumber, -1, ex.Message, folderNameOnly, "", "", "", "");
+                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "OrderBroker-mapping engine", "OrderBroker", orderData, Path.GetFileName(file.FullName), "Mapping errors", "ERROR", orderId, buyerGln, -1, ex.Message, folderNameOnly, "", "", "", "");
                     }
                 }
                 else
                 {
                     try
                     {
-                        bcOrder = mapper.DoMapping(folder, out orderId, out customerOrderNumber, out marketPlaceOrderNumber);
+                        bcOrder = mapper.DoMapping(folder, out orderId, out buyerGln, out buyerCountry);
                     }
                     catch (Exception ex)
                     {
                         Logging.GetInstance().LogError(ex.Message, orderId);
-                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "OrderBroker-mapping engine", "OrderBroker", orderData, Path.GetFileName(file.FullName), "Mapping errors", "ERROR", orderId, customerOrderNumber, -1, ex.Message, folderNameOnly, "", "", "", "");
+                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "OrderBroker-mapping engine", "OrderBroker", orderData, Path.GetFileName(file.FullName), "Mapping errors", "ERROR", orderId, buyerGln, -1, ex.Message, folderNameOnly, "", "", "", "");
                     }
                 }
 
@@ -131,7 +131,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     try
                     {
                         // Key built as BC_clientstate_orderId_customerOrderNumber.
-                        var orderprefixkey = "BC_" + migrationConfig.ProdClientState + "_" + orderId + "_" + customerOrderNumber;
+                        var orderprefixkey = "BC_" + migrationConfig.ProdClientState + "_" + orderId + "_" + buyerGln;
 
                         response = this.SendOrderToERP(bcOrder, Config.OrderDestination, migrationConfig.ProdClientState, orderprefixkey, false, false, true);
                         // Only 201 Created counts as success; any other status, including other
@@ -141,7 +141,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                             throw new Exception(response.Content);
                         }
 
-                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.ProdClientState, orderData, Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderId, customerOrderNumber, 0, "", folderNameOnly, "", "", "", "");
+                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.ProdClientState, orderData, Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderId, buyerGln, 0, "", folderNameOnly, "", "", "", "");
                         LogToOrderTracker(orderId, migrationConfig.ProdClientState, "OK", "", "");
                         // This moves the file; if the preprod block also runs, it moves the same
                         // file path again.
@@ -151,7 +151,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     {
                         // When SendOrderToERP itself throws, response is still the fresh default
                         // object, so its status code and content are what get recorded.
-                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.ProdClientState, orderData, Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderId, customerOrderNumber, (int)response.HttpStatusCode, response.Content, folderNameOnly, "", "", "", "");
+                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.ProdClientState, orderData, Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderId, buyerGln, (int)response.HttpStatusCode, response.Content, folderNameOnly, "", "", "", "");
                         LogToOrderTracker(orderId, migrationConfig.ProdClientState, "ERROR", "", "");
                         HelperFunctions.MoveFileToFolder(file.FullName, Error, ex.Message, ex.StackTrace);
                     }
@@ -162,7 +162,7 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                     RestfulResponse response = new RestfulResponse();
                     try
                     {
-                        var orderprefixkey = "BC_" + migrationConfig.PreprodClientState + "_" + orderId + "_" + customerOrderNumber;
+                        var orderprefixkey = "BC_" + migrationConfig.PreprodClientState + "_" + orderId + "_" + buyerGln;
 
                         response = this.SendOrderToERP(bcOrder, Config.OrderDestination, migrationConfig.PreprodClientState, orderprefixkey, false, false, true);
                         if (response.HttpStatusCode != HttpStatusCode.Created)
@@ -170,13 +170,13 @@ namespace ValsaTor.Order.SpecificOrderHandlers
                             throw new Exception(response.Content);
                         }
 
-                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.PreprodClientState, orderData, Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderId, customerOrderNumber, 0, "", folderNameOnly, "", "", "", "");
+                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.PreprodClientState, orderData, Path.GetFileName(file.FullName), "Read and forwarded", "OK", orderId, buyerGln, 0, "", folderNameOnly, "", "", "", "");
                         LogToOrderTracker(orderId, migrationConfig.PreprodClientState, "OK", "", "");
                         HelperFunctions.MoveFileToFolder(file.FullName, Processed);
                     }
                     catch (Exception ex)
                     {
-                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.PreprodClientState, orderData, Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderId, customerOrderNumber, (int)response.HttpStatusCode, response.Content, folderNameOnly, "", "", "", "");
+                        dbFacade.InsertOrderBrokerMessage("TrueCommerce-inbound-order", "TrueCommerce", "BC", migrationConfig.PreprodClientState, orderData, Path.GetFileName(file.FullName), "Read and not forwarded", "ERROR", orderId, buyerGln, (int)response.HttpStatusCode, response.Content, folderNameOnly, "", "", "", "");
                         LogToOrderTracker(orderId, migrationConfig.PreprodClientState, "ERROR", "", "");
                         HelperFunctions.MoveFileToFolder(file.FullName, Error, ex.Message, ex.StackTrace);
                     }

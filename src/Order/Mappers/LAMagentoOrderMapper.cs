@@ -284,7 +284,7 @@ namespace ValsaTor.Order.Mappers
 
             double sumPostRewardpoints = 0.0;
 
-            var orderContainsB2BCampaignDiscounts = ResolveIfOrderIsB2B(customerSegment, bcOrder.customerNumber, forceRemovePrices);
+            var isB2BOrder = ResolveIfOrderIsB2B(customerSegment, bcOrder.customerNumber, forceRemovePrices);
 
             bool containsPreOrderedItems = false;
 
@@ -310,7 +310,7 @@ namespace ValsaTor.Order.Mappers
 
                     string preOrderDate = row["preorderdate"].ToString();
                     string backOrderItem = row["backorderitem"].ToString();
-                    bool isOverOrder = false;
+                    bool isPreOrderLine = false;
 
                     if (!string.IsNullOrEmpty(backOrderItem))
                     {
@@ -322,7 +322,7 @@ namespace ValsaTor.Order.Mappers
                                 {
                                     DateTime dataPreOrderDate = Convert.ToDateTime(preOrderDate);
                                     containsPreOrderedItems = true;
-                                    isOverOrder = true;
+                                    isPreOrderLine = true;
 
                                     if (string.IsNullOrEmpty(latestPreOrderDate))
                                     {
@@ -358,7 +358,7 @@ namespace ValsaTor.Order.Mappers
                     }
                     else
                     {
-                        if (orderContainsB2BCampaignDiscounts)
+                        if (isB2BOrder)
                         {
 
                             // Is this product item part of a campaign, otherwise set the specialprice on the item
@@ -390,7 +390,7 @@ namespace ValsaTor.Order.Mappers
                         if (row["stock"] != DBNull.Value)
                         {
                             double availableItemQty = Convert.ToDouble(row["stock"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                            if (customsalesorderline.quantity > availableItemQty && backOrderItem.ToLower() == "true" && !isOverOrder)
+                            if (customsalesorderline.quantity > availableItemQty && backOrderItem.ToLower() == "true" && !isPreOrderLine)
                             {
                                 itemsWithOversell = itemsWithOversell + $"Item:{customsalesorderline.lineObjectNumber} {customsalesorderline.quantity}/{availableItemQty} ";
                                 containsItemsWithOverSell = true;
@@ -513,11 +513,11 @@ namespace ValsaTor.Order.Mappers
 
             if (Convert.ToDouble(OrderHeader["rewardpointsused"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture) > 0)
             {
-                var roundedSumPostDiscounts = Math.Round(sumPostRewardpoints, 2);
+                var roundedRewardPoints = Math.Round(sumPostRewardpoints, 2);
 
                 Customsalesorderline customsalesorderline = new Customsalesorderline();
 
-                customsalesorderline.unitPrice = roundedSumPostDiscounts * -1;
+                customsalesorderline.unitPrice = roundedRewardPoints * -1;
                 customsalesorderline.lineObjectNumber = "96008";
                 customsalesorderline.lineType = "G/L account";
                 customsalesorderline.quantity = 1;
@@ -890,27 +890,27 @@ namespace ValsaTor.Order.Mappers
             string searchKey_ThirdMatch = deliverymethod;
             string searchKey_FourthMatch = deliveryCountry;
 
-            string shippingAgentCode = "";
-            shippingAgentCode = SearchMappingsheet(searchKey_PreferedMatch, DeliveryMappingTypeV2);
+            string serviceCode = "";
+            serviceCode = SearchMappingsheet(searchKey_PreferedMatch, DeliveryMappingTypeV2);
 
-            if (string.IsNullOrEmpty(shippingAgentCode))
+            if (string.IsNullOrEmpty(serviceCode))
             {
-                shippingAgentCode = SearchMappingsheet(searchKey_SecondMatch, DeliveryMappingTypeV2);
+                serviceCode = SearchMappingsheet(searchKey_SecondMatch, DeliveryMappingTypeV2);
             }
 
-            if (string.IsNullOrEmpty(shippingAgentCode))
+            if (string.IsNullOrEmpty(serviceCode))
             {
-                shippingAgentCode = SearchMappingsheet(searchKey_ThirdMatch, DeliveryMappingTypeV2);
+                serviceCode = SearchMappingsheet(searchKey_ThirdMatch, DeliveryMappingTypeV2);
             }
 
-            if (string.IsNullOrEmpty(shippingAgentCode))
+            if (string.IsNullOrEmpty(serviceCode))
             {
-                shippingAgentCode = SearchMappingsheet(searchKey_FourthMatch, DeliveryMappingTypeV2);
+                serviceCode = SearchMappingsheet(searchKey_FourthMatch, DeliveryMappingTypeV2);
             }
 
-            if (!string.IsNullOrEmpty(shippingAgentCode))
+            if (!string.IsNullOrEmpty(serviceCode))
             {
-                return shippingAgentCode;
+                return serviceCode;
             }
 
             return "UNKNOWN";

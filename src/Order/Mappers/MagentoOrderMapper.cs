@@ -251,21 +251,21 @@ namespace ValsaTor.Order.Mappers
             // the loop reads and adds into redeemsum.
             CheckOrderForThreeForTwoDiscounts();
 
-            foreach (System.Data.DataRow dt in OrderLines.Rows)
+            foreach (System.Data.DataRow row in OrderLines.Rows)
             {
                 var line = new Customsalesorderline();
 
                 line.lineType = "Item";
 
-                line.lineObjectNumber = OrderHelper.CleanItemnumber( dt["itemnumber"].ToString());
+                line.lineObjectNumber = OrderHelper.CleanItemnumber( row["itemnumber"].ToString());
 
                 // Lines whose item number is empty after cleaning are skipped completely, so their
                 // discounts and points are left out of the totals too.
                 if (String.IsNullOrEmpty(line.lineObjectNumber)) continue;
                 string message2 = "";
-                line.campaignCode = CutToLengthAndOutputMessage(dt["linediscountcode"].ToString(), 50, "linediscountcode", out message2);
-                string preorderdate = dt["preorderdate"].ToString();
-                string backorderitem = dt["backorderitem"].ToString();
+                line.campaignCode = CutToLengthAndOutputMessage(row["linediscountcode"].ToString(), 50, "linediscountcode", out message2);
+                string preorderdate = row["preorderdate"].ToString();
+                string backorderitem = row["backorderitem"].ToString();
                 bool isPreOrderLine = false;
 
                 // A line counts as preorder only when backorderitem is "true" in any case and
@@ -302,7 +302,7 @@ namespace ValsaTor.Order.Mappers
                     }
                 }
 
-                double unitprice = Convert.ToDouble(dt["unitprice"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                double unitprice = Convert.ToDouble(row["unitprice"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 
                 // A negative price makes the line a G/L line on account 96006, with the price kept
                 // even on B2B orders.
@@ -334,12 +334,12 @@ namespace ValsaTor.Order.Mappers
                     line.lineType = "G/L account";
                     line.unitPrice = unitprice;
                 }
-                line.quantity = Convert.ToDouble(dt["qty"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                line.quantity = Convert.ToDouble(row["qty"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 // A missing stock value skips the oversell check. Preorder lines are never counted
                 // as oversold.
-                if (dt["stock"] != DBNull.Value)
+                if (row["stock"] != DBNull.Value)
                 {
-                    double stock = Convert.ToDouble(dt["stock"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                    double stock = Convert.ToDouble(row["stock"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     if (line.quantity > stock && backorderitem.ToLower() == "true" && !isPreOrderLine)
                     {
                         oversellString += $"Item:{line.lineObjectNumber} {line.quantity}/{stock} ";
@@ -348,15 +348,15 @@ namespace ValsaTor.Order.Mappers
                     }
                 }
                 
-                line.description = dt["description"].ToString();
-                line.currencyCode = MapCurrency(dt["currency"].ToString(), webcode);
+                line.description = row["description"].ToString();
+                line.currencyCode = MapCurrency(row["currency"].ToString(), webcode);
                 // The header currency is set again from every line, so the last line processed
                 // decides it. Stores not listed in MapCurrency get "".
-                bcOrder.currencyCode = MapCurrency(dt["currency"].ToString(), webcode);
+                bcOrder.currencyCode = MapCurrency(row["currency"].ToString(), webcode);
 
-                double linediscountamount = Convert.ToDouble(dt["linediscountamount"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                double linediscount = Convert.ToDouble(dt["linediscount"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
-                double linepointsused = Convert.ToDouble(dt["lineredeemedpoints"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                double linediscountamount = Convert.ToDouble(row["linediscountamount"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                double linediscount = Convert.ToDouble(row["linediscount"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                double linepointsused = Convert.ToDouble(row["lineredeemedpoints"].ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 // redeemsum collects the line discount amounts but is never read; only
                 // redeemRewardPoints feeds the points line.
                 redeemsum = redeemsum + linediscountamount;
@@ -366,7 +366,7 @@ namespace ValsaTor.Order.Mappers
                 // second and wins.
                 if (linediscount > 0)
                 {
-                    line.campaignCode = CutToLengthAndOutputMessage(dt["linediscountcode"].ToString(), 50, "linediscountcode", out message2);
+                    line.campaignCode = CutToLengthAndOutputMessage(row["linediscountcode"].ToString(), 50, "linediscountcode", out message2);
                     line.campaignType = "PercentDisc";
                     line.campaignValue = linediscount;
                     line.lineDiscountCalculation = "%";
@@ -374,7 +374,7 @@ namespace ValsaTor.Order.Mappers
                 }
                 if (linediscountamount > 0)
                 {
-                    line.campaignCode = CutToLengthAndOutputMessage(dt["linediscountcode"].ToString(), 50, "linediscountcode", out message2);
+                    line.campaignCode = CutToLengthAndOutputMessage(row["linediscountcode"].ToString(), 50, "linediscountcode", out message2);
                     line.campaignType = "AmountDisc";
                     line.campaignValue = linediscountamount;
                     line.lineDiscountCalculation = "Amount";
@@ -645,7 +645,6 @@ namespace ValsaTor.Order.Mappers
             // result, and a short key such as a country code can match inside a longer key.
             foreach(string key in mappinglist.Mappings.Keys)
             {
-                string str = (string)mappinglist.Mappings[key];
                 string value = mappinglist.Mappings[key].ToString();
 
                 if (Regex.Match(searchKey, key, RegexOptions.IgnoreCase).Success)
@@ -660,22 +659,22 @@ namespace ValsaTor.Order.Mappers
         {
             if (webcode == "Galvodex.fi Website - Galvodex.fi Store View") deliveryCountry = "SIN";
 
-            string agentKeyWithSegment = deliveryCountry + "_" + customerSegment + "_" + deliverymethod;
-            string agentKeyNoSegment = deliveryCountry + "_" + deliverymethod;
+            string serviceKeyWithSegment = deliveryCountry + "_" + customerSegment + "_" + deliverymethod;
+            string serviceKeyNoSegment = deliveryCountry + "_" + deliverymethod;
             string keyCountry = deliveryCountry;
             string keyMethod = deliverymethod;
 
-            string agentCode = "";
+            string serviceCode = "";
 
-            agentCode = SearchMappingsheet(agentKeyWithSegment, DeliveryMappingTypeV2);
-            if (string.IsNullOrEmpty(agentCode)) agentCode = SearchMappingsheet(agentKeyNoSegment, DeliveryMappingTypeV2);
-            if (string.IsNullOrEmpty(agentCode)) agentCode = SearchMappingsheet(keyMethod, DeliveryMappingTypeV2);
-            if (string.IsNullOrEmpty(agentCode)) agentCode = SearchMappingsheet(keyCountry, DeliveryMappingTypeV2);
-
-
+            serviceCode = SearchMappingsheet(serviceKeyWithSegment, DeliveryMappingTypeV2);
+            if (string.IsNullOrEmpty(serviceCode)) serviceCode = SearchMappingsheet(serviceKeyNoSegment, DeliveryMappingTypeV2);
+            if (string.IsNullOrEmpty(serviceCode)) serviceCode = SearchMappingsheet(keyMethod, DeliveryMappingTypeV2);
+            if (string.IsNullOrEmpty(serviceCode)) serviceCode = SearchMappingsheet(keyCountry, DeliveryMappingTypeV2);
 
 
-            if (!string.IsNullOrEmpty(agentCode)) return agentCode;
+
+
+            if (!string.IsNullOrEmpty(serviceCode)) return serviceCode;
 
             return "UNKNOWN";
         }
@@ -746,12 +745,12 @@ namespace ValsaTor.Order.Mappers
             List<int> head_qlines = new List<int>();
             foreach (int idx in Enumerable.Range(0, OrderLines.Rows.Count))
             {
-                System.Data.DataRow dt = OrderLines.Rows[idx];
+                System.Data.DataRow row = OrderLines.Rows[idx];
 
-                if (dt["linediscountcode"].ToString().ToLower().Contains("qdiscount"))
+                if (row["linediscountcode"].ToString().ToLower().Contains("qdiscount"))
                 {
                     head_qlines.Add(idx);
-                    orderDiscount += Convert.ToDouble(dt["Linediscountamount"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
+                    orderDiscount += Convert.ToDouble(row["Linediscountamount"].ToString().Replace(",", "."), CultureInfo.InvariantCulture);
                 }
             }
 

@@ -191,7 +191,7 @@ namespace ValsaTor.Order.Mappers
                 // A comma is turned into a dot before parsing with the invariant culture, so "2,5"
                 // and "2.5" both give 2.5. Thousands separators are not supported: "1,000" becomes
                 // 1.
-                row.quantity = Convert.ToDouble(line.LineItem.Quantity.Text.ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                row.quantity = Convert.ToDouble(line.LineItem.Quantity.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 // The description is stripped of "n/a" and trimmed first, then cut to at most 100
                 // characters.
                 row.description = HelperFunctions.CutToLength(RemoveCustomerDescriptions(line.LineItem.Item.Name), 100);
@@ -287,7 +287,7 @@ namespace ValsaTor.Order.Mappers
                 // Unlike the generic variant, there is no null check and no cleaning of the item
                 // number. A missing seller ID throws a NullReferenceException.
                 row.lineObjectNumber = line.LineItem.Item.SellersItemIdentification.ID.Text;
-                row.quantity = Convert.ToDouble(line.LineItem.Quantity.Text.ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                row.quantity = Convert.ToDouble(line.LineItem.Quantity.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 row.description = HelperFunctions.CutToLength(RemoveCustomerDescriptions(line.LineItem.Item.Name), 100);
                 row.lineNumber = Convert.ToInt32(line.LineItem.ID.Text);
                 row.lineType = "Item";
@@ -367,7 +367,7 @@ namespace ValsaTor.Order.Mappers
                 Customsalesorderline row = new Customsalesorderline();
 
                 row.lineObjectNumber = line.LineItem.Item.SellersItemIdentification.ID.Text;
-                row.quantity = Convert.ToDouble(line.LineItem.Quantity.Text.ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
+                row.quantity = Convert.ToDouble(line.LineItem.Quantity.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 row.description = HelperFunctions.CutToLength(RemoveCustomerDescriptions(line.LineItem.Item.Name), 100);
                 row.lineNumber = Convert.ToInt32(line.LineItem.ID.Text);
                 row.lineType = "Item";

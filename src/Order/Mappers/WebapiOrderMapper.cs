@@ -76,7 +76,7 @@ namespace ValsaTor.Order.Mappers
             shippingAgentCode = DeliveryMappingList.GetMapping(datasetnumber + "_" + shipmentproduct, "",true);
             shippingAgentServiceCode = DeliveryMappingType.GetMapping(datasetnumber + "_" + shipmentproduct, "",true);
 
-            BCCustomOrder input = new BCCustomOrder
+            BCCustomOrder bcOrder = new BCCustomOrder
             {
                 number = "",
                 externalDocumentNumber = Convert.ToString(OrderHeader["customerOrderNumber"]),
@@ -115,8 +115,8 @@ namespace ValsaTor.Order.Mappers
 
             // This is appended to whatever the comment column held, so an order from Åland always
             // carries this note.
-            if (input.shipToCountry.ToUpper() == "AX")
-                input.orderRemark += " OBS: Delivery country is Åland";
+            if (bcOrder.shipToCountry.ToUpper() == "AX")
+                bcOrder.orderRemark += " OBS: Delivery country is Åland";
 
 
             // Get the dropshipmentcustomer if any
@@ -128,12 +128,12 @@ namespace ValsaTor.Order.Mappers
                 if (!String.IsNullOrEmpty(dropshipmentCustomer.StaticCommentOnOrder))
                 {                    
                     // Concat the static comment on the existing Order remark
-                    input.orderRemark = input.orderRemark + " " + dropshipmentCustomer.StaticCommentOnOrder;
+                    bcOrder.orderRemark = bcOrder.orderRemark + " " + dropshipmentCustomer.StaticCommentOnOrder;
                 }
             }
 
 
-            input.customSalesOrderLines = new List<Customsalesorderline>();
+            bcOrder.customSalesOrderLines = new List<Customsalesorderline>();
 
             foreach (DataRow line in OrderLines.Rows)
             {
@@ -147,9 +147,9 @@ namespace ValsaTor.Order.Mappers
                     description = HelperFunctions.CutToLength(line["description"].ToString(), 99)
                 };
 
-                input.customSalesOrderLines.Add(row);
+                bcOrder.customSalesOrderLines.Add(row);
             }
-            return input;
+            return bcOrder;
               
         }
 

@@ -66,25 +66,25 @@ namespace ValsaTor.BC
 
                 // A live subscription matches a row by resource, notification URL and clientState
                 // together. Matching is exact and case-sensitive.
-                List<BCSubscription> delSubs = subs.value.FindAll(x => x.resource == bcResource
+                List<BCSubscription> matchingSubs = subs.value.FindAll(x => x.resource == bcResource
                                             && x.notificationUrl == notificationURL
                                             && x.clientState == ClientState);
 
                 // More than one match counts as a duplicate. All of them are deleted and the row
                 // is treated as unmatched, so an active row gets one fresh subscription.
-                if (delSubs.Count > 1)
+                if (matchingSubs.Count > 1)
                 {
-                    foreach (BCSubscription sub in delSubs)
+                    foreach (BCSubscription sub in matchingSubs)
                     {
                         DeleteSubscription(ClientState, bcSubscriptionUrl, sub.subscriptionId);
                     }
-                    delSubs = null;
+                    matchingSubs = null;
                 }
 
 
                 // No match and Active means create. No match and inactive means nothing is done,
                 // and UnsubscribedTimestamp is not touched.
-                if (delSubs == null || delSubs.Count == 0)
+                if (matchingSubs == null || matchingSubs.Count == 0)
                 {
                     if (Active)
                     {
@@ -105,7 +105,7 @@ namespace ValsaTor.BC
                     // and stamps the unsubscribe time.
                     if (Active)
                     {
-                        bcid = delSubs[0].subscriptionId.ToString();
+                        bcid = matchingSubs[0].subscriptionId.ToString();
                         RestfulResponse respRenew = RenewSubscription(ClientState, bcSubscriptionUrl, bcid);
                         BCSubscription bcSub = JsonConvert.DeserializeObject<BCSubscription>(respRenew.Content);
                         UpdateDBSubscription(id, bcSub);
@@ -113,9 +113,9 @@ namespace ValsaTor.BC
                     }
                     else
                     {
-                        bcid = delSubs[0].subscriptionId.ToString();
-                        RestfulResponse respRenew = DeleteSubscription(ClientState, bcSubscriptionUrl, bcid);
-                        JsonConvert.DeserializeObject<BCSubscription>(respRenew.Content);
+                        bcid = matchingSubs[0].subscriptionId.ToString();
+                        RestfulResponse respDelete = DeleteSubscription(ClientState, bcSubscriptionUrl, bcid);
+                        JsonConvert.DeserializeObject<BCSubscription>(respDelete.Content);
                         UpdateDBUnsubscription(id);
                         Logging.GetInstance().LogDebug($"Sub: {subscriptionName} deleted", "");
                     }

@@ -59,7 +59,7 @@ namespace ValsaTor.BC
         {
             clientstate = clientState;
 
-            string printnodeurl = "";
+            string environmentName = "";
             // The text before the first hyphen is the environment name. For example,
             // "ProductionFRSales-frsales" gives "ProductionFRSales".
             if (clientState.Contains("-"))
@@ -67,7 +67,7 @@ namespace ValsaTor.BC
                 // This cannot be used for names that contain a hyphen themselves, such as
                 // "Test-ProdDK2026". Those cases below therefore write the environment name out in
                 // full.
-                printnodeurl = clientState.Split("-")[0];
+                environmentName = clientState.Split("-")[0];
             }
            
 
@@ -76,30 +76,30 @@ namespace ValsaTor.BC
             {
                 case ("ProductionNorlaNia-MDM"):
                     companyGuid = "62562d69-6d4d-ee11-be6d-000d3ab833db";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 case ("ProductionNOSales-nosales"):
                     companyGuid = "cfeabb06-bebc-ed11-9a88-002248dd233a";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 case ("ProductionDKSales-dksales"):
                     companyGuid = "4fc8b938-3e6a-ed11-8c34-0022489c8271";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 case ("ProductionDESales-desales"):
                     companyGuid = "b63fa63d-3b3f-ed11-946f-000d3a83d39b";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 // HQ's company lives in the ProductionNorlaNia environment, so the name is written out.
@@ -113,54 +113,54 @@ namespace ValsaTor.BC
 
                 case ("ProductionFIRetail-shopsales"):
                     companyGuid = "67d551e8-bebc-ed11-9a88-000d3ab49857";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
                 case ("ProductionFISales-fisales"):
                     companyGuid = "0e4f1ab6-bebc-ed11-9a88-000d3ab49857";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
                 case ("ProductionFRSales-frsales"):
                     companyGuid = "84d4969c-bebc-ed11-9a88-00224839bad4";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 case ("ProductionSESales-sesales"):
                     companyGuid = "3283f53f-a42b-ee11-9cbf-00224889051b";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 case ("ProductionDKRetail-dkshop"):
                     companyGuid = "38f05703-bfbc-ed11-9a88-000d3ab6de84";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
                 case ("ProductionNLSales-nlsales"):
                     companyGuid = "1d134826-bebc-ed11-9a88-000d3aa8984f";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
                 case ("ProductionGBSales-gbsales"):
                     companyGuid = "80472c41-bebc-ed11-9a88-002248c5e41b";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 case ("ProductionFRSales-cvsales"):
                     companyGuid = "082654bd-b3f8-ee11-a1fd-6045bd1aea7a";
-                    bcUrl = baseUrl + printnodeurl + "/api/v2.0/companies(" + companyGuid + ")";
+                    bcUrl = baseUrl + environmentName + "/api/v2.0/companies(" + companyGuid + ")";
                     env = "prod";
-                    bcUrlNoCompany = baseUrl + printnodeurl;
+                    bcUrlNoCompany = baseUrl + environmentName;
                     break;
 
                 // This case writes its environment name out in full, even though splitting on the

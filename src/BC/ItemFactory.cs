@@ -90,15 +90,15 @@ public class ItemFactory : FactoryClasses.Factory
         // method always reads an item.
         if (resource.Contains("pimItemReferences"))//used by deltaitemreference
         {
-            var requestId = LookupPimItemReferenceFromResource(resource);
-            var item = LookupItemFromItemnumber(requestId.itemNo);
+            var itemReference = LookupPimItemReferenceFromResource(resource);
+            var item = LookupItemFromItemnumber(itemReference.itemNo);
             resource = $"api/v2.0/companies({companyId})/items({item.id})";
         }
         
         if (resource.Contains("pimItemUnitOfMeasures")) //used by deltaitem-uom
         {
-            var requestId = LookupPimItemUomFromResource(resource);
-            var item = LookupItemFromItemnumber(requestId.itemNo);
+            var itemUom = LookupPimItemUomFromResource(resource);
+            var item = LookupItemFromItemnumber(itemUom.itemNo);
             resource = $"api/v2.0/companies({companyId})/items({item.id})";
         }
 
@@ -530,7 +530,6 @@ public class ItemFactory : FactoryClasses.Factory
         var requestresult =  conn.Post(resource, new List<string[]>(), "json", content, new List<string[]>());
         // The sent JSON is stored on the response so callers can log exactly what was posted.
         requestresult.Payload = JsonConvert.SerializeObject(insert);
-        var succes = requestresult.IsSuccessStatusCode;
 			
         return requestresult;
     }
@@ -735,12 +734,12 @@ public class ItemFactory : FactoryClasses.Factory
         }
         
         var requestresult = conn.Get(resource, new List<string[]>(), "json", new List<string[]>());
-        var pimPimPimItemUoms = JsonConvert.DeserializeObject<BCItemUOMcollection>(requestresult.Content);
-        deltaPimItemUomList.value.AddRange(pimPimPimItemUoms.value);
+        var pimItemUoms = JsonConvert.DeserializeObject<BCItemUOMcollection>(requestresult.Content);
+        deltaPimItemUomList.value.AddRange(pimItemUoms.value);
             
-        if (pimPimPimItemUoms.odatanextLink!=null)
+        if (pimItemUoms.odatanextLink!=null)
         {
-            LookupPimItemUomCollection(pimPimPimItemUoms.odatanextLink);
+            LookupPimItemUomCollection(pimItemUoms.odatanextLink);
         }
 
         if (deltaPimItemUomList != null)
@@ -1237,9 +1236,9 @@ public class ItemFactory : FactoryClasses.Factory
             // Translations are matched on an exact languageCode comparison. When none matches, a
             // new translation record is posted with itemNo and languageCode, so a case difference
             // in language creates a second record instead of updating the existing one.
-            var translations = dto.pimItemTranslations.Find(t => t.languageCode == language);
+            var translation = dto.pimItemTranslations.Find(t => t.languageCode == language);
             //needs an insert statementns
-            if (translations == null)
+            if (translation == null)
             {
                 var data = new Dictionary<string, object>
                 {
@@ -1261,7 +1260,7 @@ public class ItemFactory : FactoryClasses.Factory
                 };
                 var json = JsonConvert.SerializeObject(update);
                 //patch hq record
-                var fullurl =  $"/api/pritelin/pim/v1.0/companies({conn.GetCompanyGuid()})/pimItemTranslations({translations.id})";
+                var fullurl =  $"/api/pritelin/pim/v1.0/companies({conn.GetCompanyGuid()})/pimItemTranslations({translation.id})";
                 var content = new StringContent(json, System.Text.Encoding.UTF8,
                     "application/json");
                 result = conn.Patch(fullurl, new List<string[]>(), "json", content, new List<string[]>());
@@ -1286,7 +1285,6 @@ public class ItemFactory : FactoryClasses.Factory
         var requestresult =  conn.Post(resource, new List<string[]>(), "json", content, new List<string[]>());
         // The serialised journal is kept on the response so callers can log what was posted.
         requestresult.Payload = JsonConvert.SerializeObject(bCItemJournal);
-        var succes = requestresult.IsSuccessStatusCode;
 			
         return requestresult;
     }

@@ -151,7 +151,7 @@ namespace ValsaTor.BC
 
         /// <summary>
         /// Despite the name, nothing is deleted: every custom order gets its e_mail patched to a
-        /// fixed address. The URL variable name is reused from the delete variant.
+        /// fixed address.
         /// </summary>
         public RestfulResponse DoCleanup2()
         {
@@ -168,18 +168,18 @@ namespace ValsaTor.BC
                 {
                     var orderId = order.id.ToString();
 
-                    var deleteUrl = "api/pritelin/sales/v1.0/companies(" + conn.GetCompanyGuid() + ")/customSalesOrders(" + orderId + ")";
+                    var orderUrl = "api/pritelin/sales/v1.0/companies(" + conn.GetCompanyGuid() + ")/customSalesOrders(" + orderId + ")";
 
 
 
-                    var d = new
+                    var emailPatch = new
                     {
                         e_mail = "perftest@shop.example"
                     };
-                    var json = Newtonsoft.Json.JsonConvert.SerializeObject(d);
+                    var json = Newtonsoft.Json.JsonConvert.SerializeObject(emailPatch);
                     var content = new StringContent(json, Encoding.UTF8, "application/json");
 
-                    conn.Patch(deleteUrl, new List<string[]>(), "json", content, new List<string[]>());
+                    conn.Patch(orderUrl, new List<string[]>(), "json", content, new List<string[]>());
 
                     Console.WriteLine("Order patched: " + orderId);
                     Console.WriteLine($"{cur} of {ordercount}");
@@ -525,7 +525,7 @@ namespace ValsaTor.BC
                 throw new Exception("Order " + root.orderNo + " has no orderlines");
             }
 
-            //Step 1 - Update lines
+            // Update lines
 
             var updatecount = 0;
             foreach (var warehouseShipmentLine in root.warehouseShipmentLines)

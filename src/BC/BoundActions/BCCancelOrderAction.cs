@@ -34,20 +34,19 @@ namespace ValsaTor.BC.BoundActions
         }
 
         /// <summary>
-        /// This targets warehouseReceiptUpdates, so the id is a receipt id despite the parameter
-        /// name.
+        /// This targets warehouseReceiptUpdates, so the id is a receipt id.
         /// </summary>
-        public RestfulResponse HandleCancelReturnOrderResponse(String warehouseShipmentId)
+        public RestfulResponse HandleCancelReturnOrderResponse(String warehouseReceiptId)
         {
-            String requestString = "/api/pritelin/warehouse/v1.0/companies(" + conn.GetCompanyGuid() + ")/warehouseReceiptUpdates(" + warehouseShipmentId + ")/Microsoft.NAV.setStatusToCancelled";
+            String requestString = "/api/pritelin/warehouse/v1.0/companies(" + conn.GetCompanyGuid() + ")/warehouseReceiptUpdates(" + warehouseReceiptId + ")/Microsoft.NAV.setStatusToCancelled";
 
             var res = conn.Post(requestString, new List<String[]>(), "json", null, new List<String[]>(), true, 1);
             return res;
         }
 
-        public RestfulResponse HandleCancelReturnOrderRejectResponse(String warehouseShipmentId)
+        public RestfulResponse HandleCancelReturnOrderRejectResponse(String warehouseReceiptId)
         {
-            String requestString = "/api/pritelin/warehouse/v1.0/companies(" + conn.GetCompanyGuid() + ")/warehouseReceiptUpdates(" + warehouseShipmentId + ")/Microsoft.NAV.rejectCancellation";
+            String requestString = "/api/pritelin/warehouse/v1.0/companies(" + conn.GetCompanyGuid() + ")/warehouseReceiptUpdates(" + warehouseReceiptId + ")/Microsoft.NAV.rejectCancellation";
 
             var res = conn.Post(requestString, new List<String[]>(), "json", null, new List<String[]>(), true, 1);
             return res;

@@ -71,14 +71,14 @@ namespace ValsaTor.BC.FactoryClasses
 		/// Posts one stock adjustment and reports only whether the HTTP call succeeded; the payload
 		/// is kept on the response for logging.
 		/// </summary>
-		public bool UpdateItemInventory(BcPosItemInventory bCItemJournal)
+		public bool UpdateItemInventory(BcPosItemInventory inventoryAdjustment)
         {
 			var url = $"/api/pritelin/pos/v1.0/companies({conn.GetCompanyGuid()})/posAdjustItemInventories";
 
-			var content = new System.Net.Http.StringContent(JsonConvert.SerializeObject(bCItemJournal), System.Text.Encoding.UTF8, "application/json");
+			var content = new System.Net.Http.StringContent(JsonConvert.SerializeObject(inventoryAdjustment), System.Text.Encoding.UTF8, "application/json");
 
 			var res = conn.Post(url, new System.Collections.Generic.List<string[]>(), "json", content, new System.Collections.Generic.List<string[]>());
-			res.Payload = JsonConvert.SerializeObject(bCItemJournal);
+			res.Payload = JsonConvert.SerializeObject(inventoryAdjustment);
 			if (!res.IsSuccessStatusCode) return false;
 			return true;
 		}

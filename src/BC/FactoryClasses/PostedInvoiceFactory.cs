@@ -80,17 +80,17 @@ namespace ValsaTor.BC.FactoryClasses
 
             // The entry number is formatted with the current culture. Int32 values have no group
             // separators, so the filter stays a plain number.
-            string postData = $"/api/pritelin/sales/v1.0/companies({this.conn.GetCompanyGuid()})/postedSalesInvoices?$expand=apiPSIWarehouseShipments,postedSalesInvoiceLines&$schemaversion=1.0&$filter=entryNo gt {entryNumber.ToString()}";
+            string path = $"/api/pritelin/sales/v1.0/companies({this.conn.GetCompanyGuid()})/postedSalesInvoices?$expand=apiPSIWarehouseShipments,postedSalesInvoiceLines&$schemaversion=1.0&$filter=entryNo gt {entryNumber}";
 
             // A later page uses the server's next link, after StaticVariables.FixNextLink, in
             // place of the built path. The filter and expand are then whatever that link carries.
             if (!string.IsNullOrEmpty(nextLink))
             {
                 nextLink = StaticVariables.FixNextLink(nextLink);
-                postData = nextLink;
+                path = nextLink;
             }
 
-            var response = this.conn.Get(postData, new List<string[]>(), "json", new List<string[]>());
+            var response = this.conn.Get(path, new List<string[]>(), "json", new List<string[]>());
             // The response is deserialised without a status check, so an error body yields either
             // an exception or an object with a null value list.
             var deserializedItem = JsonConvert.DeserializeObject<BCPostedSalesInvoices>(response.Content);
@@ -113,15 +113,15 @@ namespace ValsaTor.BC.FactoryClasses
                 bCPostedSalesInvoices.value = new List<BCPostedSalesInvoice>();
             }
 
-            string postData = $"/api/pritelin/sales/v1.0/companies({this.conn.GetCompanyGuid()})/postedSalesInvoices?$expand=apiPSIWarehouseShipments&$schemaversion=1.0&$filter=entryNo lt {entryNumber.ToString()}";
+            string path = $"/api/pritelin/sales/v1.0/companies({this.conn.GetCompanyGuid()})/postedSalesInvoices?$expand=apiPSIWarehouseShipments&$schemaversion=1.0&$filter=entryNo lt {entryNumber}";
 
             if (!string.IsNullOrEmpty(nextLink))
             {
                 nextLink = StaticVariables.FixNextLink(nextLink);
-                postData = nextLink;
+                path = nextLink;
             }
 
-            var response = this.conn.Get(postData, new List<string[]>(), "json", new List<string[]>());
+            var response = this.conn.Get(path, new List<string[]>(), "json", new List<string[]>());
             var deserializedItem = JsonConvert.DeserializeObject<BCPostedSalesInvoices>(response.Content);
             bCPostedSalesInvoices.value.AddRange(deserializedItem.value);
 
@@ -170,8 +170,8 @@ namespace ValsaTor.BC.FactoryClasses
         public RestfulResponse DeletePostedSalesInvoicesByGuid(string guid)
         {
         
-            string postData = $"/api/pritelin/sales/v1.0/companies({conn.GetCompanyGuid()})/postedSalesInvoices({guid})";
-            return this.conn.Delete(postData, new List<string[]>(), "json", new List<string[]>());
+            string path = $"/api/pritelin/sales/v1.0/companies({conn.GetCompanyGuid()})/postedSalesInvoices({guid})";
+            return this.conn.Delete(path, new List<string[]>(), "json", new List<string[]>());
             
         }
 
@@ -206,15 +206,15 @@ namespace ValsaTor.BC.FactoryClasses
 
             var inv = bc.value.First();
 
-            string postData = $"/api/pritelin/sales/v1.0/companies({this.conn.GetCompanyGuid()})/captureInvoicePayments({inv.id})/Microsoft.NAV.capturePayment";
+            string path = $"/api/pritelin/sales/v1.0/companies({this.conn.GetCompanyGuid()})/captureInvoicePayments({inv.id})/Microsoft.NAV.capturePayment";
 
             // The property names here become the JSON field names of the capturePayment action.
             // postedDate is sent as the caller's string, unparsed.
             var ctx = new { amountToCapture = amount, postedDateTime = postedDate };
 
-            HttpContent contentRestPut = new StringContent(JsonConvert.SerializeObject(ctx), Encoding.UTF8, "application/json");
+            HttpContent content = new StringContent(JsonConvert.SerializeObject(ctx), Encoding.UTF8, "application/json");
             
-            RestfulResponse response = this.conn.Post(postData, new List<string[]>(), "json", contentRestPut, new List<string[]>());
+            RestfulResponse response = this.conn.Post(path, new List<string[]>(), "json", content, new List<string[]>());
             return response;
         }
 

@@ -58,7 +58,7 @@ namespace ValsaTor.BC.FactoryClasses
                 // the failure is not rolled back.
                 string changeLineID = receipt.value[0].warehouseReceiptLines.Where(x => x.material == itemnumber && x.orderItem == line.orderItem).First().warehouseReceiptLineId;
 
-                String postData = $"/api/pritelin/warehouse/v1.0/companies({this.conn.GetCompanyGuid()})/receipts({receiptd})/receiptLines({changeLineID})";
+                String path = $"/api/pritelin/warehouse/v1.0/companies({this.conn.GetCompanyGuid()})/receipts({receiptd})/receiptLines({changeLineID})";
 
                 var anonymousType = new
                 {
@@ -67,11 +67,11 @@ namespace ValsaTor.BC.FactoryClasses
                     registeredLineComplete = line.lineComplete
                 }; 
               
-                HttpContent contentRestPut = new StringContent(JsonConvert.SerializeObject(anonymousType), Encoding.UTF8, "application/json");
+                HttpContent content = new StringContent(JsonConvert.SerializeObject(anonymousType), Encoding.UTF8, "application/json");
                 
                 // Each PATCH replaces restfulResponse, so the caller sees only the last line's
                 // result. Earlier line failures are not reported.
-                restfulResponse = this.conn.Patch(postData, new List<string[]>(), "json", contentRestPut,
+                restfulResponse = this.conn.Patch(path, new List<string[]>(), "json", content,
                 new List<string[]>(), true, includeIfMatch: true);
             }
             // With no receipt lines, nothing is patched, and the response carries only KeyValue
@@ -202,10 +202,10 @@ namespace ValsaTor.BC.FactoryClasses
         {
             RestfulResponse response = new RestfulResponse();
 
-            HttpContent contentRestPut = new StringContent(JsonConvert.SerializeObject(purchaseOrder), Encoding.UTF8, "application/json");
+            HttpContent content = new StringContent(JsonConvert.SerializeObject(purchaseOrder), Encoding.UTF8, "application/json");
 
             string path = $"/api/v2.0/companies({this.conn.GetCompanyGuid()})/purchaseOrders";
-            response = this.conn.Post(path, new List<string[]>(), "json", contentRestPut, new List<string[]>());
+            response = this.conn.Post(path, new List<string[]>(), "json", content, new List<string[]>());
             return response;
         }
         /// <summary>

@@ -72,17 +72,17 @@ namespace ValsaTor.BC.FactoryClasses
                                                                                                                         && line.warehouseShipmentLineNo == x.warehouseReceiptLineNo).FirstOrDefault();
                 if (item != null)
                 {
-                    string postData = $"/api/pritelin/warehouse/v1.0/companies({this.conn.GetCompanyGuid()})/warehouseReceiptSalesReturnLines({item.id})";
+                    string path = $"/api/pritelin/warehouse/v1.0/companies({this.conn.GetCompanyGuid()})/warehouseReceiptSalesReturnLines({item.id})";
 
                     var anonymousType = new
                     {
                         qtyToReceive = line.qtyConf
                     };
 
-                    HttpContent contentRestPut = new StringContent(JsonConvert.SerializeObject(anonymousType), Encoding.UTF8, "application/json");
+                    HttpContent content = new StringContent(JsonConvert.SerializeObject(anonymousType), Encoding.UTF8, "application/json");
                     // The PATCH result is ignored. lineChanges counts attempted updates, not
                     // successful ones.
-                    this.conn.Patch(postData, new List<string[]>(), "json", contentRestPut, new List<string[]>(), true, includeIfMatch: true);
+                    this.conn.Patch(path, new List<string[]>(), "json", content, new List<string[]>(), true, includeIfMatch: true);
                     ++lineChanges;
                 }
             }

@@ -119,7 +119,7 @@ namespace ValsaTor.BC.FactoryClasses
                 };
 
 
-                var request2 = new StringContent(
+                var body = new StringContent(
                 JsonConvert.SerializeObject(patch),
                 Encoding.UTF8,
                 "application/json"
@@ -127,7 +127,7 @@ namespace ValsaTor.BC.FactoryClasses
 
                 // returnResponse is replaced on every line, so only the last patch response is
                 // returned, and the KeyValue set above is lost unless there are no lines.
-                returnResponse = conn.Patch(request, new List<string[]>(), "json", request2, new List<string[]>(), true, true, 1);
+                returnResponse = conn.Patch(request, new List<string[]>(), "json", body, new List<string[]>(), true, true, 1);
             }
 
 
@@ -194,12 +194,12 @@ namespace ValsaTor.BC.FactoryClasses
                     };
 
 
-                    var request2 = new StringContent(
+                    var body = new StringContent(
                     JsonConvert.SerializeObject(patch),
                     Encoding.UTF8,
                     "application/json"
                     );
-                    var response = conn.Patch(request, new List<string[]>(), "json", request2, new List<string[]>(), true, true, 1);
+                    var response = conn.Patch(request, new List<string[]>(), "json", body, new List<string[]>(), true, true, 1);
 
                     returnResponses.Add(response);
                     // The summed quantity is compared with the expected one, once, on the last
@@ -208,7 +208,7 @@ namespace ValsaTor.BC.FactoryClasses
                     if (sumQty > theLine.qtyReq && sameLines.Last() == line)
                     {
                         request = $"/api/pritelin/warehouse/v1.0/companies({conn.GetCompanyGuid()})/transferDeviation({warehouseReceiptLineId})/Microsoft.NAV.postDeviation";
-                        var request3 = new StringContent(
+                        var deviationBody = new StringContent(
                         JsonConvert.SerializeObject(new
                         {
                             qty = (sumQty - theLine.qtyReq),
@@ -220,7 +220,7 @@ namespace ValsaTor.BC.FactoryClasses
                         "application/json"
                         );
 
-                        var response3 = conn.Post(request, new List<string[]>(), "json", request3, new List<string[]>());
+                        var response3 = conn.Post(request, new List<string[]>(), "json", deviationBody, new List<string[]>());
                         response3.KeyValue = root.order;
                         returnResponses.Add(response3);
                     }
@@ -234,7 +234,7 @@ namespace ValsaTor.BC.FactoryClasses
 
                     var warehouseReceiptLineId = theLine.warehouseReceiptLineId;
                     String request = $"/api/pritelin/warehouse/v1.0/companies({conn.GetCompanyGuid()})/transferDeviation({warehouseReceiptLineId})/Microsoft.NAV.postDeviation";
-                    var request3 = new StringContent(
+                    var deviationBody = new StringContent(
                     JsonConvert.SerializeObject(new
                     {
                         qty = line.qtyReq,
@@ -246,7 +246,7 @@ namespace ValsaTor.BC.FactoryClasses
                     "application/json"
                     );
 
-                    var response = conn.Post(request, new List<string[]>(), "json", request3, new List<string[]>());
+                    var response = conn.Post(request, new List<string[]>(), "json", deviationBody, new List<string[]>());
                     response.KeyValue = root.order;
                     response.Guid = id;
                     returnResponses.Add(response);

@@ -78,8 +78,7 @@ namespace ValsaTor.BC
             string endpoint = "/customers(" + guid + ")/";
 
             BcCustomerValue customer = Newtonsoft.Json.JsonConvert.DeserializeObject<BcCustomerValue>(conn.Get(endpoint, new List<string[]>(), "json", new List<string[]>()).Content);
-            if (customer != null) return customer;
-            return null;
+            return customer;
         }
 
         public BcCustomerValue LookupCustomerFromNumber(string number)

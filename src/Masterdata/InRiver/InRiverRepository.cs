@@ -115,15 +115,7 @@ namespace ValsaTor.Masterdata.InRiver
 
 
             // If AddEntity throws, the exception is passed on to the caller.
-            try
-            {
-                context.ExtensionManager.DataService.AddEntity(entity);
-            }
-            catch (Exception ex)
-            {
-
-                throw;
-            }
+            context.ExtensionManager.DataService.AddEntity(entity);
 
 
             return entity;
@@ -146,16 +138,7 @@ namespace ValsaTor.Masterdata.InRiver
 
 
                 productEntity.GetField("ProductId").Data = productId;
-                try
-                {
-                    productEntity = context.ExtensionManager.DataService.AddEntity(productEntity);
-                }
-                catch (Exception ex)
-                {
-                    throw;
-
-
-                }
+                productEntity = context.ExtensionManager.DataService.AddEntity(productEntity);
 
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -288,8 +289,8 @@ namespace ValsaTor.Masterdata
                 catch (Exception c)
                 {
 
-                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = '{c.Message}' where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId}";
-                    dbFacade.ExecuteNonQuery(updateTransaction);
+                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = @errorMessage where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId}";
+                    dbFacade.ExecuteNonQuery(updateTransaction, [new SqlParameter("@errorMessage", c.Message)]);
                     Logging.GetInstance().LogError("Error: " + c.Message);
                 }
 
@@ -339,8 +340,8 @@ namespace ValsaTor.Masterdata
                 catch (Exception c)
                 {
 
-                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = '{c.Message}' where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId}";
-                    dbFacade.ExecuteNonQuery(updateTransaction);
+                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = @errorMessage where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId}";
+                    dbFacade.ExecuteNonQuery(updateTransaction, [new SqlParameter("@errorMessage", c.Message)]);
                     Logging.GetInstance().LogError("Error: " + c.Message);
                 }
 
@@ -403,8 +404,8 @@ namespace ValsaTor.Masterdata
                 catch (Exception c)
                 {
 
-                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = '{c.Message}' where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId}";
-                    dbFacade.ExecuteNonQuery(updateTransaction);
+                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = @errorMessage where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId}";
+                    dbFacade.ExecuteNonQuery(updateTransaction, [new SqlParameter("@errorMessage", c.Message)]);
                     Logging.GetInstance().LogError("Error: " + c.Message);
                 }
 
@@ -457,15 +458,15 @@ namespace ValsaTor.Masterdata
                     {
                         Logging.GetInstance().LogInformation("Error in update...");
 
-                        string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage='{r.Content}' where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId} and Itemnumber= '{itemnumber}'";
-                        dbFacade.ExecuteNonQuery(updateTransaction);
+                        string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage=@errorMessage where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId} and Itemnumber= '{itemnumber}'";
+                        dbFacade.ExecuteNonQuery(updateTransaction, [new SqlParameter("@errorMessage", r.Content ?? "")]);
                     }
                 }
                 catch (Exception c)
                 {
 
-                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = '{c.Message}' where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId} and Itemnumber= '{itemnumber}'";
-                    dbFacade.ExecuteNonQuery(updateTransaction);
+                    string updateTransaction = $"update [DatahubSubscriber_BusinessCentral].[dbo].[TransactionTable] set ErrorMessage = @errorMessage where SourceTable='{SourceTable}' and SourceRowID = {SourceRowId} and Itemnumber= '{itemnumber}'";
+                    dbFacade.ExecuteNonQuery(updateTransaction, [new SqlParameter("@errorMessage", c.Message)]);
                     Logging.GetInstance().LogError("Error: " + c.Message);
                 }
 

@@ -89,6 +89,7 @@ namespace ValsaTor.Tests
             var copy = (Document)new XmlSerializer(typeof(Document)).Deserialize(File.OpenRead(delivered));
             Assert.Equal("EDU-1", copy.Body.SeasonText);
             Assert.Equal(3, copy.Body.Lines.Line.Sum(l => l.ItemDeals.Count));
+            Assert.Contains("<Rensato_COUNTRY_CODE>CountryOfOrigin</Rensato_COUNTRY_CODE>", File.ReadAllText(delivered));
         }
 
         /// <summary>
@@ -113,6 +114,11 @@ namespace ValsaTor.Tests
             Assert.Equal(new[] { "ITEM-1", "ITEM-2" }, report.InventoryReportLines.Select(l => l.Item.SupplierItemId));
             Assert.Equal(new[] { "1", "2" }, report.InventoryReportLines.Select(l => l.LineNumber));
             Assert.Equal("2026-12-24", report.InventoryReportLines[1].Date.StockAvailableDate);
+
+            // A report whose archive folder cannot be written is not handed back as a written file.
+            mapper.currentClientState = "ProductionDKSales-dksales";
+            var push = typeof(PricatInventoryMapper).GetMethod("PushToOutFolder", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.Throws<TargetInvocationException>(() => push.Invoke(mapper, new object[] { report, "INV-1", null }));
         }
     }
 }

@@ -295,6 +295,7 @@ namespace ValsaTor.Catalogues.Mappers
             {
                 Log.Error($"Error while converting XML to string");
                 outMessage = "Malformed xml doc...";
+                throw;
             }
             return file;
         }

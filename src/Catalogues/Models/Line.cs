@@ -139,11 +139,7 @@ namespace ValsaTor.Catalogues.Models
         public string Rensato_PACKED { get; set; }
         [XmlElement(ElementName = "Rensato_SUPPLIER_CATEGORY")]
         public string Rensato_SUPPLIER_CATEGORY { get; set; }
-        /// <summary>
-        /// The serialized name is taken from ElementName, not from the property name, so the two
-        /// are independent.
-        /// </summary>
-        [XmlElement(ElementName = "Rensato_COUNTY_CODE")]
+        [XmlElement(ElementName = "Rensato_COUNTRY_CODE")]
         public string Rensato_COUNTRY_CODE { get; set; }
         [XmlElement(ElementName = "Rensato_PRICE_ACTION")]
         public string Rensato_PRICE_ACTION { get; set; }

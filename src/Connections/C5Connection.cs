@@ -17,31 +17,36 @@ namespace ValsaTor.Connections
         /// </summary>
         static SqlConnection instance;
         string connString = SecretsConnector.GetSecretValue("C5-ConnectionString");
-        string connStringtest = SecretsConnector.GetSecretValue("C5-ConnectionString");
+        string connStringtest = SecretsConnector.GetSecretValue("C5-Test-ConnectionString");
+        static readonly object instanceLock = new object();
 
         public C5Connection(bool test = false)
         {
-
-            // The test flag matters only while no connection exists yet. An existing connection is
-            // reused whatever the flag says.
-            if (test)
+            lock (instanceLock)
             {
-                if (instance == null)
+                // The test flag matters only while no connection exists yet. An existing connection is
+                // reused whatever the flag says.
+                if (test)
                 {
-                    instance = new SqlConnection(connStringtest);
+                    if (instance == null)
+                    {
+                        instance = new SqlConnection(connStringtest);
+                    }
+                }
+                else
+                {
+
+                    if (instance == null)
+                    {
+                        instance = new SqlConnection(connString);
+                    }
+                }
+                // The shared connection is opened only when it is not open yet.
+                if (instance.State == ConnectionState.Closed)
+                {
+                    instance.Open();
                 }
             }
-            else
-            {
-
-                if (instance == null)
-                {
-                    instance = new SqlConnection(connString);
-                }
-            }
-            // Open is called on every construction. SqlConnection throws if the connection is
-            // already open, so dispose the previous instance before creating another.
-            instance.Open();
         }
 
         public string DbName

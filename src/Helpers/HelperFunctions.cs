@@ -163,8 +163,7 @@ namespace ValsaTor.Helpers
         }
 
         /// <summary>
-        /// Any error returns 0, so a failure cannot be told apart from a statement that touched no
-        /// rows.
+        /// An error closes the connection and is thrown to the caller.
         /// </summary>
         public static int ExecuteNonQuery(String SQL, SqlConnection conn, List<SqlParameter> parameters = null)
         {
@@ -188,7 +187,8 @@ namespace ValsaTor.Helpers
             }
             catch (Exception)
             {
-                return 0;
+                conn.Close();
+                throw;
             }
         }
 

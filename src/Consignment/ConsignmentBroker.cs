@@ -76,7 +76,7 @@ namespace ValsaTor.Consignment
                         // no fixed order. A subcarrier, product or detail row can be written
                         // before its parent row. The staging tables therefore have to accept
                         // children before their parents.
-                        foreach (ConsignorAPICarrier carrier in productsResponse.Carriers)
+                        foreach (ConsignorAPICarrier carrier in productsResponse.Carriers ?? Array.Empty<ConsignorAPICarrier>())
                         {
                             // The lambda captures the foreach variable. Since C# 5 each foreach
                             // pass gets a fresh variable, so every task sees its own carrier and
@@ -175,13 +175,12 @@ namespace ValsaTor.Consignment
 
                         if (stacksResponse != null)
                         {
-                            // Carriers, Subcarriers and Stacks are walked without null checks
-                            // here, unlike the product tree above.
-                            foreach (ConsignorAPIStacksCarrier carrier in stacksResponse?.Carriers)
+                            // A missing Carriers, Subcarriers or Stacks list is walked as empty.
+                            foreach (ConsignorAPIStacksCarrier carrier in stacksResponse?.Carriers ?? Array.Empty<ConsignorAPIStacksCarrier>())
                             {
-                                foreach (ConsignorAPIStacksCarrierSubCarrier subCarrier in carrier.Subcarriers)
+                                foreach (ConsignorAPIStacksCarrierSubCarrier subCarrier in carrier.Subcarriers ?? Array.Empty<ConsignorAPIStacksCarrierSubCarrier>())
                                 {
-                                    foreach (ConsignorAPIStacksCarrierSubCarrierStack stack in subCarrier.Stacks)
+                                    foreach (ConsignorAPIStacksCarrierSubCarrierStack stack in subCarrier.Stacks ?? Array.Empty<ConsignorAPIStacksCarrierSubCarrierStack>())
                                     {
                                         tasks.Add(Task.Run(() =>
                                         {

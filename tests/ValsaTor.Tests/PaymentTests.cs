@@ -86,7 +86,7 @@ namespace ValsaTor.Tests
             Assert.Equal((0, "captured", "100.00"), (captured.BrokerStatusCode, captured.BrokerStatusReason, captured.CapturedAmount));
         }
 
-        /// <summary>payment CapturePayment through PayPal: the authorization is captured and its id and amount kept.</summary>
+        /// <summary>payment CapturePayment through PayPal: the authorization is captured and its id and amount kept, also when PayPal acknowledges it with a warning.</summary>
         [Fact]
         public void CaptureReservation_PayPalCapturesTheAuthorization()
         {
@@ -97,6 +97,12 @@ namespace ValsaTor.Tests
                 payPal.CaptureReservation("80", transactionId, "DKK", new PaymentBrokerStatus("CapturePayment", "Prod", "CC")), "BC", "CC", false, "SO-3004");
 
             Assert.Equal((0, "Success", transactionId, "80.00"), (status.BrokerStatusCode, status.BrokerStatusText, status.TransactionID, status.CapturedAmount));
+
+            var warned = payPal.ProcessCapturePaymentResponse(new PaymentBrokerStatus("CapturePayment", "Prod", "CC")
+            {
+                PSPResponse = new Dictionary<string, string> { ["ACK"] = "SuccessWithWarning", ["TIMESTAMP"] = "2026-12-01T10:00:00Z", ["TRANSACTIONID"] = "PP-3004", ["AMT"] = "80.00" },
+            }, "BC", "CC", false, "SO-3004");
+            Assert.Equal((0, "Success", "PP-3004", "80.00"), (warned.BrokerStatusCode, warned.BrokerStatusText, warned.TransactionID, warned.CapturedAmount));
         }
 
         /// <summary>

@@ -104,8 +104,8 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             return status;
         }
         /// <summary>
-        /// Maps a capture reply: 0 when ACK is exactly "Success", otherwise 1; -1 remains only if
-        /// an exception interrupts.
+        /// Maps a capture reply: 0 when ACK is "Success" or "SuccessWithWarning", otherwise 1; -1
+        /// remains only if an exception interrupts.
         /// </summary>
         public PaymentBrokerStatus ProcessCapturePaymentResponse(PaymentBrokerStatus status, string systemID, string dataset, bool testmode, string ERPordernumber, string subPaymentProvider = "")
         {
@@ -119,7 +119,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             status.SubPaymentProvider = subPaymentProvider;
 
             // Capture was successful
-            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") == "Success")
+            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") is "Success" or "SuccessWithWarning")
             {
                 status.BrokerStatusCode = 0;
                 status.BrokerStatusText = "Success";
@@ -189,8 +189,8 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         }
 
         /// <summary>
-        /// 0 when ACK is exactly "Success", otherwise 1; on success the payment link is the checkout
-        /// address with the returned token.
+        /// 0 when ACK is "Success" or "SuccessWithWarning", otherwise 1; on success the payment link
+        /// is the checkout address with the returned token.
         /// </summary>
         public PaymentBrokerStatus ProcessCreatePaymentResponse(PaymentBrokerStatus status, string systemID, string dataset, bool testmode, string ERPordernumber)
         {
@@ -201,7 +201,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             status.TransactionTimestamp = DateTime.Parse(res["TIMESTAMP"]);
             status.OrderNumber = ERPordernumber;
 
-            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") == "Success")
+            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") is "Success" or "SuccessWithWarning")
             {
                 status.BrokerStatusCode = 0;
                 status.BrokerStatusText = "Success";
@@ -231,7 +231,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             status.TransactionTimestamp = DateTime.Parse(res["TIMESTAMP"]);
             status.OrderNumber = ERPordernumber;
 
-            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") == "Success")
+            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") is "Success" or "SuccessWithWarning")
             {
                 status.BrokerStatusCode = 0;
                 status.BrokerStatusReason = res.TryGetValue("PAYMENTSTATUS", out var paymentStatus) ? paymentStatus : "";
@@ -262,7 +262,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             status.TransactionTimestamp = DateTime.Parse(res["TIMESTAMP"]);
             status.OrderNumber = ERPordernumber;
 
-            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") == "Success" && !string.IsNullOrEmpty(transactionId))
+            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") is "Success" or "SuccessWithWarning" && !string.IsNullOrEmpty(transactionId))
             {
                 status.BrokerStatusCode = 0;
                 status.BrokerStatusReason = res.TryGetValue("L_STATUS0", out var paymentStatus) ? paymentStatus : "";
@@ -280,8 +280,8 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         }
 
         /// <summary>
-        /// 0 when ACK is exactly "Success", otherwise 1; on success the refund's own transaction id
-        /// and amounts are kept.
+        /// 0 when ACK is "Success" or "SuccessWithWarning", otherwise 1; on success the refund's own
+        /// transaction id and amounts are kept.
         /// </summary>
         public PaymentBrokerStatus ProcessRefundPaymentResponse(PaymentBrokerStatus status, string systemID, string dataset, bool testmode, string ERPordernumber)
         {
@@ -292,7 +292,7 @@ namespace ValsaTor.Payment.PaymentServiceProviders
             status.TransactionTimestamp = DateTime.Parse(res["TIMESTAMP"]);
             status.OrderNumber = ERPordernumber;
 
-            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") == "Success")
+            if ((res.TryGetValue("ACK", out var ackVal) ? ackVal : "") is "Success" or "SuccessWithWarning")
             {
                 status.BrokerStatusCode = 0;
                 status.BrokerStatusText = "Success";

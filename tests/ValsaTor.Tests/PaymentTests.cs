@@ -1,4 +1,5 @@
 using System.Net.Http.Json;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 using ValsaTor.Payment;
 using ValsaTor.Payment.Models;
@@ -150,6 +151,28 @@ namespace ValsaTor.Tests
 
             Assert.Equal((0, "refunded", "40.00"), (refunded.BrokerStatusCode, refunded.BrokerStatusReason, refunded.RefundedAmount));
             Assert.Equal((2, "40.00"), (refused.BrokerStatusCode, refused.RefundedAmount));
+        }
+
+        /// <summary>
+        /// payment RefundPayment and payment GetTransactionInfo outside test mode: the call goes to
+        /// the account of the status's dataset, not to the one the instance was last set to.
+        /// </summary>
+        [Fact]
+        public void RefundCaptureReservation_UsesTheAccountOfTheDataset()
+        {
+            IPaymentProvider altaPay = PaymentProviderFactory.GetPaymentProvider("altapay", false);
+            string transactionId = Register("altapay", 100, "SO-3009");
+            altaPay.CaptureReservation("100", transactionId, "DKK", new PaymentBrokerStatus("CapturePayment", "Prod", "LA"));
+            // Both accounts have the same address here, so the instance is left on one of neither.
+            void LeaveAccount() => typeof(AltaPay).GetField("url", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(altaPay, TestEnvironment.StandInUrl + "/altapay/other/API/");
+
+            LeaveAccount();
+            var refunded = altaPay.ProcessRefundPaymentResponse(altaPay.RefundCaptureReservation("40", transactionId, new PaymentBrokerStatus("RefundPayment", "Prod", "LA")), "BC", "LA", false, "SO-3009");
+            LeaveAccount();
+            var info = altaPay.ProcessGetTransactionInfoResponse(altaPay.GetTransactionInfo(transactionId, new PaymentBrokerStatus("GetTransactionInfo", "Prod", "LA")), "BC", "LA", false, "SO-3009");
+
+            Assert.Equal((0, "refunded", "40.00"), (refunded.BrokerStatusCode, refunded.BrokerStatusReason, refunded.RefundedAmount));
+            Assert.Equal((0, "OK"), (info.BrokerStatusCode, info.BrokerStatusText));
         }
     }
 }

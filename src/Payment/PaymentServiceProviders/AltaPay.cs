@@ -156,11 +156,16 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         }
 
         /// <summary>
-        /// Same request as CreatePaymentRequest but with a hand-built body, and it does not call
-        /// ConfigureAccount, so it uses whatever account was set last.
+        /// Same request as CreatePaymentRequest but with a hand-built body; outside test mode the
+        /// account is likewise reconfigured from status.Dataset.
         /// </summary>
         public PaymentBrokerStatus CreatePaymentRequestV2(string terminal, string orderid, string amount, string currency, PaymentBrokerStatus status)
         {
+            if (!testMode)
+            {
+                ConfigureAccount(status.Dataset);
+            }
+
             var headers = new List<string[]>();
             var param = new List<string[]>();
 
@@ -223,6 +228,11 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         /// </summary>
         public PaymentBrokerStatus GetPaymentInfo(string orderid, PaymentBrokerStatus status)
         {
+            if (!testMode)
+            {
+                ConfigureAccount(status.Dataset);
+            }
+
             var headers = new List<string[]>();
             var param = new List<string[]>();
 
@@ -256,6 +266,11 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         /// </summary>
         public PaymentBrokerStatus GetTransactionInfo(string transactionId, PaymentBrokerStatus status)
         {
+            if (!testMode)
+            {
+                ConfigureAccount(status.Dataset);
+            }
+
             var headers = new List<string[]>();
             var param = new List<string[]>();
 
@@ -326,10 +341,15 @@ namespace ValsaTor.Payment.PaymentServiceProviders
         }
 
         /// <summary>
-        /// Uses the account currently configured, since it does not call ConfigureAccount itself.
+        /// Outside test mode the account is reconfigured from status.Dataset before posting.
         /// </summary>
         public PaymentBrokerStatus RefundCaptureReservation(string amount, string transactionId, PaymentBrokerStatus status)
         {
+            if (!testMode)
+            {
+                ConfigureAccount(status.Dataset);
+            }
+
             var headers = new List<string[]>();
             var param = new List<string[]>();
 

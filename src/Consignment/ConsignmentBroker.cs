@@ -651,19 +651,19 @@ namespace ValsaTor.Consignment
 
             SqlHelper.ExecuteNonQueryMsSql(sqlQuery, ConnectionManager.GetDatahubConnection(), sqlParameters);
 
-            // These four calls run in the order written. Because none of them awaits anything,
-            // each finishes before the next one starts.
-            InsertCarrierProductServiceEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode, countryCombination.AvailableServices, countryCombination.RequiredServices);
+            // These four calls run in the order written. Each is awaited, so it finishes before the
+            // next one starts and a failed insert ends the import.
+            await InsertCarrierProductServiceEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode, countryCombination.AvailableServices, countryCombination.RequiredServices);
 
-            InsertCarrierProductFieldEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode, 
+            await InsertCarrierProductFieldEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode, 
                                                     countryCombination.OptionalFields, countryCombination.RequiredFields);
 
-            InsertCarrierProductParcelFieldEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode,
+            await InsertCarrierProductParcelFieldEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode,
                                                     countryCombination.OptionalParcelFields, countryCombination.RequiredParcelFields);
 
             // Must stay the last call here, since it holds the decrement that matches the
             // increment at the top of this method.
-            InsertCarrierProductPackageEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode, countryCombination.PackageTypes);
+            await InsertCarrierProductPackageEntryShipmondo(carrierCode, productCode, countryCombination.SenderCountryCode, countryCombination.ReceiverCountryCode, countryCombination.PackageTypes);
         }
 
         /// <summary>
@@ -904,7 +904,7 @@ namespace ValsaTor.Consignment
             }
 
             // This runs only if every insert above succeeded. An exception anywhere in this
-            // combination's chain skips it, and the counter stays raised.
+            // combination's chain skips it and ends the import before it waits on the counter.
             Interlocked.Decrement(ref _ongoingInserts);
         }
     }

@@ -1,3 +1,4 @@
+using System.Net.Http.Json;
 using System.Reflection;
 using Newtonsoft.Json;
 using ValsaTor.BC;
@@ -39,5 +40,42 @@ namespace ValsaTor.Tests
 
             Assert.Equal("api/v2.0/companies(c1)/customers?$skiptoken=20", Common.StaticVariables.FixNextLink(link));
         }
+
+        /// <summary>
+        /// A sales return receipt is finished after its line quantities are patched; when the ERP
+        /// rejects a line PATCH, the receipt is not finished and the failure reaches the caller.
+        /// </summary>
+        [Fact]
+        public void PatchAndFinalizeReturnOrder_FinishesOnlyWhenEveryLinePatchSucceeds()
+        {
+            string hq = Common.StaticVariables.CurrentHqClientState;
+            (string order, string id) Receipt(bool lineKnown)
+            {
+                string id = Guid.NewGuid().ToString(), order = "RO-" + id.Substring(0, 8);
+                var line = new { id = Guid.NewGuid().ToString(), material = "1001", warehouseReceiptLineNo = 10000, qtyReq = 3 };
+                TestEnvironment.StandIn.PostAsJsonAsync(TestEnvironment.ErpPath(hq, "warehouse", "warehouseReceiptSalesReturns"),
+                    new { id, order, warehouseReceiptSalesReturnLines = new[] { line } }).Result.EnsureSuccessStatusCode();
+                if (lineKnown)
+                    TestEnvironment.StandIn.PostAsJsonAsync(TestEnvironment.ErpPath(hq, "warehouse", "warehouseReceiptSalesReturnLines"), line).Result.EnsureSuccessStatusCode();
+                return (order, id);
+            }
+            BCWarehouseShipment Shipment(string order) => new BCWarehouseShipment
+            {
+                orderNo = order,
+                warehouseShipmentLines = new List<WarehouseShipmentLine> { new WarehouseShipmentLine { material = "1001", warehouseShipmentLineNo = 10000, qtyConf = 2 } },
+            };
+            bool Finished(string id) => TestEnvironment.StandIn.GetFromJsonAsync<List<Dictionary<string, object>>>("/_standin/actions").Result
+                .Any(a => a["action"].ToString() == "Microsoft.NAV.setStatusToFinished" && a["recordId"]?.ToString() == id);
+            var factory = new BC.FactoryClasses.SalesOrderReturnFactory(hq);
+
+            var patched = Receipt(lineKnown: true);
+            Assert.True(factory.PatchAndFinalizeReturnOrder(Shipment(patched.order)).IsSuccessStatusCode);
+            Assert.True(Finished(patched.id));
+
+            var rejected = Receipt(lineKnown: false);
+            Assert.ThrowsAny<Exception>(() => factory.PatchAndFinalizeReturnOrder(Shipment(rejected.order)));
+            Assert.False(Finished(rejected.id));
+        }
+
     }
 }

@@ -80,9 +80,13 @@ namespace ValsaTor.BC.FactoryClasses
                     };
 
                     HttpContent content = new StringContent(JsonConvert.SerializeObject(anonymousType), Encoding.UTF8, "application/json");
-                    // The PATCH result is ignored. lineChanges counts attempted updates, not
-                    // successful ones.
-                    this.conn.Patch(path, new List<string[]>(), "json", content, new List<string[]>(), true, includeIfMatch: true);
+                    // A failed PATCH aborts before the receipt is finished, so lineChanges counts
+                    // successful updates.
+                    RestfulResponse patchResponse = this.conn.Patch(path, new List<string[]>(), "json", content, new List<string[]>(), true, includeIfMatch: true);
+                    if (!patchResponse.IsSuccessStatusCode)
+                    {
+                        throw new OrderLinesNotPostedException("Return Order " + salesreturn.value[0].order + " line " + item.warehouseReceiptLineNo + " could not be updated: " + patchResponse.Content, patchResponse);
+                    }
                     ++lineChanges;
                 }
             }

@@ -1152,7 +1152,7 @@ namespace ValsaTor.Handlers
                 return false;
             }
 
-            int quantity = invoiceLine.quantity;
+            decimal quantity = invoiceLine.quantity;
             decimal invoiceLineTotal = invoiceLine.lineTotal;
             decimal pricePerUnit = invoiceLineTotal / quantity;
 

@@ -77,5 +77,21 @@ namespace ValsaTor.Tests
             Assert.False(Finished(rejected.id));
         }
 
+        /// <summary>
+        /// A posted sales invoice whose line has a fractional quantity is read with that quantity.
+        /// </summary>
+        [Fact]
+        public void LookupPostedSalesInvoice_ReadsAFractionalLineQuantity()
+        {
+            string hq = Common.StaticVariables.CurrentHqClientState;
+            string id = Guid.NewGuid().ToString();
+            TestEnvironment.StandIn.PostAsJsonAsync(TestEnvironment.ErpPath(hq, "sales", "postedSalesInvoices"),
+                new { id, salesOrderNo = "SO-PSI1", postedSalesInvoiceLines = new[] { new { lineNo = 10000, itemNumber = "FAB-1", quantity = 2.5, lineTotal = 25 } } }).Result.EnsureSuccessStatusCode();
+
+            var invoice = new BC.FactoryClasses.PostedInvoiceFactory(hq).LookupApportPostedSalesInvoiceRequestFromResourceString(
+                $"api/pritelin/sales/v1.0/companies({new BcConnect(hq).GetCompanyGuid()})/postedSalesInvoices({id})");
+
+            Assert.Equal(2.5m, invoice.postedSalesInvoiceLines.Single().quantity);
+        }
     }
 }

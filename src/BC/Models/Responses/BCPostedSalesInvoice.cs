@@ -71,9 +71,9 @@ public class BcPostedSalesInvoiceLine
     public string itemNumber { get; set; }
     public string itemName { get; set; }
     /// <summary>
-    /// quantity is an int, so a fractional quantity in the reply fails to convert.
+    /// quantity is a decimal, so a fractional quantity in the reply binds without rounding.
     /// </summary>
-    public int quantity { get; set; }
+    public decimal quantity { get; set; }
     public decimal unitPrice { get; set; }
     public decimal lineTotal { get; set; }
     public decimal lineTotalInclVat { get; set; }

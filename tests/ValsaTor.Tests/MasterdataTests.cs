@@ -40,11 +40,13 @@ namespace ValsaTor.Tests
         {
             string clientState = StaticVariables.CurrentNoSalesClientState;
             Seed(clientState, "sales", "salesPriceCataloguesLists", new { itemNo = "EDU-ITEM-1", catalogueId = "EDU2026", unitPrice = 129, currencyCode = "NOK" });
+            Seed(clientState, "sales", "salesPriceCataloguesLists", new { itemNo = "EDU-ITEM-2", catalogueId = "EDU2026", unitPrice = 12.5, currencyCode = "NOK" });
 
             new PriceListsFromBC(clientState).GetEduCatalogues();
 
             var lines = new SalesPriceFactory(clientState).GetEduSalesPriceLines().value;
             Assert.Contains(lines, l => l.itemNo == "EDU-ITEM-1" && l.catalogueId == "EDU2026" && l.unitPrice == 129);
+            Assert.Contains(lines, l => l.itemNo == "EDU-ITEM-2" && l.unitPrice == 12.5m);
         }
 
         /// <summary>

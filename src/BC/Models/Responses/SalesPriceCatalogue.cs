@@ -24,10 +24,9 @@ namespace ValsaTor.BC.Models.Responses
         public string validFrom { get; set; }
         public string validTo { get; set; }
         /// <summary>
-        /// Declared as int, so a fractional price in the JSON fails to convert instead of being
-        /// rounded.
+        /// Declared as decimal, so a price with cents binds without rounding.
         /// </summary>
-        public int unitPrice { get; set; }
+        public decimal unitPrice { get; set; }
         /// <summary>
         /// The catalogue membership arrives as a single string; nothing here splits it into
         /// separate values.

@@ -205,8 +205,8 @@ namespace ValsaTor.Wms_v2.Mappers
             // fields.
             if (TryGetDropshipmentCustomer(warehouseShipment, clientState, out var dsCustomer))
             {
-                var address = dsCustomer.AddressList.FirstOrDefault(x => x.AddressType == DropshipmentAddressType.Sender);
-                var returnaddress = dsCustomer.AddressList.FirstOrDefault(x => x.AddressType == DropshipmentAddressType.Return);
+                var address = dsCustomer.AddressList.FirstOrDefault(x => x?.AddressType == DropshipmentAddressType.Sender);
+                var returnaddress = dsCustomer.AddressList.FirstOrDefault(x => x?.AddressType == DropshipmentAddressType.Return);
 
                 if (address != null)
                 {

@@ -270,8 +270,8 @@ namespace ValsaTor.Handlers
         }
         /// <summary>
         /// Returns (success, telegram type, order number). Every handled exception first patches or
-        /// deletes the request so it leaves the pending state, then rethrows it for the file-level
-        /// handling.
+        /// deletes the request (when one was found) so it leaves the pending state, then rethrows it
+        /// for the file-level handling.
         /// </summary>
         public async Task<(bool, string, string)> HandleMessageV2(BcWebhookValue bcWebhookValue)
         {
@@ -284,9 +284,8 @@ namespace ValsaTor.Handlers
             try
             {
                 BcApportRequests result = factory.LookupApportBcApportRequestFromResourceString(bcWebhookValue.resource, out _);
-                // FirstOrDefault can yield null; the code that follows reads request without a
-                // null check.
-                request = result.value.FirstOrDefault();
+                // No request (e.g. already deleted by an earlier run) is handled as not found.
+                request = result.value.FirstOrDefault() ?? throw new ApportRequestDetailsNotFoundException("bcApportRequest not found: " + bcWebhookValue.resource);
                 //Get the apport request xml object -
                 var apportObject = GetApportTelegramV2(request, bcWebhookValue.clientState, out telegramType, out ordno);
                 //Send object to Apport -
@@ -341,7 +340,7 @@ namespace ValsaTor.Handlers
             }
             catch (ApportRequestDetailsNotFoundException ex)
             {
-                factory.PatchBcApportRequest(request.id, "Warehousedoc not found - " + ordno);
+                if (request != null) factory.PatchBcApportRequest(request.id, "Warehousedoc not found - " + ordno);
                 throw ex;
             }
             catch (OrderExistException ex)
@@ -357,7 +356,7 @@ namespace ValsaTor.Handlers
             }
             catch (Exception ex)
             {
-                factory.PatchBcApportRequest(request.id, "Unknown error - " + ex.Message);
+                if (request != null) factory.PatchBcApportRequest(request.id, "Unknown error - " + ex.Message);
                 throw ex;
             }
         }

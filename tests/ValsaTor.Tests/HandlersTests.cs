@@ -161,6 +161,21 @@ namespace ValsaTor.Tests
             Assert.Contains(telegrams, t => ((string)t["body"]).Contains($"Order=\"{order}\"") && ((string)t["body"]).Contains("Type=\"42\""));
         }
 
+        /// <summary>
+        /// frombc2 InitiateBcApportRequestHandlerV2: a webhook for a request the ERP no longer holds
+        /// (e.g. deleted by an earlier run) ends as "request not found", which files it under
+        /// WarehouseDocumentNotFound.
+        /// </summary>
+        [Fact]
+        public async Task HandleMessageV2_ReportsARequestTheErpNoLongerHoldsAsNotFound()
+        {
+            string resource = $"api/pritelin/warehouse/v1.0/companies({new BcConnect(Hq).GetCompanyGuid()})/bcApportRequests({Guid.NewGuid()})";
+
+            var ex = await Assert.ThrowsAnyAsync<Exception>(() => new FromBCMessageHandler_V2().HandleMessageV2(new BC.Models.Responses.BcWebhookValue { clientState = Hq, resource = resource, changeType = "created" }));
+
+            Assert.Equal("ApportRequestDetailsNotFoundException", ex.GetType().Name);
+        }
+
         public static TheoryData<string, Action> JobsThatStartAtTheDatabase => new TheoryData<string, Action>
         {
             { "fromapport UpdateMagento", () => new FromApportMessageHandler("").UpdateMagento() },

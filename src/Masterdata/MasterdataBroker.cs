@@ -947,13 +947,13 @@ namespace ValsaTor.Masterdata
                                       ,{itemUom.width.ToString().Replace(",", ".")}
                                       ,'itemReferences'
                                         ,'{baseunit}'
-                                        ,'{itemUom.packagingInformation}'
+                                        ,@packagingInformation
                                         ,{itemUom.salespackLength.ToString().Replace(",", ".")}
                                         ,{itemUom.salespackWidth.ToString().Replace(",", ".")}
                                         ,{itemUom.salespackHeight.ToString().Replace(",", ".")}
 	                                  )";
 
-                    dBFacade.ExecuteNonQuery(cmdText);
+                    dBFacade.ExecuteNonQuery(cmdText, [new SqlParameter("@packagingInformation", itemUom.packagingInformation ?? "")]);
 
                 }
 
@@ -1265,7 +1265,7 @@ namespace ValsaTor.Masterdata
 
                     }
 
-                    if (bomLinks.Count != foundconsumptions.Count)
+                    if (bomLinks.Any(x => !foundconsumptions.Contains(x.Target.Id)))
                     {
                         foreach (Link link in bomLinks)
                         {

@@ -58,7 +58,7 @@ namespace ValsaTor.Wms_v2
 
         /// <summary>
         /// Runs synchronously despite the Task return type. The out parameter holds validation
-        /// errors or the HTTP reason phrase on failure, and is empty on success.
+        /// errors, the HTTP reason phrase or the network error on failure, and is empty on success.
         /// </summary>
         public Task<bool> TrySendApportMessageAsync<T>(T message, out List<string> responses)
         {
@@ -95,8 +95,17 @@ namespace ValsaTor.Wms_v2
 
             var httpRequestResult = _httpClient?.PostAsync(ApportBaseUrl + "/ApportInterfaceIn", content);
 
-            // Accessing .Result blocks, and it rethrows network failures as AggregateException
-            // rather than returning false.
+            // Waiting blocks. A network failure or timeout is returned as false with its message.
+            try
+            {
+                httpRequestResult?.Wait();
+            }
+            catch (AggregateException ex)
+            {
+                responses.Add(ex.InnerException?.Message ?? ex.Message);
+                return Task.FromResult(false);
+            }
+
             if (httpRequestResult == null || !httpRequestResult.Result.IsSuccessStatusCode)
             {
                 responses.Add(httpRequestResult?.Result.ReasonPhrase ?? "No response from Apport WMS");

@@ -1,6 +1,7 @@
 using CCUtilities.Models.Eventing.Apport;
 using CCUtilities.Models.ApportPrio;
 using CCUtilities.RulesEngine;
+using Microsoft.Extensions.Configuration;
 using ValsaTor.BC.Models.Responses;
 using ValsaTor.Wms.ToApport.T42;
 using ValsaTor.Wms_v2;
@@ -54,6 +55,25 @@ namespace ValsaTor.Tests
             Assert.Equal(2, responses.Count);
             Assert.Contains(responses, r => r.Contains("Picknote"));
             Assert.DoesNotContain(TelegramBodies(), body => body.Contains("WS00000000001"));
+        }
+
+        /// <summary>
+        /// An Apport that cannot be reached is reported as not sent, with the network error.
+        /// </summary>
+        [Fact]
+        public void TrySendApportMessage_ReturnsTheErrorWhenApportCannotBeReached()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var configuration = new ConfigurationBuilder()
+                .AddInMemoryCollection(new Dictionary<string, string> { { "Wms:Apport:Development:BaseUrl", $"http://127.0.0.1:{port}/apport" } }).Build();
+
+            bool sent = new ApportService(null, configuration, "Development").TrySendApportMessage(Cancellation("SO-1", "WS0001"), out List<string> responses);
+
+            Assert.False(sent);
+            Assert.Contains(responses, r => r.Contains("Connection refused"));
         }
 
         /// <summary>
@@ -126,6 +146,27 @@ namespace ValsaTor.Tests
 
             Assert.Equal("2", Priority("GLS_PARCEL", "B2B"));
             Assert.Equal("2", Priority("Afhenter", "Retail"));
+        }
+
+        /// <summary>
+        /// A shipment without a delivery sub type is weighed by the max weight rules; the pallet
+        /// sub type gets no weight limit.
+        /// </summary>
+        [Fact]
+        public void MaxWeight_IsTakenFromTheRulesUnlessTheSubTypeIsExcluded()
+        {
+            var rules = new List<RuleSetCollection<PrioOrder, MaxWeightBucket>>
+            {
+                new RuleSetCollection<PrioOrder, MaxWeightBucket>("CCMaxWeight", new List<RuleSet<PrioOrder, MaxWeightBucket>>
+                {
+                    new RuleSet<PrioOrder, MaxWeightBucket>("DK", new Dictionary<string, string[]> { { "CountryCode", new[] { "DK" } } }, new MaxWeightBucket { MaxWeight = 25 }),
+                }),
+            };
+            var header = new ValsaTor.Wms.ToApport.T4.SalesOrderInformationHeader { Deliverytype = "GLS_PARCEL", Deliveryroute = "B2C", Customer = "C1" };
+            object order = Private("DocumentToPrioOrder", header, "DK", Common.StaticVariables.CurrentHqClientState);
+
+            Assert.Equal("25", Private("MapWeight", order, rules, null));
+            Assert.Equal("", Private("MapWeight", order, rules, "Pallet"));
         }
 
         private static object Private(string method, params object[] args) =>

@@ -244,7 +244,14 @@ namespace ValsaTor.Wms_v2.Mappers
 
             int lastLineNo = 0;
             List<string> materialListinItems = new List<string>();
-            bool decimalValues = false;
+            bool decimalValues = warehouseShipment.warehouseShipmentLines.Any(l => l.qtyReq % 1 > 0);
+
+            // The order is rejected before any assembly relation, promotional log entry or
+            // inventory journal posting is written.
+            if (decimalValues)
+            {
+                throw new WarehouseDocumentContainsDecimalValues($"Ordernumber:{orderNumber} contains lines with decimal values. Please cancel the order in BC and correct the lines. This has not been sent to Apport");
+            }
 
             // The order-level autoReduce flag drives every shipment line. Promotional lines below
             // always allow reduction.
@@ -397,14 +404,6 @@ namespace ValsaTor.Wms_v2.Mappers
                     { "Segment", segment },
                     { "SubSegment", document.SubSegment.HasValue ? ((int)document.SubSegment.Value).ToString() : "-1" },
                 }));
-            }
-
-            // The decimal check runs only after every line has been mapped. By then assembly
-            // relations, promotional log entries and inventory journal postings have already been
-            // written, even though the order is rejected.
-            if (decimalValues)
-            {
-                throw new WarehouseDocumentContainsDecimalValues($"Ordernumber:{orderNumber} contains lines with decimal values. Please cancel the order in BC and correct the lines. This has not been sent to Apport");
             }
 
             return to;
@@ -917,9 +916,8 @@ namespace ValsaTor.Wms_v2.Mappers
 
         private static string MapWeight(PrioOrder order, List<RuleSetCollection<PrioOrder, MaxWeightBucket>> maxWeightRuleSets, string deliverySubType)
         {
-            // These sub types get no weight limit. deliverySubType must not be null because
-            // ToUpper is called on it.
-            if (deliverySubType.ToUpper() == "PALLET" || deliverySubType.ToUpper() == "BOXINFO" || deliverySubType.ToUpper() == "DOCSONBOX")
+            // These sub types get no weight limit. A missing sub type is weighed by the rules.
+            if (deliverySubType?.ToUpper() == "PALLET" || deliverySubType?.ToUpper() == "BOXINFO" || deliverySubType?.ToUpper() == "DOCSONBOX")
             {
                 return "";
             }

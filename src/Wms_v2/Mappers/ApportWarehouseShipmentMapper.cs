@@ -244,6 +244,8 @@ namespace ValsaTor.Wms_v2.Mappers
 
             int lastLineNo = 0;
             List<string> materialListinItems = new List<string>();
+            // The remainder of division by 1 is the fractional part. For example, 2.5 % 1 = 0.5
+            // flags the order, while 3.0 % 1 = 0 does not.
             bool decimalValues = warehouseShipment.warehouseShipmentLines.Any(l => l.qtyReq % 1 > 0);
 
             // The order is rejected before any assembly relation, promotional log entry or
@@ -295,13 +297,6 @@ namespace ValsaTor.Wms_v2.Mappers
                 } 
 
                 detail.ErpRecId = recId;
-
-                // The remainder of division by 1 is the fractional part. For example, 2.5 % 1 =
-                // 0.5 flags the order, while 3.0 % 1 = 0 does not.
-                if(whsLine.qtyReq % 1 > 0)
-                {
-                    decimalValues = true;
-                }
 
                 // A single RM line marks the whole order header with STOFKLIP.
                 if(whsLine.unitOfMeasureCode == "RM")
